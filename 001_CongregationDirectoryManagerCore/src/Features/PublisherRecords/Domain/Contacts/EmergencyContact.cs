@@ -1,0 +1,3 @@
+namespace CongregationDirectoryManager.Core.Features.PublisherRecords.Domain.Contacts;
+
+public sealed record EmergencyContact(string Name, string Phone);

@@ -1,0 +1,6 @@
+namespace CongregationDirectoryManager.Desktop.Dialogs
+{
+    public static class PublisherS21ImportWizardOverlayHelper
+    {
+    }
+}

@@ -1,0 +1,116 @@
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Controls.Primitives;
+using Avalonia.Input;
+using Avalonia.Layout;
+using Avalonia.Media;
+using Avalonia.Reactive;
+using CongregationDirectoryManager.Core.Features.Settings.Application;
+using CongregationDirectoryManager.Desktop.Controls;
+using CongregationDirectoryManager.Desktop.Shell.ViewModels;
+using CongregationDirectoryManager.Desktop.Wizard;
+
+namespace CongregationDirectoryManager.Desktop.Dialogs;
+
+/// <summary>
+/// Full-window overlay that hosts the <see cref="BackupWizard"/> control to replace
+/// the backup &amp; restore sections while an operation is active.
+/// </summary>
+public static class RestoreWizardOverlayHelper
+{
+    /// <summary>
+    /// Builds and installs the restore wizard overlay on the given window.
+    /// Returns a task that completes when the overlay is dismissed by the user.
+    /// </summary>
+    public static Task ShowAsync(
+        Window window,
+        RestoreWizardViewModel vm,
+        ExternalStorageAccess externalStorageAccess)
+    {
+        // The result value is not meaningful to callers here; the task only signals that the
+        // overlay has gone, and TrySetResult lets several dismissal paths race without throwing.
+        var tcs = new TaskCompletionSource<bool>();
+
+        var txTitle = new TextBlock
+        {
+            Classes = { "dialog-title" },
+            Text = Core.Localization.Strings.BackupPhaseRestoreTitle
+        };
+
+        var txEta = new TextBlock
+        {
+            Classes = { "backup-busy-eta" }
+        };
+
+        var header = new StackPanel
+        {
+            Orientation = Orientation.Horizontal,
+            Spacing = 12,
+            VerticalAlignment = VerticalAlignment.Center
+        };
+        header.Children.Add(txTitle);
+        header.Children.Add(new AttentionIndicator { VerticalAlignment = VerticalAlignment.Center });
+        header.Children.Add(txEta);
+
+        var wizard = new BackupWizard
+        {
+            MinHeight = 240
+        };
+
+        var wrap = new Border
+        {
+            Classes = { "dialog-surface", "sheet-dialog" },
+            DataContext = vm,
+            Child = BackupWizardLayout.BuildHostSheetContent(header, wizard)
+        };
+
+        var scrim = new Border
+        {
+            Classes = { "modal-overlay" },
+            HorizontalAlignment = HorizontalAlignment.Left,
+            VerticalAlignment = VerticalAlignment.Top,
+            Child = wrap
+        };
+
+        // The view model can end the wizard on its own, such as after a finished restore;
+        // completing here ends the awaited task even without a click or key press.
+        vm.Dismissed += () => tcs.TrySetResult(false);
+
+        scrim.PointerPressed += (_, e) =>
+        {
+            // Only a press on the scrim itself counts as outside; presses inside the sheet bubble
+            // up with a different source and must not cancel.
+            if (ReferenceEquals(e.Source, scrim) && !vm.IsRestoreCancelBlocked)
+            {
+                vm.CancelCommand.Execute(null);
+                tcs.TrySetResult(false);
+            }
+        };
+
+        scrim.KeyDown += (_, e) =>
+        {
+            if (e.Key == Key.Escape && !vm.IsRestoreCancelBlocked)
+            {
+                vm.CancelCommand.Execute(null);
+                tcs.TrySetResult(false);
+                e.Handled = true;
+            }
+        };
+
+        // If the window has no overlay layer the scrim is never shown, yet the task still waits
+        // for the view model to dismiss.
+        OverlayLayer.GetOverlayLayer(window)?.Children.Add(scrim);
+
+        // The scrim is left/top aligned inside the overlay layer, so it is sized explicitly to
+        // follow every window resize and keep covering the whole window.
+        window.GetObservable(Visual.BoundsProperty).Subscribe(new AnonymousObserver<Rect>(bounds =>
+        {
+            scrim.Width = bounds.Width;
+            scrim.Height = bounds.Height;
+        }));
+        // Focus is needed so Escape reaches the scrim's KeyDown handler.
+        _ = scrim.Focus();
+
+        return tcs.Task;
+    }
+}

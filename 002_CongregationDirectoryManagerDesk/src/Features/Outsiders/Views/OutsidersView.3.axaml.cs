@@ -1,0 +1,63 @@
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Controls.Templates;
+using Avalonia.Data;
+using Avalonia.Layout;
+using CongregationDirectoryManager.Core.Features.Outsiders.Application;
+using CongregationDirectoryManager.Core.Localization;
+using CongregationDirectoryManager.Core.Shared;
+using CongregationDirectoryManager.Desktop.Controls;
+
+namespace CongregationDirectoryManager.Desktop.Features.Outsiders.Views;
+public partial class OutsidersView : UserControl
+{
+    private static IDataTemplate CreatePeriodTemplate()
+    {
+        // The item and parent arguments are ignored, so every badge is built the same way. Its
+        // bindings resolve against the period view model that becomes its DataContext.
+        return new FuncDataTemplate<OutsiderPeriodViewModel>((_, _) => CreatePeriodBadge());
+    }
+
+    private static Control CreatePeriodBadge()
+    {
+        var badge = new Border
+        {
+            Classes = { "status-badge", "out-pill" }
+        };
+        // A null source binds each style class to a property of the DataContext, so the freshness
+        // colours change whenever the view model raises change notifications.
+        badge.BindClass("s-good", new Binding(nameof(OutsiderPeriodViewModel.IsFresh)), null);
+        badge.BindClass("s-avg", new Binding(nameof(OutsiderPeriodViewModel.IsStale)), null);
+        badge.BindClass("s-below", new Binding(nameof(OutsiderPeriodViewModel.IsExpired)), null);
+        badge.BindClass("s-limited", new Binding(nameof(OutsiderPeriodViewModel.IsLimited)), null);
+        badge[!ToolTip.TipProperty] = new Binding(nameof(OutsiderPeriodViewModel.StatusLabel));
+
+        // The manual marker stays hidden unless IsManualModality is true. It is hit-test visible
+        // so hovering it shows its own fixed tooltip.
+        badge.Child = new StackPanel
+        {
+            Orientation = Orientation.Horizontal,
+            Spacing = 4,
+            Children =
+            {
+                new TextBlock { [!TextBlock.TextProperty] = new Binding(nameof(OutsiderPeriodViewModel.CountLabel)) },
+                new FluentIcon
+                {
+                    Classes = { "icon-12" },
+                    [!FluentIcon.IconProperty] = new Binding(nameof(OutsiderPeriodViewModel.ModalityIcon))
+                },
+                new TextBlock { [!TextBlock.TextProperty] = new Binding(nameof(OutsiderPeriodViewModel.ModalityLabel)) },
+                new FluentIcon
+                {
+                    Classes = { "status-manual", "icon-12" },
+                    Icon = AppIcon.Edit,
+                    [!Visual.IsVisibleProperty] = new Binding(nameof(OutsiderPeriodViewModel.IsManualModality)),
+                    IsHitTestVisible = true,
+                    [ToolTip.TipProperty] = Strings.OutsidersManualDeadlineTooltip
+                }
+            }
+        };
+
+        return badge;
+    }
+}

@@ -1,0 +1,20 @@
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Input;
+using Avalonia.Interactivity;
+
+namespace CongregationDirectoryManager.Desktop.Features.PublisherRecords.Views
+{
+    public partial class TransferredPublishersView : Avalonia.Controls.UserControl
+    {
+        /// <summary>
+        /// Code-behind for the transferred-publishers list; layout comes from the matching XAML
+        /// file.
+        /// </summary>
+        public TransferredPublishersView()
+        {
+            // Loads the XAML layout; named controls are unset until this runs.
+            InitializeComponent();
+        }
+    }
+}
