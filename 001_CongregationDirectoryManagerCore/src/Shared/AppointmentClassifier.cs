@@ -10,5 +10,5 @@ public static class AppointmentClassifier
     public static bool IsFullTime(AppointmentType appointments) =>
         appointments.HasFlag(AppointmentType.RegularPioneer) ||
         appointments.HasFlag(AppointmentType.SpecialPioneer) ||
-        appointments.HasFlag(AppointmentType.Missionary);
+        appointments.HasFlag(AppointmentType.FieldMissionary);
 }

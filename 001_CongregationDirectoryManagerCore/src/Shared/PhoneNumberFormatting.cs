@@ -95,4 +95,21 @@ public static partial class PhoneNumberFormatting
             ? "+48 " + formatted
             : formatted;
     }
+
+    /// <summary>
+    /// The digits of <paramref name="value"/> with spaces, dashes, dots, slashes and parentheses
+    /// dropped; null when it holds any other character, such as a letter.
+    /// </summary>
+    private static string? StripSeparators(ReadOnlySpan<char> value)
+    {
+        var digits = new System.Text.StringBuilder(value.Length);
+        foreach (var c in value)
+        {
+            if (char.IsAsciiDigit(c))
+                digits.Append(c);
+            else if (!char.IsWhiteSpace(c) && c is not ('-' or '.' or '/' or '(' or ')'))
+                return null;
+        }
+        return digits.ToString();
+    }
 }

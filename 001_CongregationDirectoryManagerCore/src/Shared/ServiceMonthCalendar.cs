@@ -59,16 +59,16 @@ public static class ServiceMonthCalendar
         var (serviceMonth, serviceYear) = today.AddMonths(-1) switch
         {
             { Month: 9 } date => (ServiceMonth.September, date.Year + 1),
-            { Month: 10 } date => (ServiceMonth.Oktober, date.Year + 1),
+            { Month: 10 } date => (ServiceMonth.October, date.Year + 1),
             { Month: 11 } date => (ServiceMonth.November, date.Year + 1),
-            { Month: 12 } date => (ServiceMonth.Dezember, date.Year + 1),
-            { Month: 1 } date => (ServiceMonth.Januar, date.Year),
-            { Month: 2 } date => (ServiceMonth.Februar, date.Year),
-            { Month: 3 } date => (ServiceMonth.Marz, date.Year),
+            { Month: 12 } date => (ServiceMonth.December, date.Year + 1),
+            { Month: 1 } date => (ServiceMonth.January, date.Year),
+            { Month: 2 } date => (ServiceMonth.February, date.Year),
+            { Month: 3 } date => (ServiceMonth.March, date.Year),
             { Month: 4 } date => (ServiceMonth.April, date.Year),
-            { Month: 5 } date => (ServiceMonth.Mai, date.Year),
-            { Month: 6 } date => (ServiceMonth.Juni, date.Year),
-            { Month: 7 } date => (ServiceMonth.Juli, date.Year),
+            { Month: 5 } date => (ServiceMonth.May, date.Year),
+            { Month: 6 } date => (ServiceMonth.June, date.Year),
+            { Month: 7 } date => (ServiceMonth.July, date.Year),
             var date => (ServiceMonth.August, date.Year)
         };
 
@@ -96,16 +96,16 @@ public static class ServiceMonthCalendar
         var (calendarYear, calendarMonth) = month switch
         {
             ServiceMonth.September => (serviceYear - 1, 9),
-            ServiceMonth.Oktober => (serviceYear - 1, 10),
+            ServiceMonth.October => (serviceYear - 1, 10),
             ServiceMonth.November => (serviceYear - 1, 11),
-            ServiceMonth.Dezember => (serviceYear - 1, 12),
-            ServiceMonth.Januar => (serviceYear, 1),
-            ServiceMonth.Februar => (serviceYear, 2),
-            ServiceMonth.Marz => (serviceYear, 3),
+            ServiceMonth.December => (serviceYear - 1, 12),
+            ServiceMonth.January => (serviceYear, 1),
+            ServiceMonth.February => (serviceYear, 2),
+            ServiceMonth.March => (serviceYear, 3),
             ServiceMonth.April => (serviceYear, 4),
-            ServiceMonth.Mai => (serviceYear, 5),
-            ServiceMonth.Juni => (serviceYear, 6),
-            ServiceMonth.Juli => (serviceYear, 7),
+            ServiceMonth.May => (serviceYear, 5),
+            ServiceMonth.June => (serviceYear, 6),
+            ServiceMonth.July => (serviceYear, 7),
             ServiceMonth.August => (serviceYear, 8),
             _ => (serviceYear, 1)
         };
