@@ -55,6 +55,31 @@ public sealed class AutomaticBackupService
     }
 
     /// <summary>
+    /// Performs one pass: writes a backup into the configured folder, or into the fallback when the
+    /// configured one can't be used. Returns null when nothing was written — an empty database has
+    /// nothing worth backing up, and a pass inside the minimum interval is throttled.
+    /// </summary>
+    public async Task<AutomaticBackupResult?> RunAsync(CancellationToken cancellationToken = default)
+    {
+        await using (var db = await _factory.CreateDbContextAsync(cancellationToken).ConfigureAwait(false))
+        {
+            if (!await db.Publishers.AnyAsync(cancellationToken).ConfigureAwait(false))
+                return null;
+        }
+
+        try
+        {
+            var path = await RunInAsync(_options.Directory, cancellationToken).ConfigureAwait(false);
+            return path is null ? null : new AutomaticBackupResult(path, UsedFallbackDirectory: false);
+        }
+        catch (Exception ex) when (HasDistinctFallback && ex is IOException or UnauthorizedAccessException)
+        {
+            var path = await RunInAsync(_options.FallbackDirectory, cancellationToken).ConfigureAwait(false);
+            return path is null ? null : new AutomaticBackupResult(path, UsedFallbackDirectory: true);
+        }
+    }
+
+    /// <summary>
     /// True when there's somewhere genuinely different to fall back to — the configured folder is distinct
     /// from the fallback. Under the default configuration there isn't: the two are the same folder, which is
     /// the common case and the one that must not produce a spurious warning.

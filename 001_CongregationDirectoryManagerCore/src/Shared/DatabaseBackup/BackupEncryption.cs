@@ -53,6 +53,15 @@ internal static class BackupEncryption
     public static bool IsEncrypted(ReadOnlySpan<byte> head)
         => head.Length >= 4 && head[..4].SequenceEqual(Magic);
 
+    /// <summary>True when the file at <paramref name="path"/> starts with the encrypted-container signature.</summary>
+    public static async Task<bool> IsEncryptedAsync(string path, CancellationToken cancellationToken)
+    {
+        await using var stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
+        var head = new byte[4];
+        var read = await stream.ReadAtLeastAsync(head, head.Length, throwOnEndOfStream: false, cancellationToken).ConfigureAwait(false);
+        return IsEncrypted(head.AsSpan(0, read));
+    }
+
     /// <summary>
     /// Seals a plaintext bundle into an encrypted container.
     /// </summary>

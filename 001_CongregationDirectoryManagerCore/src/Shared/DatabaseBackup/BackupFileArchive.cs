@@ -1,4 +1,5 @@
 using System.IO.Compression;
+using static CongregationDirectoryManager.Core.Shared.DatabaseBackup.BackupEncryption;
 
 namespace CongregationDirectoryManager.Core.Shared.DatabaseBackup;
 
@@ -45,4 +46,11 @@ internal sealed partial class BackupFileArchive : IAsyncDisposable
     }
 
     public Stream? OpenEntry(string entryName) => _archive.GetEntry(entryName)?.Open();
+
+    public async ValueTask DisposeAsync()
+    {
+        // The archive was opened with leaveOpen, so the stream underneath is disposed separately.
+        _archive.Dispose();
+        await _backing.DisposeAsync().ConfigureAwait(false);
+    }
 }

@@ -1,4 +1,5 @@
 using System.IO.Compression;
+using static CongregationDirectoryManager.Core.Shared.DatabaseBackup.BackupEncryption;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using CongregationDirectoryManager.Core.Shared.DatabaseBackup.Contracts;

@@ -30,6 +30,8 @@ public sealed class CdmDbContext(DbContextOptions<CdmDbContext> options) : DbCon
     public DbSet<InactiveCardEntity>  InactiveCards    => Set<InactiveCardEntity>();
     public DbSet<PublisherTransferEntity> PublisherTransfers => Set<PublisherTransferEntity>();
     public DbSet<InactiveMonthlyRecordEntity> InactiveMonthlyRecords => Set<InactiveMonthlyRecordEntity>();
+    public DbSet<PublisherCacheEntity> PublisherCache => Set<PublisherCacheEntity>();
+    public DbSet<MonthlyServiceSupplementEntity> MonthlyServiceSupplements => Set<MonthlyServiceSupplementEntity>();
     public DbSet<MeetingAttendanceEntity> MeetingAttendance => Set<MeetingAttendanceEntity>();
     public DbSet<MonthlyAttendanceOverrideEntity> MonthlyAttendanceOverrides => Set<MonthlyAttendanceOverrideEntity>();
     public DbSet<SettingEntity> Settings => Set<SettingEntity>();

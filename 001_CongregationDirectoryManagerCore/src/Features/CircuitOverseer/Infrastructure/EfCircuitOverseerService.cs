@@ -32,6 +32,32 @@ public sealed partial class EfCircuitOverseerService : ICircuitOverseerService
             : new CircuitOverseerContact(row.Name, row.Phone, row.Email, row.Address);
     }
 
+    /// <summary>
+    /// Stores the contact in the single row, creating it on first save. Blank fields are stored
+    /// as null and the rest trimmed.
+    /// </summary>
+    public async Task SetAsync(CircuitOverseerContact contact, CancellationToken cancellationToken = default)
+    {
+        ArgumentNullException.ThrowIfNull(contact);
+        await using var db = await _factory.CreateDbContextAsync(cancellationToken).ConfigureAwait(false);
+        var now = DateTime.UtcNow;
+        var row = await db.CircuitOverseers
+            .FirstOrDefaultAsync(e => e.Id == CircuitOverseerEntity.SingletonId, cancellationToken)
+            .ConfigureAwait(false);
+        if (row is null)
+        {
+            row = new CircuitOverseerEntity { Id = CircuitOverseerEntity.SingletonId, CreatedAtUtc = now };
+            db.CircuitOverseers.Add(row);
+        }
+
+        row.Name = Normalize(contact.Name);
+        row.Phone = Normalize(contact.Phone);
+        row.Email = Normalize(contact.Email);
+        row.Address = Normalize(contact.Address);
+        row.UpdatedAtUtc = now;
+        await db.SaveChangesAsync(cancellationToken).ConfigureAwait(false);
+    }
+
     private static string? Normalize(string? value) =>
         string.IsNullOrWhiteSpace(value) ? null : value.Trim();
 }

@@ -12,8 +12,8 @@ namespace CongregationDirectoryManager.Core.Features.MeetingAttendance.Infrastru
 ///
 /// A stateless service built on the <c>IDbContextFactory&lt;CdmDbContext&gt;</c>
 /// seam, so a fresh short-lived context is opened per call and callers never own
-/// unit-of-work state. The service is read-only except for
-/// <see cref="UpsertMeetingAsync"/> — it holds no lock policy of its own.
+/// unit-of-work state. The service is read-only except for the upsert and delete
+/// methods — it holds no lock policy of its own.
 /// </summary>
 public sealed class EfMeetingAttendanceService : IMeetingAttendanceService
 {
@@ -133,6 +133,71 @@ public sealed class EfMeetingAttendanceService : IMeetingAttendanceService
             existing.OnlineCount,
             existing.IsCancelled,
             IsRecorded: true);
+    }
+
+    /// <inheritdoc />
+    public async Task DeleteMeetingAsync(int id, CancellationToken cancellationToken = default)
+    {
+        await using CdmDbContext db = await _factory.CreateDbContextAsync(cancellationToken);
+        // An id with no row is already deleted, so there is nothing to do.
+        await db.MeetingAttendance.Where(m => m.Id == id).ExecuteDeleteAsync(cancellationToken);
+    }
+
+    /// <inheritdoc />
+    public async Task UpsertMonthlyOverrideAsync(
+        MonthlyOverrideEditData data,
+        CancellationToken cancellationToken = default)
+    {
+        ArgumentNullException.ThrowIfNull(data);
+
+        await using CdmDbContext db = await _factory.CreateDbContextAsync(cancellationToken);
+
+        int yearId = ResolveYearId(db, data.Year)
+            ?? throw new InvalidOperationException(
+                $"Cannot record attendance: service year {data.Year} is not in the registry.");
+
+        DateTime now = DateTime.UtcNow;
+        MonthlyAttendanceOverrideEntity? existing = await db.MonthlyAttendanceOverrides.FirstOrDefaultAsync(
+            o => o.ServiceYearId == yearId
+                && o.MeetingType == data.MeetingType
+                && o.ServiceMonth == data.ServiceMonthOrdinal,
+            cancellationToken);
+
+        if (existing is null)
+        {
+            existing = new MonthlyAttendanceOverrideEntity
+            {
+                ServiceYearId = yearId,
+                MeetingType = data.MeetingType,
+                ServiceMonth = data.ServiceMonthOrdinal,
+                CreatedAtUtc = now,
+            };
+            db.MonthlyAttendanceOverrides.Add(existing);
+        }
+
+        existing.NumberOfMeetings = data.NumberOfMeetings;
+        existing.TotalAttendance = data.TotalAttendance;
+        existing.UpdatedAtUtc = now;
+        await db.SaveChangesAsync(cancellationToken);
+    }
+
+    /// <inheritdoc />
+    public async Task DeleteMonthlyOverrideAsync(
+        int year,
+        MeetingType type,
+        int serviceMonthOrdinal,
+        CancellationToken cancellationToken = default)
+    {
+        await using CdmDbContext db = await _factory.CreateDbContextAsync(cancellationToken);
+        int? yearId = ResolveYearId(db, year);
+        if (yearId is null)
+        {
+            return;
+        }
+
+        await db.MonthlyAttendanceOverrides
+            .Where(o => o.ServiceYearId == yearId.Value && o.MeetingType == type && o.ServiceMonth == serviceMonthOrdinal)
+            .ExecuteDeleteAsync(cancellationToken);
     }
 
     /// <inheritdoc />

@@ -6,9 +6,9 @@ using CongregationDirectoryManager.Core.Shared.Persistence;
 namespace CongregationDirectoryManager.Core.Features.MeetingAttendance.Infrastructure.Persistence;
 
 /// <summary>
-/// EF implementation of <see cref="IMeetingScheduleService"/>: an intentionally small,
-/// read-only seam. Reads the year's <see cref="ServiceYearEntity"/> schedule, or the
-/// default schedule when that year does not exist.
+/// EF implementation of <see cref="IMeetingScheduleService"/>: an intentionally small
+/// seam. Reads the year's <see cref="ServiceYearEntity"/> schedule, or the
+/// default schedule when that year does not exist, and writes it back to that row.
 /// Never reads <see cref="MeetingAttendanceEntity"/> rows.
 /// </summary>
 public sealed class EfMeetingScheduleService : IMeetingScheduleService
@@ -35,5 +35,16 @@ public sealed class EfMeetingScheduleService : IMeetingScheduleService
             return MeetingSchedule.Default;
         }
         return MeetingSchedule.FromEntity(target);
+    }
+
+    public async Task SetScheduleAsync(int year, MeetingSchedule schedule, CancellationToken cancellationToken = default)
+    {
+        ArgumentNullException.ThrowIfNull(schedule);
+        await using var db = await _factory.CreateDbContextAsync(cancellationToken).ConfigureAwait(false);
+        // A schedule is stored on its year's row, so a year missing from the registry cannot hold one.
+        var target = await db.ServiceYears.FirstOrDefaultAsync(y => y.Year == year, cancellationToken).ConfigureAwait(false)
+            ?? throw new InvalidOperationException($"Service year {year} is not in the registry.");
+        schedule.ApplyTo(target);
+        await db.SaveChangesAsync(cancellationToken).ConfigureAwait(false);
     }
 }
