@@ -15,6 +15,8 @@ public sealed class PdfSharpFieldAccessor : IPdfFieldAccessor
 
     private PdfSharpFieldAccessor(PdfDocument document, string? sourcePath, Stream? sourceStream)
     {
+        // PDFsharp makes an XFont for every text field it wraps, so fonts must resolve first.
+        FontSetup.EnsureInstalled();
         _document = document;
         _sourcePath = sourcePath;
         _sourceStream = sourceStream;
