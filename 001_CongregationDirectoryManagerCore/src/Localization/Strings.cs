@@ -915,5 +915,11 @@ namespace CongregationDirectoryManager.Core.Localization
 
         /// <summary>Etykieta checkboxa pliku osób bez grupy.</summary>
         public static string IncludeUngroupedFileLabel => Get(nameof(IncludeUngroupedFileLabel));
+
+        private static readonly System.Resources.ResourceManager Resources =
+            new("CongregationDirectoryManager.Core.Localization.Strings", typeof(Strings).Assembly);
+
+        /// <summary>Zwraca tekst zasobu o podanym kluczu albo sam klucz, gdy takiego zasobu nie ma.</summary>
+        private static string Get(string key) => Resources.GetString(key) ?? key;
     }
 }
