@@ -553,7 +553,11 @@ public sealed partial class EditableMonthViewModel : ObservableObject, INotifyDa
         {
             if (_hoursTextError is not null) ClearError(nameof(HoursText));
         }
-        if (!_suspendAutoCommit && !SuspendAutoCommit) FireAutoCommit();
+        if (!_suspendAutoCommit && !SuspendAutoCommit)
+        {
+            ApplyHoursAutoTick();
+            FireAutoCommit();
+        }
     }
 
     partial void OnOtherActivityHoursChanged(string? value)
@@ -583,6 +587,54 @@ public sealed partial class EditableMonthViewModel : ObservableObject, INotifyDa
     // ---- Auto-save (3.6) -------------------------------------------------------------------
 
     private void FireAutoCommit() => LastAutoCommitTask = SafeCommitAsync();
+
+    /// <summary>Saves the month now (the row's commit command), the same way an edit does.</summary>
+    public Task CommitAsync() => SafeCommitAsync();
+
+    /// <summary>
+    /// Validates every field and, when all parse, writes the month through the repository, one
+    /// save at a time per row, then reloads the publisher so the row and the yearly totals follow.
+    /// A failure is reported on the status line; it never escapes.
+    /// </summary>
+    private async Task SafeCommitAsync()
+    {
+        if (!ValidateAllFields()) return;
+
+        MonthEditData data = BuildEditData();
+        string key = _row.Publisher.Key;
+        await _row.SaveLock.WaitAsync();
+        IsBusy = true;
+        try
+        {
+            try
+            {
+                await Task.Run(() => _repository.SaveMonth(key, data));
+            }
+            catch (Exception ex)
+            {
+                _statusReporter.Report(StatusSeverity.Error,
+                    string.Format(CultureInfo.CurrentCulture, SaveErrorFormat, MonthName, ex.Message));
+                return;
+            }
+
+            AcceptBaselineFromCurrentValues();
+            try
+            {
+                Publisher refreshed = await Task.Run(() => _repository.Reload(key));
+                _row.ReplacePublisher(refreshed, ServiceMonthKey);
+            }
+            catch (Exception ex)
+            {
+                _statusReporter.Report(StatusSeverity.Warning,
+                    string.Format(CultureInfo.CurrentCulture, RefreshWarningFormat, MonthName, ex.Message));
+            }
+        }
+        finally
+        {
+            IsBusy = false;
+            _row.SaveLock.Release();
+        }
+    }
 
     /// <summary>
     /// Refreshes the dirty baseline from the supplied month without triggering an

@@ -432,55 +432,25 @@ public sealed partial class PersonalDataViewModel : ObservableObject
 
         Publisher publisher = row.Publisher;
         int year = publisher.ActiveServiceYear;
-        // When false, Remove gets a null month whatever the dialog returned.
-        bool scopedToYear = publisher.CanCountToOutsiders;
+        // An inactive publisher is removed as a whole person, so no removal month is asked for.
+        bool scopedToYear = !publisher.IsInactive && publisher.HasActiveYearCard;
 
         // Tentatively anchor the preview to the same default the dialog seeds.
-        int? defaultMonth = DefaultRemovalMonth(year, DateOnly.FromDateTime(_timeProvider.GetLocalNow().DateTime));
-        RemovalPreview first = _removalService.Preview(publisher.Key, year, defaultMonth);
-        // Taken from the preview at the default month only. Choosing another month in the dialog
-        // does not change it. It decides which confirmation text is shown and whether the status
-        // trailer is added.
-        long foreignCells = first.Remaining.Sum(m => m.ModifiedLocally);
+        DateOnly today = DateOnly.FromDateTime(_timeProvider.GetLocalNow().DateTime);
+        int? defaultMonth = DefaultRemovalMonth(year, today);
 
-        RemovalDialogResult? result = _dialogService.ShowRemovalDialog(
+        RemovalDialogResult? result = await _dialogService.ShowRemovalDialogAsync(new RemovalDialogContext(
             publisher.DisplayName,
             year,
-            defaultMonth,
-            scopedToYear,
-            m => _removalService.Preview(publisher.Key, year, m));
+            HasMonth: scopedToYear,
+            IsEdit: false,
+            InitialMonth: scopedToYear ? defaultMonth : null,
+            CanAddToOutsiders: true,
+            today,
+            m => _removalService.Preview(publisher.Key, year, m)));
         if (result is null)
         {
             return;
-        }
-
-        // When the operator chose the total reset, gate behind a second
-        // confirmation — losing another group's entered months is the part
-        // that cannot be undone.
-        if (result.TotalReset)
-        {
-            if (foreignCells == 0)
-            {
-                // Nothing of another group's entered months was set here, so
-                // there is nothing to drop either — record the removal only.
-                if (!await _dialogService.ConfirmAsync(
-                        Strings.TotalResetConfirmationTitle,
-                        Strings.TotalResetConfirmationNoOthersEntryMessage,
-                        Strings.TotalResetConfirmationConfirm))
-                {
-                    return;
-                }
-            }
-            else
-            {
-                if (!await _dialogService.ConfirmAsync(
-                        Strings.TotalResetConfirmationTitle,
-                        string.Format(Strings.TotalResetConfirmationMessage, foreignCells),
-                        Strings.TotalResetConfirmationConfirm))
-                {
-                    return;
-                }
-            }
         }
 
         try
@@ -498,47 +468,80 @@ public sealed partial class PersonalDataViewModel : ObservableObject
             return;
         }
 
-        // Reread the selection before reporting, so the deleted banner and the command states
-        // reflect the recorded removal.
+        // Reread the list and the selection before reporting, so the deleted banner and the
+        // command states reflect the recorded removal.
+        await Publishers.RefreshPreservingSelectionAsync();
         SeedFromSelection();
         string tail;
-        if (!result.ParticipationCounted)
+        if (result.RemovalMonth is not { } removalMonth)
         {
             tail = Strings.SoftDeleteReportingNotCounted;
         }
         else
         {
-            // ParticipationCounted being true is taken to mean the dialog set RemovalMonth. The
-            // label is lowercased to sit inside the status sentence.
+            // The label is lowercased to sit inside the status sentence.
             string endMonthName = PioneerPeriodFormatting
-                .MonthYearLabel(result.RemovalMonth!.Value, year)
+                .MonthYearLabel(removalMonth, year)
                 .ToLower(CultureInfo.CurrentCulture);
             tail = string.Format(Strings.SoftDeleteReportingUntilThisMonthFormat, endMonthName);
         }
 
-        // The trailer appears only when a total reset actually had another group's entered months
-        // to drop.
-        string trailer = result.TotalReset && foreignCells > 0 ? Strings.TotalResetStatusTrailer : string.Empty;
         _statusReporter.Report(
             StatusSeverity.Information,
-            string.Format(Strings.SoftDeleteStatusFormat, result.FullName, tail, trailer));
+            string.Format(Strings.SoftDeleteStatusFormat, publisher.DisplayName, tail, string.Empty));
 
-        // After recording the removal, the operator may log the person as a
-        // former publisher in this year's outsiders file. Optional — either
-        // answer leaves the removal recorded.
-        if (_dialogService.Confirm(
-            Strings.AddToOutsidersPromptTitle,
-            string.Format(Strings.AddToOutsidersPromptMessage, year, result.FullName)))
+        // The dialog's outsiders option logs the person as a former publisher in this year's
+        // outsiders file. Either outcome leaves the removal recorded.
+        if (result.OutsiderRemovalDate is { } leftDate)
         {
-            // The returned flag is not read: an empty error string selects the success message,
-            // and any other string is shown as it is.
-            TryAddToOutsiders(result.FullName, year, result.LeftDate, out string error);
+            string fullName = publisher.PersonName ?? publisher.DisplayName;
+            TryAddToOutsiders(fullName, year, leftDate, out string error);
             _statusReporter.Report(
                 StatusSeverity.Information,
                 string.IsNullOrEmpty(error)
-                    ? string.Format(Strings.AddedToOutsidersStatusFormat, result.FullName, year)
+                    ? string.Format(Strings.AddedToOutsidersStatusFormat, fullName, year)
                     : error);
         }
+    }
+
+    /// <summary>
+    /// Changes the removal month of the selected publisher removed in its active year.
+    /// </summary>
+    [RelayCommand(CanExecute = nameof(CanChangeRemovalMonth))]
+    private async Task ChangeRemovalMonthAsync()
+    {
+        if (Publishers.SelectedRow?.Publisher is not { } publisher)
+        {
+            return;
+        }
+
+        int year = publisher.ActiveServiceYear;
+        RemovalDialogResult? result = await _dialogService.ShowRemovalDialogAsync(new RemovalDialogContext(
+            publisher.DisplayName,
+            year,
+            HasMonth: true,
+            IsEdit: true,
+            InitialMonth: publisher.Details.RemovalMonth,
+            CanAddToOutsiders: false,
+            DateOnly.FromDateTime(_timeProvider.GetLocalNow().DateTime),
+            m => _removalService.Preview(publisher.Key, year, m)));
+        if (result is null)
+        {
+            return;
+        }
+
+        try
+        {
+            await Task.Run(() => _removalService.SetRemovalMonth(publisher.Key, year, result.RemovalMonth));
+        }
+        catch (Exception e)
+        {
+            _statusReporter.Report(StatusSeverity.Error, e.Message);
+            return;
+        }
+
+        await Publishers.RefreshPreservingSelectionAsync();
+        SeedFromSelection();
     }
 
     /// <summary>
@@ -556,17 +559,15 @@ public sealed partial class PersonalDataViewModel : ObservableObject
 
         Publisher publisher = row.Publisher;
 
-        var serviceYear = publisher.ActiveServiceYear;
+        DateOnly today = DateOnly.FromDateTime(_timeProvider.GetLocalNow().DateTime);
         // Default month is one service month forward from today's.
-        ServiceMonthPosition defaultMonth = ServiceMonthPosition.Forward(ServiceMonthPosition.Of(DateOnly.FromDateTime(_timeProvider.GetLocalNow().DateTime)), 1);
+        ServiceMonthPosition defaultMonth = ServiceMonthPosition.Of(today).Next;
 
-        TransferDialogResult? result = _dialogService.ShowTransferDialog(
+        TransferDialogResult? result = await _dialogService.ShowTransferDialogAsync(new TransferDialogContext(
             publisher.DisplayName,
-            publisher.GroupDisplayName,
-            serviceYear,
-            defaultMonth,
-            publisher.TransferFilterActive,
-            (date, lastMonth) => _transferService.Preview(publisher.Key, date, lastMonth));
+            today,
+            (date, lastMonth) => _transferService.Preview(publisher.Key, date, lastMonth),
+            new TransferDialogResult(today, defaultMonth, new TransferDetails(null, null, null, null))));
         if (result is null)
         {
             return;
@@ -586,13 +587,14 @@ public sealed partial class PersonalDataViewModel : ObservableObject
             return;
         }
 
+        await Publishers.RefreshPreservingSelectionAsync();
         SeedFromSelection();
         _statusReporter.Report(
             StatusSeverity.Information,
             string.Format(
                 Strings.TransferredStatusFormat,
-                result.FullName,
-                PioneerPeriodFormatting.MonthYearLabel(defaultMonth.Ordinal, serviceYear).ToLower(CultureInfo.CurrentCulture)));
+                publisher.DisplayName,
+                PioneerPeriodFormatting.MonthYearLabel(result.LastServiceMonth.Ordinal, result.LastServiceMonth.ServiceYear).ToLower(CultureInfo.CurrentCulture)));
     }
 
     [RelayCommand(CanExecute = nameof(HasSelection))]
@@ -615,6 +617,8 @@ public sealed partial class PersonalDataViewModel : ObservableObject
             return;
         }
 
+        await Publishers.RefreshPreservingSelectionAsync();
+
         SeedFromSelection();
         _statusReporter.Report(
             StatusSeverity.Information,
@@ -631,6 +635,15 @@ public sealed partial class PersonalDataViewModel : ObservableObject
         }
 
         Publisher publisher = row.Publisher;
+        // Permanent: the user types the publisher's name to confirm.
+        if (!await _dialogService.ShowTypeToConfirmDeleteAsync(
+                Strings.HardDeletePublisher,
+                string.Format(Strings.TransferredDeleteConfirmText, publisher.DisplayName),
+                publisher.DisplayName))
+        {
+            return;
+        }
+
         try
         {
             await Task.Run(() => _repository.HardDelete(publisher.Key));
@@ -640,6 +653,8 @@ public sealed partial class PersonalDataViewModel : ObservableObject
             _statusReporter.Report(StatusSeverity.Error, e.Message);
             return;
         }
+
+        await Publishers.RefreshPreservingSelectionAsync();
 
         SeedFromSelection();
         _statusReporter.Report(
@@ -660,22 +675,25 @@ public sealed partial class PersonalDataViewModel : ObservableObject
             return;
         }
 
-        // Blank-draft handling is left to Normalized. SpecialServicesCompanions1 and SameAddress
-        // are passed as null, so they are not set from this form.
+        // Blank-draft handling is left to Normalized. Gender and the annual remark are kept as
+        // stored, so they are not set from this form.
+        Publisher current = row.Publisher;
         var data = new PersonalInfoEditData(
+            ServiceYear: current.ActiveServiceYear,
             PersonName: Normalized(PersonNameDraft),
             DateOfBirth: Normalized(DateOfBirthDraft),
             DateOfBaptism: Normalized(DateOfBaptismDraft),
-            SpecialServicesCompanions1: null,
-            Appointments: AppointmentSelection.BuildAppointments(OfficeDraft, PioneerDraft),
+            Gender: current.Gender,
             Hope: HopeDraft,
-            SameAddress: null);
+            Appointments: AppointmentSelection.Combine(OfficeDraft, PioneerDraft),
+            TotalRemarks: current.Details.TotalRemarks);
 
-        string publisherKey = row.Publisher.Key;
-        string error;
+        string publisherKey = current.Key;
+        string newKey;
         try
         {
-            error = await Task.Run(() => _repository.SavePersonalInfo(publisherKey, data));
+            // The key follows the name and dates, so the save returns the key to use from now on.
+            newKey = await Task.Run(() => _repository.SavePersonalInfo(publisherKey, data));
         }
         catch (Exception e)
         {
@@ -683,20 +701,12 @@ public sealed partial class PersonalDataViewModel : ObservableObject
             return;
         }
 
-        // The repository reports validation failures as a non-empty string rather than throwing.
-        // Empty means the save succeeded.
-        if (error.Length > 0)
-        {
-            _statusReporter.Report(StatusSeverity.Error, error);
-            return;
-        }
-
-        // Reflect on the page and refresh the list that opened it, so the
-        // DataGrid sorts/filters by the changed values.
-        Publisher updated = _repository.GetPublisher(publisherKey);
-        // Swapping the row can raise SelectedRow changes, which reseed this page through
-        // OnPublishersPropertyChanged.
-        Publishers.ReplacePublisher(updated);
+        IsS21Editing = false;
+        // Reload the list so it sorts and filters by the changed values, then keep the edited
+        // publisher selected under its new key.
+        await Publishers.RefreshPreservingSelectionAsync();
+        Publishers.TrySelectByKey(newKey);
+        SeedFromSelection();
 
         _statusReporter.Report(StatusSeverity.Information, Strings.S21SaveStatus);
     }
@@ -856,6 +866,9 @@ public sealed partial class PersonalDataViewModel : ObservableObject
             return false;
         }
     }
+
+    /// <summary>A blank draft is stored as an empty value; other text loses its outer spaces.</summary>
+    private static string Normalized(string? draft) => draft?.Trim() ?? "";
 
     private void ResetS21ReadState()
     {

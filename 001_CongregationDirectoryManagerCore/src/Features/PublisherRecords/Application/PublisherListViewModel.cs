@@ -868,6 +868,237 @@ public sealed partial class PublisherListViewModel : ObservableObject
         return string.Format(Strings.PublishersCountWithErrorsFormat, count, failures.Length, failed, more);
     }
 
+    /// <summary>
+    /// Loads every publisher of the active year off the UI thread (the deleted ones too while
+    /// <see cref="ShowDeleted"/> is on) and rebuilds the list, keeping the selected publisher.
+    /// The first call takes over the load <see cref="BeginInitialLoad"/> started.
+    /// </summary>
+    [RelayCommand]
+    private async Task LoadAsync()
+    {
+        bool includeDeleted = ShowDeleted;
+        Task<LoadResult> load = _initialLoad is { } pending && pending.IncludeDeleted == includeDeleted
+            ? pending.Task
+            : Task.Run(() => _repository.LoadAll(includeDeleted));
+        _initialLoad = null;
+        string? keyToSelect = SelectedRow?.Publisher.Key;
+        IsBusy = true;
+        try
+        {
+            LoadResult result = await load;
+            _allPublishers.Clear();
+            _allPublishers.AddRange(result.Publishers);
+            RefreshGroupingAvailability();
+            RebuildItems(keyToSelect);
+            StatusText = BuildStatusText(Items.OfType<PublisherListRow>().Count(), result.Failures);
+            OnPropertyChanged(nameof(AllPublishers));
+        }
+        finally
+        {
+            IsBusy = false;
+        }
+    }
+
+    /// <summary>Reads one publisher again and refreshes its row in place.</summary>
+    private async Task ReloadSelectedAsync(string publisherKey)
+    {
+        Publisher refreshed;
+        try
+        {
+            refreshed = await Task.Run(() => _repository.Reload(publisherKey));
+        }
+        catch (Exception ex)
+        {
+            _statusReporter.Report(StatusSeverity.Error, ex.Message);
+            return;
+        }
+
+        PublisherListRow? row = FindRow(publisherKey);
+        if (row is null)
+        {
+            OnRowPublisherReplaced(refreshed);
+            return;
+        }
+
+        row.ReplacePublisher(refreshed, justSavedMonth: null);
+        RaiseSelectionInactivityChanged();
+    }
+
+    /// <summary>
+    /// Writes the remarks card's drafts (annual remark, pioneer period or service start) and
+    /// leaves edit mode.
+    /// </summary>
+    [RelayCommand]
+    private async Task SaveRemarksAsync()
+    {
+        if (SelectedRow is not { } row)
+        {
+            return;
+        }
+
+        Publisher publisher = row.Publisher;
+        int year = publisher.ActiveServiceYear;
+        string? remarks = NormaliseRemarks(RemarksDraft);
+        bool pioneer = IsSelectedPioneer;
+        int? start = PeriodStartDraft?.Ordinal;
+        int? end = PeriodEndDraft?.Ordinal;
+        int? serviceStart = ServiceStartDraft?.Ordinal;
+        PublisherDetails details = publisher.Details;
+        try
+        {
+            await Task.Run(() =>
+            {
+                _repository.SavePersonalInfo(publisher.Key, new PersonalInfoEditData(
+                    year, details.PersonName, details.DateOfBirth, details.DateOfBaptism,
+                    details.Gender, details.Hope, details.Appointments, remarks!));
+                if (pioneer)
+                {
+                    _repository.SavePioneerPeriod(publisher.Key, year, start, end);
+                }
+                else
+                {
+                    _repository.SaveServiceStartMonth(publisher.Key, year, serviceStart);
+                }
+            });
+        }
+        catch (Exception ex)
+        {
+            _statusReporter.Report(StatusSeverity.Error, ex.Message);
+            return;
+        }
+
+        RemarksEditing = false;
+        await ReloadSelectedAsync(publisher.Key);
+    }
+
+    /// <summary>
+    /// Adds a publisher through the add dialog, or opens the existing record the dialog
+    /// recognised, and selects it in the list.
+    /// </summary>
+    [RelayCommand]
+    private async Task AddPublisherAsync()
+    {
+        int year = ActiveYear;
+        AddPublisherDialogResult? result = await _dialogService.ShowAddPublisherAsync(
+            new AddPublisherDialogContext(year, AvailableServiceGroups(), BuildIdentitySnapshot()));
+        string key;
+        switch (result)
+        {
+            case AddPublisherDialogResult.OpenExisting existing:
+                key = existing.Key;
+                break;
+            case AddPublisherDialogResult.Submitted { Data: var data }:
+                string groupPath = data.GroupPath ?? "";
+                var request = new AddPublisherRequest(
+                    year,
+                    data.PersonName,
+                    data.DateOfBirth,
+                    data.DateOfBaptism ?? "",
+                    data.Gender,
+                    data.Hope,
+                    data.Appointments,
+                    ServiceGroupNaming.TryParseNumber(groupPath, out int number) ? number : null,
+                    InactiveGroupClassifier.IsInactive(groupPath),
+                    data.Address,
+                    data.Phone);
+                try
+                {
+                    key = (await Task.Run(() => _editService.AddPublisher(request))).PublisherKey;
+                }
+                catch (Exception ex)
+                {
+                    _statusReporter.Report(StatusSeverity.Error, ex.Message);
+                    return;
+                }
+
+                break;
+            default:
+                return;
+        }
+
+        await LoadCommand.ExecuteAsync(null);
+        TrySelectByKey(key);
+    }
+
+    private bool CanMoveSelectedToInactive() => SelectedRow is not null && !IsSelectedInactive;
+
+    /// <summary>Moves the selected publisher to the Inactive group after a confirmation.</summary>
+    [RelayCommand(CanExecute = nameof(CanMoveSelectedToInactive))]
+    private async Task MoveSelectedToInactiveAsync()
+    {
+        if (SelectedRow?.Publisher is not { } publisher
+            || !await _dialogService.ShowConfirmAsync(Strings.Inactive, InactiveCandidateMessage))
+        {
+            return;
+        }
+
+        await RunAndReloadAsync(publisher.Key, () => _editService.MoveToInactive(publisher.Key));
+    }
+
+    /// <summary>Brings the selected inactive publisher back into the group the user picks.</summary>
+    [RelayCommand(CanExecute = nameof(IsSelectedInactive))]
+    private async Task AddSelectedToGroupAsync()
+    {
+        if (SelectedRow?.Publisher is not { } publisher)
+        {
+            return;
+        }
+
+        string? label = await _dialogService.ShowGroupPickerAsync(
+            Strings.AddToGroup, publisher.DisplayName, AvailableServiceGroups());
+        if (label is null)
+        {
+            return;
+        }
+
+        int? group = ServiceGroupNaming.TryParseNumber(label, out int number) ? number : null;
+        int year = ActiveYear;
+        await RunAndReloadAsync(publisher.Key, () => _editService.ReactivatePublisher(publisher.Key, group, year));
+    }
+
+    /// <summary>Saves the selected publisher's S-21 card of the active year as a PDF file.</summary>
+    [RelayCommand(CanExecute = nameof(HasSelection))]
+    private async Task ExportSelectedS21Async()
+    {
+        if (SelectedRow?.Publisher is not { } publisher)
+        {
+            return;
+        }
+
+        string? path = await _dialogService.SaveFileAsync(Strings.ExportS21, publisher.DisplayName + ".pdf", ".pdf", "PDF");
+        if (path is null)
+        {
+            return;
+        }
+
+        try
+        {
+            await _exportService.ExportPublisherAsync(publisher.Key, ActiveYear, path);
+            _statusReporter.Report(StatusSeverity.Success, Strings.S21ExportSuccess);
+        }
+        catch (Exception ex)
+        {
+            await _dialogService.ShowErrorAsync(Strings.S21ExportFailureTitle, ex.Message);
+        }
+    }
+
+    /// <summary>Runs a life-cycle change off the UI thread, then reloads the list keeping the publisher selected.</summary>
+    private async Task RunAndReloadAsync(string publisherKey, Action change)
+    {
+        try
+        {
+            await Task.Run(change);
+        }
+        catch (Exception ex)
+        {
+            _statusReporter.Report(StatusSeverity.Error, ex.Message);
+            return;
+        }
+
+        await LoadCommand.ExecuteAsync(null);
+        TrySelectByKey(publisherKey);
+    }
+
     private enum ListCategory
     {
         Publisher = 0,
@@ -875,6 +1106,3 @@ public sealed partial class PublisherListViewModel : ObservableObject
         Inactive = 2,
     }
 }
-
-/// <summary>One of a pioneer period's months in its combos ("From start of 2025" or a month label).</summary>
-public sealed record PeriodMonthOption(int? Ordinal, string Label);

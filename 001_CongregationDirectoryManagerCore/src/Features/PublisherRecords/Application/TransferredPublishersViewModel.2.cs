@@ -184,21 +184,13 @@ public sealed partial class TransferredPublishersViewModel : ObservableObject
 
         var person = row.Person;
 
-        // The outgoing conversion of the active activity is offered to the return dialog. When
-        // there is none, an empty entry list is passed and the flag is false.
-        var outgoing = _publishers.Activity.Active.OutgoingConversion;
-        var result = await _dialogs.RequestReturnRequestAsync(
-            person.LastServiceYear,
-            person.PublisherName,
-            person.WasPioneer,
-            outgoing.HasValue,
-            outgoing?.Entries ?? [],
-            GenderOf(person),
-            new()
-            {
-                [ReturnBoundaryModo.CurrentGroup] = year => [.. _groups.ListGroups(year).Groups
-                    .Select(g => g.Number)],
-            });
+        // The return dialog offers the groups of the year the chosen first month falls in.
+        var result = await _dialogs.ShowTransferReturnDialogAsync(new TransferReturnDialogContext(
+            person.DisplayName,
+            person.TransferDate,
+            person.LastServiceMonth,
+            Today(),
+            year => [.. _groups.ListGroups(year).Groups.Select(g => g.Number)]));
         if (result is null)
         {
             return;
@@ -206,20 +198,16 @@ public sealed partial class TransferredPublishersViewModel : ObservableObject
 
         var request = new ReturnRequest(
             person.PublisherKey,
-            result.ClearReferrals,
-            result.Items.Select(
-                    i => new ReturnProcessItem(
-                        i.BoardDecisionServiceYear,
-                        i.BoardDecisionServiceMonth,
-                        i.NoteboardBoundary,
-                        i.AdmittedAfterMinute?.ToMinuteTimestamp(_time)))
-                .ToList());
+            result.ReturnDate,
+            result.FirstServiceMonth,
+            result.AsInactive,
+            result.GroupNumber);
         await RunSafelyAsync(
             () => _transfers.Return(request),
-            string.Format(CultureInfo.CurrentCulture, Strings.TransferredReturnDoneFormat, person.PublisherName));
+            string.Format(CultureInfo.CurrentCulture, Strings.TransferredReturnDoneFormat, person.DisplayName));
         // Reload runs after RunSafelyAsync whatever the outcome, so the list always reflects the
         // stored state.
-        Reload();
+        await ReloadAllAsync();
     }
 
     /// <summary>
@@ -237,25 +225,25 @@ public sealed partial class TransferredPublishersViewModel : ObservableObject
         var person = row.Person;
         // An undo is accepted only while the person's last service year still equals the active
         // year. A later year shows an error and changes nothing.
-        if (person.LastServiceYear != _publishers.ActiveYear)
+        if (person.LastServiceMonth.ServiceYear != _publishers.ActiveYear)
         {
             await _dialogs.ShowErrorAsync(
-                Strings.TransferredUndoExpired,
-                Strings.TransferredUndoExpiredTitle);
+                Strings.TransferredUndoExpiredTitle,
+                Strings.TransferredUndoExpired);
             return;
         }
 
-        if (!await _dialogs.ConfirmAsync(
-                string.Format(CultureInfo.CurrentCulture, Strings.TransferredUndoConfirmText, person.PublisherName),
-                Strings.TransferredUndoTitle))
+        if (!await _dialogs.ShowConfirmAsync(
+                Strings.TransferredUndoTitle,
+                string.Format(CultureInfo.CurrentCulture, Strings.TransferredUndoConfirmText, person.DisplayName)))
         {
             return;
         }
 
         await RunSafelyAsync(
             () => _transfers.UndoTransfer(person.PublisherKey, _publishers.ActiveYear),
-            string.Format(CultureInfo.CurrentCulture, Strings.TransferredUndoDoneFormat, person.PublisherName));
-        Reload();
+            string.Format(CultureInfo.CurrentCulture, Strings.TransferredUndoDoneFormat, person.DisplayName));
+        await ReloadAllAsync();
     }
 
     /// <summary>Trajno izbriše prenesenega.</summary>
@@ -268,17 +256,19 @@ public sealed partial class TransferredPublishersViewModel : ObservableObject
         }
 
         var person = row.Person;
-        if (!await _dialogs.ConfirmAsync(
-                string.Format(CultureInfo.CurrentCulture, Strings.TransferredDeleteConfirmText, person.PublisherName),
-                Strings.TransferredDeleteTitle))
+        // Permanent: the user types the publisher's name to confirm.
+        if (!await _dialogs.ShowTypeToConfirmDeleteAsync(
+                Strings.TransferredDeleteTitle,
+                string.Format(CultureInfo.CurrentCulture, Strings.TransferredDeleteConfirmText, person.DisplayName),
+                person.DisplayName))
         {
             return;
         }
 
         await RunSafelyAsync(
             () => _transfers.DeletePermanently(person.PublisherKey),
-            string.Format(CultureInfo.CurrentCulture, Strings.TransferredDeleteDoneFormat, person.PublisherName));
-        Reload();
+            string.Format(CultureInfo.CurrentCulture, Strings.TransferredDeleteDoneFormat, person.DisplayName));
+        await ReloadAllAsync();
     }
 
     /// <summary>Uredi podatke prenosa (cilj, kontakt tajnika, opomba).</summary>
@@ -292,25 +282,13 @@ public sealed partial class TransferredPublishersViewModel : ObservableObject
 
         var person = row.Person;
 
-        var result = await _dialogs.RequestTransferDialogAsync(
-            TransferDialogKind.Edit,
+        // The transfer itself is recorded; only its details are edited, so the preview has nothing
+        // to clear.
+        var result = await _dialogs.ShowTransferDialogAsync(new TransferDialogContext(
+            person.DisplayName,
             Today(),
-            person.LastServiceYear,
-            MonthLabel(person.LastServiceMonth),
-            (_, _) => new TransferPreview(
-                WasWronglyTransferred: person.WasInactive,
-                Links: [],
-                Completions: [],
-                ConflictLabel: null),
-            person.Details,
-            dateMin: person.TransferDate,
-            evaluation: person.Determination.LowConfidence ? person.Determination.Evaluation : null,
-            documentsExist: Documents.Items.Count > 0,
-            standingStaircases: person.IsCleaner
-                ? new TransferredStandingStaircasesViewModel(
-                    _transfers.EffectiveStandingStaircases(person.PublisherKey),
-                    person.MinisterialPioneerSince)
-                : null);
+            (_, _) => new TransferPreview(person.WasInactive, [], []),
+            new TransferDialogResult(person.TransferDate, person.LastServiceMonth, person.Details)));
         if (result is null)
         {
             return;
@@ -330,25 +308,56 @@ public sealed partial class TransferredPublishersViewModel : ObservableObject
             return;
         }
 
+        var path = await _dialogs.SaveFileAsync(Strings.ExportS21, $"{row.DisplayName} {item.Year}.pdf", ".pdf", "PDF");
+        if (path is null)
+        {
+            return;
+        }
+
         try
         {
-            var success = _export.ExportTransferredPublisherS21(row.Person.PublisherKey, item.Year);
-            if (success)
-            {
-                _status.ReportAndAnnounce(Strings.S21ExportSuccess);
-            }
-            else
-            {
-                await _dialogs.ShowMessageAsync(Strings.S21ExportSuccess, Strings.ExportS21);
-            }
+            await _export.ExportPublisherAsync(row.Person.PublisherKey, item.Year, path);
+            _status.Report(StatusSeverity.Success, Strings.S21ExportSuccess);
         }
         catch (Exception ex)
         {
-            await _dialogs.ShowCaughtErrorAsync(ex.Message, Strings.S21ExportFailureTitle, onRethrow: true);
+            await _dialogs.ShowErrorAsync(Strings.S21ExportFailureTitle, ex.Message);
         }
     }
 
     // --- notranje ------------------------------------------------------------
+    /// <summary>
+    /// Runs a change off the UI thread; a failure goes to the status line as an error, a success
+    /// reports <paramref name="doneMessage"/> when one is given.
+    /// </summary>
+    private async Task RunSafelyAsync(Action action, string? doneMessage = null)
+    {
+        try
+        {
+            await Task.Run(action);
+        }
+        catch (Exception ex)
+        {
+            _status.Report(StatusSeverity.Error, ex.Message);
+            return;
+        }
+
+        if (doneMessage is not null)
+        {
+            _status.Report(StatusSeverity.Success, doneMessage);
+        }
+    }
+
+    /// <summary>
+    /// A return, undo or delete changes the catalogue too, so the publisher list reloads before
+    /// this page does.
+    /// </summary>
+    private async Task ReloadAllAsync()
+    {
+        await _publishers.RefreshPreservingSelectionAsync();
+        Reload();
+    }
+
     /// <summary>
     /// Filter po podnizu v iskalnem besedilu vrstice, brez razlikovanja
     /// diakritičnih znakov.
@@ -450,18 +459,18 @@ public sealed partial class TransferredPublishersViewModel : ObservableObject
             // before the service started or after the transfer.
             var locked = bounds.IsOutside(ordinal);
             MonthRows.Add(new TransferredMonthRow(
-                Month: PioneerPeriodFormatting.MonthYearLabel(ordinal, card.ServiceYear),
+                MonthLabel: PioneerPeriodFormatting.MonthYearLabel(ordinal, card.ServiceYear),
                 Participated: month.Participation == ServiceParticipation.Participated,
-                ParticipationLabel: month.Participation == ServiceParticipation.NotSubmitted
+                ServiceText: month.Participation == ServiceParticipation.NotSubmitted
                     ? Strings.TransferredNotSubmitted
                     : "—",
                 BibleStudies: month.BibleStudies ?? "",
-                IsAuxiliaryPioneer: month.AuxiliaryPioneer,
-                HoursLabel: month.Hours?.ToString(CultureInfo.CurrentCulture) ?? "",
+                AuxiliaryPioneer: month.AuxiliaryPioneer,
+                Hours: month.Hours?.ToString(CultureInfo.CurrentCulture) ?? "",
                 Remarks: month.Remarks ?? "",
-                Locked: locked,
-                LockReason: locked ? LockReason(bounds, ordinal, card.ServiceYear) : null,
-                HasEntries: locked && HasEntries(month)));
+                IsLocked: locked,
+                LockTooltip: locked ? LockReason(bounds, ordinal, card.ServiceYear) : "",
+                HasKeptEntry: locked && HasEntries(month)));
         }
     }
 

@@ -122,71 +122,35 @@ public sealed partial class YearSelectorViewModel : ObservableObject
     [RelayCommand]
     private async Task CreateYearAsync()
     {
-        CreateServiceYearResult result = null!;
-        // With no year selected, the current calendar year is requested.
-        int? requested = SelectedYear > 0 ? SelectedYear : DateTime.Today.Year;
-        var ok = await BusyGuard.RunAsync(_statusReporter, Strings.CreatingYear, () =>
-        {
-            result = _service.CreateYear(requested!.Value);
-        });
-        // result is assigned only inside the guarded call, so it is never read when the guard
-        // reports false.
-        if (!ok)
+        // The dialog proposes the year and refuses one already in the registry.
+        int? requested = await _dialogService.ShowNewServiceYearAsync(_years.Count == 0, _years.ToHashSet());
+        if (requested is null)
         {
             return;
         }
-        if (result.Outcome == CreateServiceYearOutcome.Created)
+        CreateServiceYearResult result;
+        try
         {
-            _statusReporter.ShowStatus(Strings.YearCreatedStatus(result.Year));
-            // The refresh comes first so the new year is in Years. The assignment after it runs
-            // outside _syncing, so it also makes that year active.
-            RefreshFromRegistry();
-            SelectedYear = result.Year;
-            var offer = await _dialogService.DialogConfirmAsync(
-                title: Strings.GroupsPromptTitle,
-                message: Strings.GroupsPromptMessage(result.Year),
-                acceptLabel: Strings.GroupsPromptAccept,
-                cancelLabel: Strings.GroupsPromptDecline);
-            if (offer)
-            {
-                _groupManagementNavigator.RequestNavigation(result.Year);
-            }
+            result = await Task.Run(() => _service.CreateYear(requested.Value));
+        }
+        catch (Exception ex)
+        {
+            _statusReporter.Report(StatusSeverity.Error, ex.Message);
             return;
         }
-        // The requested year already exists. It is selected before asking whether to open it or
-        // create the next one.
-        var publisherWord = PolishPublisherWord(result.TotalPublisherCount);
-        _statusReporter.ShowStatus(
-            Strings.YearAlreadyExistsStatus(result.Year, result.TotalPublisherCount, publisherWord));
+        // The refresh comes first so the new year is in Years. The assignment after it runs
+        // outside _syncing, so it also makes that year active. A year that already exists is
+        // only selected.
         RefreshFromRegistry();
         SelectedYear = result.Year;
-        var answer = await _dialogService.DialogAskAsync(
-            title: Strings.YearAlreadyExistsPromptTitle,
-            message: Strings.YearAlreadyExistsPromptMessage(result.Year, result.TotalPublisherCount, publisherWord),
-            primaryLabel: Strings.YearAlreadyExistsOpenYear,
-            secondaryLabel: Strings.YearAlreadyExistsCreateNext,
-            cancelLabel: Strings.YearCreateCancel);
-        // Primary keeps the existing year selected, and cancelling also leaves it selected. Only
-        // Secondary creates a year.
-        switch (answer)
+        if (result.Outcome != CreateServiceYearOutcome.Created)
         {
-            case DialogAnswer.Primary:
-                return;
-            case DialogAnswer.Secondary:
-                var nextResult = _service.CreateNextYearFollowing(result.Year);
-                _statusReporter.ShowStatus(Strings.YearCreatedStatus(nextResult.Year));
-                RefreshFromRegistry();
-                SelectedYear = nextResult.Year;
-                var nextOffer = await _dialogService.DialogConfirmAsync(
-                    title: Strings.GroupsPromptTitle,
-                    message: Strings.GroupsPromptMessage(nextResult.Year),
-                    acceptLabel: Strings.GroupsPromptAccept,
-                    cancelLabel: Strings.GroupsPromptDecline);
-                if (nextOffer)
-                {
-                    _groupManagementNavigator.RequestNavigation(nextResult.Year);
-                }
-                return;
+            return;
+        }
+        _statusReporter.Report(StatusSeverity.Success, Strings.YearCreatedStatus(result.Year));
+        if (await _dialogService.ShowConfirmAsync(Strings.GroupsPromptTitle, Strings.GroupsPromptMessage(result.Year)))
+        {
+            _groupManagementNavigator.RequestNavigation(result.Year);
         }
     }
 }

@@ -29,6 +29,8 @@ public sealed partial record Publisher(
     public bool IsDeleted { get; init; }
     public bool IsPersonDeleted { get; init; }
     public bool IsExcludedFromStatistics => IsDeleted && !IsCountedUntilRemoval;
+    /// <summary>A removal with a removal month keeps the publisher counted up to that month.</summary>
+    public bool IsCountedUntilRemoval => Details.RemovalMonth is not null;
     public bool IsTransferred { get; init; }
     /// <summary>
     /// An ActiveServiceYear of zero means no active card; a default array must be guarded because
@@ -76,7 +78,7 @@ public sealed partial record Publisher(
             Gender: gender,
             Hope: card?.Hope,
             Appointments: card?.Appointments ?? AppointmentType.None,
-            Discrepancy: card?.TotalRemarks,
+            TotalRemarks: card?.TotalRemarks,
             Months: card?.Months ?? ImmutableArray<MonthlyRecord>.Empty,
             PioneerServiceStartMonth: card?.PioneerServiceStartMonth,
             PioneerServiceEndMonth: card?.PioneerServiceEndMonth,

@@ -103,7 +103,7 @@ public sealed partial class GroupColumnViewModel : ObservableObject
     /// The count passed covers active members only; inactive ones are not included.
     /// </summary>
     [RelayCommand]
-    private Task Delete() => _owner.RequestDeleteGroupAsync(GroupId, Number, MemberCount);
+    private Task Delete() => _owner.RequestDeleteGroupAsync(this);
     private GroupMemberItemViewModel ResolveSelected(int? publisherId)
     {
         if (!publisherId.HasValue)

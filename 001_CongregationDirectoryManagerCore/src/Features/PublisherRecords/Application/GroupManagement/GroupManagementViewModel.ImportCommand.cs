@@ -25,7 +25,7 @@ public sealed partial class GroupManagementViewModel
         if (year <= 0 || ImportSourceYear is not int sourceYear)
             return;
 
-        if (!await _dialogs.ConfirmAsync(
+        if (!await _dialogs.ShowConfirmAsync(
                 Strings.ImportGroupsConfirmTitle,
                 string.Format(Strings.ImportGroupsConfirmFormat, sourceYear, year)))
             return;

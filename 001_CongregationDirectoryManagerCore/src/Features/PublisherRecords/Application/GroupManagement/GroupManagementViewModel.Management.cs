@@ -23,7 +23,7 @@ public sealed partial class GroupManagementViewModel
         if (group is null)
             return;
 
-        if (!await _dialogs.ConfirmAsync(
+        if (!await _dialogs.ShowConfirmAsync(
                 Strings.DeleteGroupConfirmTitle,
                 string.Format(Strings.DeleteGroupConfirmFormat, number)))
             return;
@@ -32,7 +32,7 @@ public sealed partial class GroupManagementViewModel
         {
             // The id is read inside the guarded block, after the dialog, but it still comes from
             // the snapshot taken before the await.
-            int groupId = group.GroupId;
+            int groupId = group.Id;
             _service.DeleteGroup(groupId);
             Reload();
             _status.Report(StatusSeverity.Info, Strings.GroupDeletedStatus);

@@ -99,7 +99,6 @@ public sealed partial class GroupManagementViewModel : ObservableObject
     /// (<c>true</c>). One column, one tab control.</summary>
     [ObservableProperty]
     [NotifyPropertyChangedFor(nameof(ShowUngroupedPool))]
-    [NotifyPropertyChangedFor(nameof(ShowInactivePool))]
     private bool _showInactivePool;
 
     /// <summary>Mirror of <see cref="ShowInactivePool"/> for bindings written
@@ -174,7 +173,6 @@ public sealed partial class GroupManagementViewModel : ObservableObject
     [NotifyPropertyChangedFor(nameof(CanGoNextGroup))]
     [NotifyCanExecuteChangedFor(nameof(PrevGroupCommand))]
     [NotifyCanExecuteChangedFor(nameof(NextGroupCommand))]
-    [NotifyCanExecuteChangedFor(nameof(GenerateGroupPdfCommand))]
     private GroupColumnViewModel? _selectedGroup;
 
     public bool HasSelectedGroup => SelectedGroup is not null;
