@@ -23,7 +23,7 @@ public static class DiacriticFolding
         return Fold(haystack).Contains(Fold(needle), StringComparison.Ordinal);
     }
 
-    public static string ToTitleCase(string? value)
+    public static string ToTitleCase(this string? value)
     {
         // Null or empty is returned as is. Otherwise runs of spaces collapse to one and outer
         // spaces are dropped.

@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Input;
+using CongregationDirectoryManager.Desktop.Services;
 using Avalonia.Threading;
 using CircuitOverseerVisitExportWizardViewModel = CongregationDirectoryManager.Desktop.Shell.ViewModels.CircuitOverseerVisitExportWizardViewModel;
 using CircuitOverseerVisitExportWizardView = CongregationDirectoryManager.Desktop.Shell.Views.CircuitOverseerVisitExportWizardView;
@@ -36,6 +37,8 @@ public static class CircuitOverseerVisitExportWizardOverlayHelper
         var scrim = SheetOverlayChrome.CreatePageScrim(SheetOverlayChrome.ModalScrimOpacity);
 
         WizardDialogHost.WireWizard(vm, view);
+        // Every opening starts from the default options.
+        vm.Reset();
         // A retry request ends this overlay with a false result; the caller decides whether to
         // reopen.
         vm.RequestRetry = () => tcs.TrySetResult(false);

@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Input;
+using CongregationDirectoryManager.Desktop.Services;
 using Avalonia.Threading;
 using ContactExportWizardViewModel = CongregationDirectoryManager.Desktop.Shell.ViewModels.ContactExportWizardViewModel;
 using ContactExportWizardView      = CongregationDirectoryManager.Desktop.Shell.Views.ContactExportWizardView;

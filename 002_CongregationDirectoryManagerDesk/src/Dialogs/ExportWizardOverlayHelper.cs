@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Input;
+using CongregationDirectoryManager.Desktop.Services;
 using Avalonia.Threading;
 using ExportWizardViewModel = CongregationDirectoryManager.Desktop.Shell.ViewModels.ExportWizardViewModel;
 using ExportWizardView      = CongregationDirectoryManager.Desktop.Shell.Views.ExportWizardView;

@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Input;
+using CongregationDirectoryManager.Desktop.Services;
 using Avalonia.Threading;
 using MonthlyReportExportWizardViewModel = CongregationDirectoryManager.Desktop.Shell.ViewModels.MonthlyReportExportWizardViewModel;
 using MonthlyReportExportWizardView      = CongregationDirectoryManager.Desktop.Shell.Views.MonthlyReportExportWizardView;

@@ -205,8 +205,11 @@ namespace CongregationDirectoryManager.Desktop.Shell.ViewModels
         }
 
         [RelayCommand]
-        private void Cancel()
+        public void Cancel()
         {
+            // Outside the running export, Cancel ends the wizard.
+            if (Step != 2)
+                RequestRetry?.Invoke();
             _exportCts?.Cancel();
         }
 
@@ -222,7 +225,46 @@ namespace CongregationDirectoryManager.Desktop.Shell.ViewModels
 
             // The folder is opened before the host is asked to close.
             WizardCloseRequested?.Invoke(this, EventArgs.Empty);
+            ExportCompleted?.Invoke(this, EventArgs.Empty);
         }
+
+        /// <summary>Writes the visit files (step 2), then shows the result (step 3).</summary>
+        [RelayCommand(CanExecute = nameof(CanExecuteNext))]
+        private async Task NextAsync()
+        {
+            _exportCts = new CancellationTokenSource();
+            Step = 2;
+            var request = new CircuitOverseerVisitExportRequest(Year, Destination, IncludeUngroupedFile, IncludeInactiveFile,
+                IncludePioneersFile, IncludeInactivePioneers, ForCircuitOverseer, ProtectWithPassword ? Password : null);
+            try
+            {
+                Result = await _exportService.ExportAsync(request, new Progress<ExportProgress>(ApplyProgress), _exportCts.Token);
+                Step = 3;
+            }
+            catch (OperationCanceledException)
+            {
+                Step = 1;
+            }
+            catch (Exception ex)
+            {
+                Step = 1;
+                await _dialogService.ShowErrorAsync(Strings.ExportErrorTitle, ex.Message);
+            }
+        }
+
+        [RelayCommand]
+        private async Task PickDestinationAsync()
+        {
+            var folder = await _dialogService.PickFolderAsync(Strings.DestinationFolderLabel);
+            if (!string.IsNullOrEmpty(folder))
+                Destination = folder;
+        }
+
+        /// <summary>Set by the host: ends the overlay so that it can be opened again.</summary>
+        public Action? RequestRetry { get; set; }
+
+        /// <summary>Raised when the user closes the result step.</summary>
+        public event EventHandler? ExportCompleted;
 
         /// <summary>Vraagt de host om de exportwizard te sluiten.</summary>
         public event EventHandler? WizardCloseRequested;

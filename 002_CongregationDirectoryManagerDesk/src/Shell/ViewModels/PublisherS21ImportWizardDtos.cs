@@ -12,6 +12,14 @@ public sealed record S21FileRowViewModel(string Path, string Text, string YearTe
     /// Path.GetFileName keeps only the last segment, so "C:\cards\a.pdf" shows as "a.pdf".
     /// </summary>
     public string FileName => System.IO.Path.GetFileName(Path);
+
+    /// <summary>A file the scan accepted: its name on the card and its service year.</summary>
+    public static S21FileRowViewModel Consistent(PublisherS21File file, bool exactDuplicate) =>
+        new(file.Path, file.DisplayName, file.ServiceYear.ToString(System.Globalization.CultureInfo.InvariantCulture), false);
+
+    /// <summary>A file the scan refused, with the reason.</summary>
+    public static S21FileRowViewModel Failure(Core.Features.PublisherRecords.Domain.PublisherLoadFailure failure) =>
+        new(failure.Source, failure.Reason, string.Empty, true);
 }
 
 /// <summary>

@@ -144,24 +144,18 @@ public sealed partial class PublisherS21ImportWizardViewModel : ObservableObject
     [RelayCommand]
     private async Task PickFilesAsync()
     {
-        var options = new PickFilesOptions
-        {
-            Title = Strings.PublisherS21StepFilesTitle,
-            FileTypeFilter = [new FileTypeFilter(".S-21", [ "*.S-21", "*.s-21" ])],
-            ConfigurationId = nameof(PublisherS21ImportWizardViewModel) + ".Files",
-        };
-        var picked = await _dialogService.PickFilesAsync(options);
+        var picked = await _dialogService.OpenS21PdfFilesAsync(Strings.PublisherS21StepFilesTitle);
         // Takes at most MaximumCount of the picked files and skips paths already listed, compared
         // case-insensitively. Once the list would go past MaximumCount, the oldest entry is
         // dropped, so the newest picks survive. For example, with MaximumCount 5 and 5 paths
         // listed, one new path removes the first one.
         for (var i = 0; i < Math.Min(picked.Count, S21FileSelection.MaximumCount); i++)
         {
-            if (_paths.Any(p => string.Equals(p, picked[i].FullName, StringComparison.OrdinalIgnoreCase)))
+            if (_paths.Any(p => string.Equals(p, picked[i], StringComparison.OrdinalIgnoreCase)))
             {
                 continue;
             }
-            _paths.Add(picked[i].FullName);
+            _paths.Add(picked[i]);
             if (_paths.Count > S21FileSelection.MaximumCount)
             {
                 _paths.RemoveAt(0);
@@ -194,7 +188,7 @@ public sealed partial class PublisherS21ImportWizardViewModel : ObservableObject
         var paths = _paths.ToList();
         // The active year is read again on every scan. Next, Decisions and the result text all use
         // this value.
-        _activeYear = _activeYearProvider.GetActiveServiceYear();
+        _activeYear = _activeYearProvider.ActiveYear;
         PublisherS21ScanResult scan;
         try
         {
@@ -215,27 +209,17 @@ public sealed partial class PublisherS21ImportWizardViewModel : ObservableObject
             // than Exact is shown as superseded.
             Files.Add(S21FileRowViewModel.Consistent(file, exactDuplicate: false));
         }
-        foreach (var outcome in scan.SelectionOutcomes)
+        foreach (var failure in scan.Failures)
         {
-            if (outcome.Outcome is PublisherS21FileOutcome.Exact)
-            {
-                Files.Add(S21FileRowViewModel.Exact(outcome.File));
-            }
-            else
-            {
-                Files.Add(S21FileRowViewModel.Superseded(outcome.File));
-            }
+            // A file that is not an S-21 (or cannot be read) is listed with the reason.
+            Files.Add(S21FileRowViewModel.Failure(failure));
         }
         OnPropertyChanged(nameof(HasFiles));
         // Only one message is shown, in this order: an empty selection, then overlapping ids, then
         // missing ids. Missing ids are only reported when the scan found no problems.
-        BlockingError = scan.IsEmpty
+        BlockingError = scan.Files.Count == 0
             ? Strings.PublisherS21SelectionEmptyMessage
-            : scan.HasIdOverlap
-                ? Strings.PublisherS21IdOverlapMessage
-                : scan.Problems.Count == 0 && scan.Cards.Any(c => c.SubjectId is null)
-                    ? Strings.PublisherS21MissingIdMessage
-                    : null;
+            : scan.BlockingError;
         // Lists at most 10 names followed by a count of the rest. For example, 13 files show 10
         // names and a "more" entry with 3.
         var names = Files.Take(10).Select(r => Path.GetFileName(r.Path)).ToList();
@@ -376,8 +360,8 @@ public sealed partial class PublisherS21ImportWizardViewModel : ObservableObject
     private PublisherS21ImportDecisions Decisions()
     {
         return new PublisherS21ImportDecisions(
-            ServiceYear: _activeYear,
-            ChosenPublisherKey: SelectedMatch?.PublisherKey,
+            ActiveYear: _activeYear,
+            TargetPublisherKey: SelectedMatch?.PublisherKey,
             GroupNumber: CoversActiveYear ? _selectedGroup?.Number : null);
     }
 
@@ -448,9 +432,9 @@ public sealed partial class PublisherS21ImportWizardViewModel : ObservableObject
             return;
         }
 
-        ResultPublisherText = outcome.Added
-            ? string.Format(CultureInfo.CurrentCulture, Strings.PublisherS21ResultAddedFormat, outcome.PublisherName)
-            : string.Format(CultureInfo.CurrentCulture, Strings.PublisherS21ResultUpdatedFormat, outcome.PublisherName);
+        ResultPublisherText = outcome.PublisherCreated
+            ? string.Format(CultureInfo.CurrentCulture, Strings.PublisherS21ResultAddedFormat, outcome.DisplayName)
+            : string.Format(CultureInfo.CurrentCulture, Strings.PublisherS21ResultUpdatedFormat, outcome.DisplayName);
         ResultNewCardsText = outcome.NewCards == 0
             ? Strings.PublisherS21ResultNoNewCards
             : string.Format(CultureInfo.CurrentCulture, Strings.PublisherS21ResultNewCardsFormat, outcome.NewCards,

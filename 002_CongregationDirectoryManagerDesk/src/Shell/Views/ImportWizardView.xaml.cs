@@ -1,6 +1,7 @@
 using Avalonia;
 using Avalonia.Automation;
 using Avalonia.Controls;
+using Avalonia.Controls.Templates;
 using Avalonia.Data;
 using Avalonia.Input;
 using Avalonia.Layout;
@@ -16,8 +17,9 @@ public partial class ImportWizardView : UserControl
 {
     public ImportWizardView()
     {
-        IconServices.RegisterContext(this);
         InitializeComponent();
+        DirectoryList.ItemTemplate = new FuncDataTemplate<ImportDirectoryRowViewModel>((_, _) => BuildDirectoryRow());
+        FailList.ItemTemplate = new FuncDataTemplate<ImportFailureRow>((_, _) => BuildFailItem());
     }
 
     private static Control BuildDirectoryRow()

@@ -50,7 +50,7 @@ public partial class MonthlyReportImportView : UserControl
         var toggle = new Button();
         Grid.SetColumn(toggle, 0);
         toggle.Classes.Add("contact-toggle");
-        toggle.Bind(Button.CommandProperty, new Binding("ToggleExpandedCommand"));
+        toggle.Bind(Button.CommandProperty, new Binding("ToggleCommand"));
         ToolTip.SetTip(toggle, Strings.ExpandCollapseTooltip);
         headGrid.Children.Add(toggle);
 
@@ -73,7 +73,7 @@ public partial class MonthlyReportImportView : UserControl
 
         var summary = new TextBlock { VerticalAlignment = VerticalAlignment.Center };
         summary.Classes.Add("contact-summary");
-        summary.Bind(TextBlock.TextProperty, new Binding("Summary"));
+        summary.Bind(TextBlock.TextProperty, new Binding("CountLabel"));
         toggleContent.Children.Add(summary);
 
         var yearLabel = new TextBlock
@@ -91,7 +91,7 @@ public partial class MonthlyReportImportView : UserControl
         yearInput.Classes.Add("mr-year-input");
         // TwoWay so typed text flows back to the view model, which decides validity; the hint
         // below shows when IsServiceYearValid is false.
-        yearInput.Bind(TextBox.TextProperty, new Binding("ServiceYearText") { Mode = BindingMode.TwoWay });
+        yearInput.Bind(TextBox.TextProperty, new Binding("YearText") { Mode = BindingMode.TwoWay });
         AutomationProperties.SetName(yearInput, Strings.ActiveServiceYearAutomationName);
         headGrid.Children.Add(yearInput);
 
@@ -108,7 +108,7 @@ public partial class MonthlyReportImportView : UserControl
         var monthInput = new ComboBox { PlaceholderText = Strings.SelectMonthPlaceholder };
         Grid.SetColumn(monthInput, 4);
         monthInput.Classes.Add("mr-month-input");
-        monthInput.Bind(ItemsControl.ItemsSourceProperty, new Binding("MonthNames"));
+        monthInput.Bind(ItemsControl.ItemsSourceProperty, new Binding("Months"));
         // Bound by index rather than by item, so the index must stay aligned with the order of
         // MonthNames; -1 leaves the placeholder visible.
         monthInput.Bind(ComboBox.SelectedIndexProperty, new Binding("SelectedMonthIndex") { Mode = BindingMode.TwoWay });
@@ -132,19 +132,19 @@ public partial class MonthlyReportImportView : UserControl
         badgeContent.Children.Add(readyText);
 
         var statusText = new TextBlock();
-        statusText.Bind(TextBlock.TextProperty, new Binding("StatusText"));
+        statusText.Bind(TextBlock.TextProperty, new Binding("BlockedLabel"));
         statusText.Bind(Visual.IsVisibleProperty, new Binding("!IsReady"));
         badgeContent.Children.Add(statusText);
 
         var details = new StackPanel { Spacing = 0 };
         // Everything under details, including the hints and the table, is hidden when the card is
         // collapsed, while the header stays visible.
-        details.Bind(Visual.IsVisibleProperty, new Binding("!IsCollapsed"));
+        details.Bind(Visual.IsVisibleProperty, new Binding("!Collapsed"));
         body.Children.Add(details);
 
         var yearError = new Border();
         yearError.Classes.Add("mr-filemeta");
-        yearError.Bind(Visual.IsVisibleProperty, new Binding("!IsServiceYearValid"));
+        yearError.Bind(Visual.IsVisibleProperty, new Binding("!YearValid"));
         var yearErrorText = new TextBlock { Text = Strings.ValidServiceYearError };
         yearErrorText.Classes.Add("mri-hint");
         yearErrorText.Classes.Add("danger");
@@ -153,7 +153,7 @@ public partial class MonthlyReportImportView : UserControl
 
         var detectWarning = new Border();
         detectWarning.Classes.Add("mr-filemeta");
-        detectWarning.Bind(Visual.IsVisibleProperty, new Binding("ShowYearMonthWarning"));
+        detectWarning.Bind(Visual.IsVisibleProperty, new Binding("ShowCorrectionHint"));
         var detectWarningText = new TextBlock { Text = Strings.YearMonthNotDetectedWarning };
         detectWarningText.Classes.Add("mri-hint");
         detectWarningText.Classes.Add("warning");
@@ -198,7 +198,7 @@ public partial class MonthlyReportImportView : UserControl
         {
             ItemTemplate = new FuncDataTemplate<MonthlyReportRowViewModel>((_, _) => BuildReportRow()),
         };
-        rows.Bind(ItemsControl.ItemsSourceProperty, new Binding("Rows"));
+        rows.Bind(ItemsControl.ItemsSourceProperty, new Binding("VisibleRows"));
         details.Children.Add(rows);
 
         return card;

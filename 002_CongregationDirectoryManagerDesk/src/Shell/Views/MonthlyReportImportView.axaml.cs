@@ -23,252 +23,31 @@ namespace CongregationDirectoryManager.Desktop.Shell.Views;
 
 public partial class MonthlyReportImportView : UserControl
 {
-    private HistoricalMonthAuditViewModel? _vmRef;
-    private bool _vmIsBulk;
-    private CongregationDirectoryManager.Core.CdmMigrationsFlow? _autoNavFlow;
-
     public MonthlyReportImportView()
     {
         InitializeComponent();
         AddHandler(DragDrop.DropEvent, OnDrop);
-        AttachedToVisualTree += OnAttached;
-        DetachedFromVisualTree += OnDetached;
-        DataContextChanged += OnDataContextChanged;
-    }
-
-    private void OnDataContextChanged(object? sender, EventArgs e)
-    {
-        // Handlers are unhooked from the old view model before hooking the new one, so events from
-        // the old one no longer reach this view.
-        DetachFromVm();
-        AttachToVm();
-        EnsureAutoNavFlow();
-    }
-
-    private void OnAttached(object? sender, VisualTreeAttachmentEventArgs e)
-    {
-        AttachToVm();
-        EnsureAutoNavFlow();
-        EnsureVm();
-    }
-
-    private void EnsureAutoNavFlow()
-    {
-        // Skips service lookup and flow start in the designer.
-        if (Avalonia.Controls.Design.IsDesignMode) return;
-        if (DataContext is not HistoricalMonthAuditViewModel vm) return;
-        // A new flow is built only when the view model's Navigation differs from the one the
-        // current flow wraps. If the service is not registered, the existing flow, possibly null,
-        // is kept.
-        if (!ReferenceEquals(_autoNavFlow?.ParentNavigation, vm.Navigation))
-        {
-            var services = CongregationDirectoryManager.Desktop.Infrastructure.DesktopServiceProvider.Services;
-            var nav = services.GetService(typeof(CongregationDirectoryManager.Core.CdmMigrationsNavigation))
-                as CongregationDirectoryManager.Core.CdmMigrationsNavigation;
-            if (nav != null)
-            {
-                _autoNavFlow = new CongregationDirectoryManager.Core.CdmMigrationsFlow(nav, vm.Navigation);
-            }
-        }
-        if (_autoNavFlow == null) return;
-        var sm = _autoNavFlow.StateMachine;
-        // Only an Undecided flow is started or cancelled here. A Pending flow is resolved to a
-        // next state, and any other state is left alone.
-        if (sm.State == CongregationDirectoryManager.Core.CdmMigrationsState.Undecided)
-        {
-            // If entry is blocked, the reason, when present, is shown on the end-month card and
-            // the flow is cancelled instead of begun.
-            if (vm.ShouldBlockImportEntry())
-            {
-                if (!string.IsNullOrWhiteSpace(vm.BlockedImportReason))
-                {
-                    vm.EndMonthCardIssue = vm.BlockedImportReason;
-                }
-                sm.Cancel();
-                return;
-            }
-            // BeginAsync is not awaited because this runs from synchronous event handlers.
-            _ = _autoNavFlow.BeginAsync();
-        }
-        else if (sm.State == CongregationDirectoryManager.Core.CdmMigrationsState.Pending)
-        {
-            // The flow stays Migrating while months remain or nothing matched. Example: 2 months
-            // pending gives Migrating, and 0 pending with OkCount 5 gives Done.
-            var next = (vm.MonthsPendingImport > 0 || vm.OkCount == 0)
-                ? CongregationDirectoryManager.Core.CdmMigrationsState.Migrating
-                : CongregationDirectoryManager.Core.CdmMigrationsState.Done;
-            _autoNavFlow.SetMigrating(next);
-        }
-    }
-
-    private void EnsureVm()
-    {
-        if (DataContext is not HistoricalMonthAuditViewModel)
-        {
-            var services = CongregationDirectoryManager.Desktop.Infrastructure.DesktopServiceProvider.Services;
-            services.GetService(typeof(HistoricalMonthAuditViewModel));
-        }
     }
 
     /// <summary>
-    /// The flow is disposed and cleared on detach, so the next attach builds a fresh one through
-    /// EnsureAutoNavFlow.
-    /// </summary>
-    private void OnDetached(object? sender, VisualTreeAttachmentEventArgs e)
-    {
-        DetachFromVm();
-        _autoNavFlow?.Dispose();
-        _autoNavFlow = null;
-    }
-
-    private void AttachToVm()
-    {
-        // OnAttached and OnDataContextChanged can both run for the same view model. This guard
-        // stops the handlers from being subscribed twice.
-        if (ReferenceEquals(DataContext, _vmRef)) return;
-        DetachFromVm();
-        if (DataContext is HistoricalMonthAuditViewModel vm)
-        {
-            _vmRef = vm;
-            vm.FluentPickRequested += OnFluentPickRequested;
-            vm.RunFinished += OnRunFinished;
-            // Snapshot of the Files section's IsSelected at attach time. Later IsSelected changes
-            // are compared against it.
-            _vmIsBulk = vm.Files.IsSelected;
-            vm.Files.PropertyChanged += OnSectionPropertyChanged;
-            vm.Files.Rows.CollectionChanged += OnSectionCollectionChanged;
-        }
-    }
-
-    private void DetachFromVm()
-    {
-        if (_vmRef is null) return;
-        _vmRef.FluentPickRequested -= OnFluentPickRequested;
-        _vmRef.RunFinished -= OnRunFinished;
-        _vmRef.Files.PropertyChanged -= OnSectionPropertyChanged;
-        _vmRef.Files.Rows.CollectionChanged -= OnSectionCollectionChanged;
-        _vmRef = null;
-    }
-
-    private async Task<bool> OnFluentPickRequested(Avalonia.Platform.Storage.FolderPickerOpenOptions _)
-    {
-        // Falls back to the desktop main window when this control is not in a visual tree. Both
-        // null-forgiving operators assume a classic desktop lifetime with a main window.
-        var owner = TopLevel.GetTopLevel(this) ?? (Avalonia.Application.Current!.ApplicationLifetime as Avalonia.Controls.ApplicationLifetimes.IClassicDesktopStyleApplicationLifetime)!.MainWindow!;
-        var panel = new MonthlyReportFluentPickPanel(owner);
-        var (dlg, content) = FluentPickDialog.Wrap(panel);
-        // Bridges the dialog's Closed event to a task that can be raced against the cancellation
-        // token. TrySetResult keeps a repeated Closed event from throwing.
-        var dlgTcs = new TaskCompletionSource<bool>();
-        dlg.Closed += (_, _) => dlgTcs.TrySetResult(true);
-        // File picking is started without awaiting, and the fluent dialog is closed straight away.
-        // OpenFilesAsync uses panel.Owner rather than the dialog, so the file picker does not
-        // depend on the dialog staying open.
-        panel.FilesSelected += () => { _ = OpenFilesAsync(panel); content.Close(); };
-        FluentPickDialog.SetPicker(dlg, panel);
-        await dlg.ShowAsync();
-        try {
-            await using var cts = dlg.MountCompletionCts();
-            // Completes when the dialog's Closed handler sets dlgTcs, or throws
-            // OperationCanceledException once the mounted token is cancelled. The infinite delay
-            // never finishes on its own, so the token is the only other way out. The outer await
-            // rethrows that cancellation, and the catch maps it to false.
-            await await Task.WhenAny(dlgTcs.Task, Task.Delay(Timeout.Infinite, cts.Token));
-            return true;
-        } catch (OperationCanceledException) { return false; } catch (Exception ex) { CongregationDirectoryManager.Desktop.Shell.Services.CdmTrace.Warn("MonthlyReportImportView", "Suppressed exception", ex); return false; }
-    }
-
-    private async Task OpenFilesAsync(MonthlyReportFluentPickPanel panel)
-    {
-        var xlsx = await StorageProviderAppFilePicker.OpenFilesAsync(panel.Owner, ExcelPickerFilter.ReportXlsx);
-        // Nothing happens if the picker returned no files or the DataContext is no longer the
-        // import view model.
-        if (xlsx.Count == 0 || DataContext is not HistoricalMonthAuditViewModel vm)
-        {
-            return;
-        }
-
-        var paths = new List<string>(xlsx.Count);
-        foreach (var file in xlsx)
-        {
-            var path = file.TryGetLocalPath();
-            // Files without a local path each raise a warning toast and are skipped. The remaining
-            // paths are still imported.
-            if (string.IsNullOrWhiteSpace(path))
-            {
-                CongregationDirectoryManager.Desktop.Shell.ViewModels.ShellToastPump.Publish(new CongregationDirectoryManager.Desktop.Shell.ViewModels.ToastMessage(CongregationDirectoryManager.Core.Localization.Strings.NeedLocalFile, CongregationDirectoryManager.Core.Shared.AppIcon.Warning, null, CongregationDirectoryManager.Core.Contracts.FeedbackTone.Warning));
-                continue;
-            }
-
-            paths.Add(path);
-        }
-
-        // AddPathsAsync is called only when at least one local path survived.
-        if (paths.Count > 0)
-        {
-            await vm.AddPathsAsync(paths);
-        }
-    }
-
-    /// <summary>
-    /// async void because it is a routed event handler. The view model is read before awaiting, so
-    /// a DataContext change during extraction still adds to the earlier view model.
+    /// async void because it is a routed event handler. Only local .xls/.xlsx/.pdf files are
+    /// kept; if nothing remains, the drop is ignored.
     /// </summary>
     private async void OnDrop(object? sender, DragEventArgs e)
     {
-        if (DataContext is not HistoricalMonthAuditViewModel vm)
+        if (DataContext is not MonthlyReportImportViewModel vm)
         {
             return;
         }
 
-        // Only local paths whose file kind is recognised are kept. If nothing remains, the drop is
-        // ignored.
-        var paths = await StorageProviderAppFilePicker.ExtractLocalPathsAsync(
-            e.DataTransfer.GetItems(DataFormat.File),
-            localPath => ReportFileTypeDetector.Detect(localPath) != ReportFileKind.Unknown);
+        var paths = (e.Data.GetFiles() ?? [])
+            .Select(f => f.TryGetLocalPath())
+            .OfType<string>()
+            .Where(p => System.IO.Path.GetExtension(p).ToLowerInvariant() is ".xls" or ".xlsx" or ".pdf")
+            .ToList();
         if (paths.Count > 0)
         {
             await vm.AddPathsAsync(paths);
-        }
-    }
-
-    private void OnSectionPropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
-    {
-        if (e.PropertyName != nameof(MonthlyReportFileSectionViewModel.IsSelected)) return;
-        // Nothing changes while the selection still equals the snapshot. IsSectionComingSoon
-        // becomes true only when the section was selected at attach and is now deselected.
-        if (_vmRef is not null && _vmIsBulk == _vmRef.Files.IsSelected) return;
-        if (_vmRef is { } vm) vm.IsSectionComingSoon = _vmIsBulk && !vm.Files.IsSelected;
-    }
-
-    private void OnSectionCollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
-    {
-    if (_vmRef is not { } vm) return;
-
-    // IsSectionEmpty follows the row count on every collection change. An empty section also
-    // clears IsSectionComingSoon.
-    vm.IsSectionEmpty = vm.Files.Rows.Count == 0;
-    if (vm.IsSectionEmpty)
-    {
-      vm.IsSectionComingSoon = false;
-    }
-  }
-
-    private void OnRunFinished()
-    {
-        // Checked in this order, so a done flow navigates even if a cancel or error flag is also
-        // set. If none apply, nothing happens.
-        if (_autoNavFlow?.IsDone == true)
-        {
-            _ = _autoNavFlow.NavigateToDoneAsync();
-        }
-        else if (_autoNavFlow?.IsCancelled == true)
-        {
-            _ = (_autoNavFlow.ParentNavigation?.ShowWithoutMigrationAsync());
-        }
-        else if (_autoNavFlow?.HasImportError == true)
-        {
-            _autoNavFlow.SetError();
         }
     }
 

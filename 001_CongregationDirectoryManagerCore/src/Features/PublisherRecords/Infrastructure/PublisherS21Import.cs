@@ -24,6 +24,7 @@ public sealed record PublisherS21YearOutcome(
 /// <param name="Reactivated">True when the publisher was reactivated.</param>
 /// <param name="GroupChanged">True when the publisher's group changed.</param>
 /// <param name="Years">One entry per service year.</param>
+/// <param name="CardsWithoutGroup">1 when the active year's card was written with no group, else 0.</param>
 public sealed record PublisherS21ImportOutcome(
     string PublisherKey,
     string DisplayName,
@@ -31,8 +32,17 @@ public sealed record PublisherS21ImportOutcome(
     bool PublisherRestored,
     bool Reactivated,
     bool GroupChanged,
-    IReadOnlyList<PublisherS21YearOutcome> Years)
+    IReadOnlyList<PublisherS21YearOutcome> Years,
+    int CardsWithoutGroup = 0)
 {
+    /// <summary>Years that got a new card.</summary>
+    public int NewCards => Years.Count(y => y.Action == PublisherS21CardAction.NewCard);
+
+    /// <summary>Existing (or restored) cards that took months from the sheets.</summary>
+    public int FilledCards => Years.Count(y => y.Action is PublisherS21CardAction.Fill or PublisherS21CardAction.Restore);
+
+    public int UnchangedCards => Years.Count(y => y.Action == PublisherS21CardAction.Unchanged);
+
     /// <summary>True when nothing was created, restored, reactivated or regrouped and every year is unchanged.</summary>
     public bool IsUnchanged => !PublisherCreated && !PublisherRestored && !Reactivated
         && !GroupChanged && Years.All(y => y.Action == PublisherS21CardAction.Unchanged);

@@ -297,7 +297,7 @@ public sealed class PublisherS21ImportService : IPublisherS21ImportService
                     parsed,
                     serviceYear,
                     isActiveYear ? groupId : null,
-                    serviceEndMonth: null);
+                    correctedFromYear: null);
 
                 // A year covered as a whole by a congregation move is marked as a year
                 // whose service end is unknown.
@@ -317,8 +317,8 @@ public sealed class PublisherS21ImportService : IPublisherS21ImportService
                 years.Add(new PublisherS21YearOutcome(
                     parsed.ServiceYear,
                     PublisherS21CardAction.NewCard,
-                    YearCreated: !yearExists,
-                    MonthsAdded: parsed.Months.Count(HasData),
+                    ServiceYearCreated: !yearExists,
+                    MonthsFilled: parsed.Months.Count(HasData),
                     MonthsKept: 0));
                 // A new card takes every sheet month as is, so nothing is kept and the
                 // existing-card path is skipped.
@@ -348,12 +348,13 @@ public sealed class PublisherS21ImportService : IPublisherS21ImportService
             var action = reopened
                 ? PublisherS21CardAction.ReviveCard
                 : added > 0 || newRemark ? PublisherS21CardAction.Filled : PublisherS21CardAction.IdenticalExists;
-            years.Add(new PublisherS21YearOutcome(parsed.ServiceYear, action, YearCreated: false, added, kept));
+            years.Add(new PublisherS21YearOutcome(parsed.ServiceYear, action, ServiceYearCreated: false, added, kept));
         }
 
         var outcome = new PublisherS21ImportOutcome(
             publisher.IdentityHash, publisher.DisplayName,
-            isNew, restored, clearedInactive, groupAssigned, years);
+            isNew, restored, clearedInactive, groupAssigned, years,
+            CardsWithoutGroup: activeYearFilled && groupId is null ? 1 : 0);
 
         // The update time moves only when something actually changed, so re-importing identical
         // sheets leaves the publisher untouched.
@@ -480,9 +481,12 @@ public sealed class PublisherS21ImportService : IPublisherS21ImportService
         return (added, kept, remarkTaken);
     }
 
+    private static bool HasData(MonthlyRecordEntity m) =>
+        HasData(new MonthlyRecord(default, "", m.Participation, m.BibleStudies ?? "", m.AuxiliaryPioneer, m.Hours, m.Remarks ?? ""));
+
     // A month rendered as an empty row - sometimes a single space - carries nothing.
     private static bool HasData(MonthlyRecord m) =>
-        m.Participation != ParticipationStatus.None
+        m.Participation != ServiceParticipation.None
         || !string.IsNullOrWhiteSpace(m.BibleStudies)
         || m.AuxiliaryPioneer
         || m.Hours is not null

@@ -27,9 +27,9 @@ public static class S21DocumentWriter
 
     private static S21Document CreateAndPopulate(S21ExportCard card)
     {
-        // Unknown falls back to Version2, so Create always receives a concrete form version.
+        // Unknown falls back to V11_23, so Create always receives a concrete form version.
         var formVersion = card.FormVersion == S21FormVersion.Unknown
-            ? S21FormVersion.Version2
+            ? S21FormVersion.V11_23
             : card.FormVersion;
 
         var document = S21Document.Create(formVersion);

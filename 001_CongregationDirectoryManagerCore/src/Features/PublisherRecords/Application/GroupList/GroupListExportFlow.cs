@@ -28,4 +28,35 @@ public sealed class GroupListExportFlow
         _status = status;
         _export = export;
     }
+
+    /// <summary>
+    /// Asks for the list options (valid-from date, cared-for inactive names) and the file, writes
+    /// the group list of <paramref name="year"/> and opens it. The inactive-names choice is kept
+    /// for next time.
+    /// </summary>
+    public async Task RunAsync(int year)
+    {
+        var congregation = CongregationProfile.Load(_settings);
+        var initial = new GroupListExportOptions(
+            DateOnly.FromDateTime(DateTime.Today), _settings.Get(AppSettingKeys.GroupListIncludeCaredForInactive));
+        var options = await _dialogs.ShowGroupListExportOptionsAsync(initial, congregation.HeaderLabel);
+        if (options is null)
+            return;
+
+        _settings.Set(AppSettingKeys.GroupListIncludeCaredForInactive, options.IncludeCaredForInactive);
+        var path = await _dialogs.SaveFileAsync(Strings.GroupListSaveDialogTitle, Strings.GroupListFileName);
+        if (string.IsNullOrEmpty(path))
+            return;
+
+        try
+        {
+            await _export.ExportAsync(new GroupListExportRequest(year, path, congregation, options.ValidFrom, options.IncludeCaredForInactive));
+            _status.Report(StatusSeverity.Success, string.Format(Strings.GroupListSavedFormat, path));
+            _dialogs.OpenFile(path);
+        }
+        catch (Exception ex)
+        {
+            await _dialogs.ShowErrorAsync(Strings.ExportErrorTitle, ex.Message);
+        }
+    }
 }

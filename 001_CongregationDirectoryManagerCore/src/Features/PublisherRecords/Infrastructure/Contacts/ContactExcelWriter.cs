@@ -12,8 +12,7 @@ internal static class ContactExcelWriter
 {
     static ContactExcelWriter()
     {
-        // EPPlus requires the licence context to be stated before it will save anything.
-        ExcelPackage.License.SetNonCommercialOrganization("Congregation Directory Manager");
+        // EPPlus 4 (LGPL) takes no licence context, so there is nothing to set here.
     }
 
     public static void Write(

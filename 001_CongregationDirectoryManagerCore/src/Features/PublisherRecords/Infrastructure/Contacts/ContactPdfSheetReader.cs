@@ -35,7 +35,7 @@ public sealed class ContactPdfSheetReader
         foreach (PdfSharp.Pdf.PdfPage page in document.Pages)
         {
             // Pages without an /Annots array carry no form widgets and are skipped.
-            PdfSharp.Pdf.PdfArray? annots = page.Elements.GetArray(PdfSharp.Pdf.PdfPage.Keys.Annots);
+            PdfSharp.Pdf.PdfArray? annots = page.Elements.GetArray("/Annots");
             if (annots is null)
             {
                 continue;
@@ -164,7 +164,7 @@ public sealed class ContactPdfSheetReader
             // the second attempt.
             if (string.IsNullOrEmpty(password))
             {
-                throw new ContactSheetPasswordRequiredException(filePath, retryWithPassword: false);
+                throw new ContactSheetPasswordRequiredException(filePath, wrongPassword: false);
             }
         }
 
@@ -176,7 +176,7 @@ public sealed class ContactPdfSheetReader
         {
             // A password that still fails is reported as a retry, so the caller can say the
             // password was wrong.
-            throw new ContactSheetPasswordRequiredException(filePath, retryWithPassword: true);
+            throw new ContactSheetPasswordRequiredException(filePath, wrongPassword: true);
         }
     }
 

@@ -142,7 +142,7 @@ public sealed class ExcelContactSheetReader : IContactSheetReader
         {
             if (string.IsNullOrEmpty(password))
             {
-                throw new ContactSheetPasswordRequiredException(filePath, retryWithPassword: false);
+                throw new ContactSheetPasswordRequiredException(filePath, wrongPassword: false);
             }
 
             // The first attempt may have consumed part of the stream, so it is rewound before
@@ -155,7 +155,7 @@ public sealed class ExcelContactSheetReader : IContactSheetReader
             }
             catch (Exception retryEx) when (IsPasswordError(retryEx))
             {
-                throw new ContactSheetPasswordRequiredException(filePath, retryWithPassword: true);
+                throw new ContactSheetPasswordRequiredException(filePath, wrongPassword: true);
             }
         }
     }

@@ -84,15 +84,15 @@ public sealed class ExcelMonthlyReportReader
 
             // Index is i + 1, the one-based position in the grid: grid row 4 is reported as row 5.
             rows.Add(new RawMonthlyReportRow(
-                Index: i + 1,
+                RowNumber: i + 1,
                 Key: key,
-                Name: StripPioneerMarker(name),
+                DisplayName: StripPioneerMarker(name),
                 Participated: Cell(row, header.Participated),
                 BibleStudies: Cell(row, header.BibleStudies),
                 AuxiliaryPioneer: Cell(row, header.AuxiliaryPioneer),
                 Hours: Cell(row, header.Hours),
                 Remarks: Cell(row, header.Remarks),
-                LegacyPioneerMarked: legacyMarked));
+                HasLegacyFields: legacyMarked));
         }
 
         return new MonthlyReportSheetData(Path.GetFileName(filePath), year, monthOrdinal, groupLabel, rows);

@@ -6,7 +6,10 @@ namespace CongregationDirectoryManager.Core.Features.PublisherRecords.Infrastruc
 public enum MonthlyReportFormat
 {
     Xls,
-    Xlsx
+    Xlsx,
+    // The export wizard also offers the PDF form, and both files side by side.
+    Pdf,
+    Both,
 }
 
 /// <summary>

@@ -19,9 +19,7 @@ public static class MonthlyReportExcelWriter
 
     static MonthlyReportExcelWriter()
     {
-        // Runs once before any package is created; EPPlus refuses to create packages until a
-        // licence is set.
-        ExcelPackage.License.SetNonCommercialOrganization("Congregation Directory Manager");
+        // EPPlus 4 (LGPL) takes no licence context, so there is nothing to set here.
     }
 
     public static void Write(string filePath, MonthlyReportFile file, string? password = null)

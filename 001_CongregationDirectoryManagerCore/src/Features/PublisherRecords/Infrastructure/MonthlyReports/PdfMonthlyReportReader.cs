@@ -92,15 +92,15 @@ public sealed class PdfMonthlyReportReader
                 || other.Length > 0;
 
             rows.Add(new RawMonthlyReportRow(
-                Ordinal: ordinal,
-                IdText: F(fields, "id"),
-                Name: F(fields, "nazwa"),
+                RowNumber: ordinal,
+                Key: F(fields, "id"),
+                DisplayName: F(fields, "nazwa"),
                 Participated: F(fields, "uczest"),
-                Studies: F(fields, "studia"),
-                Placement: F(fields, "pp"),
+                BibleStudies: F(fields, "studia"),
+                AuxiliaryPioneer: F(fields, "pp"),
                 Hours: F(fields, "godz"),
-                Remark: F(fields, "uwaga"),
-                Unrecognized: unrecognized));
+                Remarks: F(fields, "uwaga"),
+                HasLegacyFields: unrecognized));
         }
 
         return new MonthlyReportSheetData(Path.GetFileName(filePath), year, month, groupLabel, rows);
@@ -120,7 +120,7 @@ public sealed class PdfMonthlyReportReader
         {
             // Rejected only when a non-empty password was tried; null or empty means none was
             // supplied.
-            throw new MonthlyReportPasswordRequiredException(filePath, passwordRejected: !string.IsNullOrEmpty(password));
+            throw new MonthlyReportPasswordRequiredException(filePath, wrongPassword: !string.IsNullOrEmpty(password));
         }
     }
 

@@ -1,0 +1,7 @@
+namespace CongregationDirectoryManager.Core.Features.PublisherRecords.Infrastructure.Contacts;
+
+public enum ContactExportFormat
+{
+    Excel,
+    Pdf,
+}
