@@ -4,8 +4,8 @@ using CongregationDirectoryManager.Core.Features.PublisherRecords.Domain;
 namespace CongregationDirectoryManager.Core.Features.PublisherRecords.Infrastructure;
 
 /// <summary>
-/// Bundles the pre-import customer decisions (directory assignments keyed by
-/// identity hash + duplicate resolution picks keyed by pair key) so the
+/// Bundles the pre-import customer decisions (directory assignments keyed by the
+/// folder's relative path + duplicate resolution picks keyed by pair key) so the
 /// import pipeline can apply them uniformly.
 /// </summary>
 public sealed record ImportDecisions(
