@@ -46,6 +46,12 @@ public interface IDialogService
 
     Task<IReadOnlyList<string>> OpenDocumentFilesAsync(string title);
 
+    /// <summary>Runs the scan dialog over the session; the merged PDF's path, or null when cancelled.</summary>
+    Task<string?> ShowScanDialogAsync(Features.Documents.Application.ScanSessionViewModel session);
+
+    /// <summary>The add-documents sheet; one request per file to add, or null when cancelled.</summary>
+    Task<IReadOnlyList<Features.Documents.Domain.NewDocument>?> ShowAddDocumentAsync(Features.Documents.Application.AddDocumentViewModel viewModel);
+
     void OpenFile(string path);
 
     void RevealFile(string path);

@@ -4,6 +4,7 @@ using CongregationDirectoryManager.Core.Features.Documents.Infrastructure.Extrac
 using CongregationDirectoryManager.Core.Features.Documents.Infrastructure.Imaging;
 using CongregationDirectoryManager.Core.Features.Documents.Infrastructure.Ocr;
 using CongregationDirectoryManager.Core.Features.Documents.Infrastructure.Pdf;
+using CongregationDirectoryManager.Core.Features.Documents.Infrastructure.Scanning;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace CongregationDirectoryManager.Core.Features.Documents;
@@ -21,14 +22,10 @@ public static class DocumentsServiceCollectionExtensions
 
         services.AddSingleton<IDocumentTextExtractor, DocumentTextExtractorRegistry>();
         services.AddSingleton<IPdfTextExtractor, PdfPigTextExtractor>();
-        // Rasterizing, thumbnails and page rendering are registered only on Windows; elsewhere
-        // these three interfaces have no registration, so requiring them throws.
-        if (OperatingSystem.IsWindows())
-        {
-            services.AddSingleton<IPdfRasterizer, PdfiumRasterizer>();
-            services.AddSingleton<IThumbnailer, SkiaThumbnailer>();
-            services.AddSingleton<IDocumentPageRenderer, DocumentPageRenderer>();
-        }
+        // PDFium and SkiaSharp ship native builds for Windows, Linux and macOS.
+        services.AddSingleton<IPdfRasterizer, PdfiumRasterizer>();
+        services.AddSingleton<IThumbnailer, SkiaThumbnailer>();
+        services.AddSingleton<IDocumentPageRenderer, DocumentPageRenderer>();
         services.AddSingleton<IOcrEngine, TesseractOcrEngine>();
         services.AddSingleton<IOcrAvailability, OcrAvailabilityProbe>();
 
@@ -38,6 +35,11 @@ public static class DocumentsServiceCollectionExtensions
         // second, separate singleton.
         services.AddSingleton<IDocumentProcessor>(sp => sp.GetRequiredService<DocumentProcessor>());
         services.AddSingleton<IDocumentProcessingQueue, DocumentProcessingQueue>();
+        // Where Windows' WIA is not there, a stand-in scanner hands back a page (stubs/Scanner).
+        if (!OperatingSystem.IsWindows())
+        {
+            services.AddSingleton<IScannerService, BlankPageScannerService>();
+        }
         return services;
     }
 }

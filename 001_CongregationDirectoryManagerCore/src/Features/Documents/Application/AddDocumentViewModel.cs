@@ -175,8 +175,16 @@ public sealed partial class AddDocumentViewModel : ObservableObject
     [RelayCommand]
     private async Task AddFilesAsync()
     {
-        var candidates = await _dialogService.PickFilesAsync(
-            CongregationDirectoryManager.Core.Features.Documents.Domain.PdfFileImporter.FilePickerFilter());
+        var candidates = await _dialogService.OpenDocumentFilesAsync(Strings.DocumentAddTitleMany);
+        await AddPathsAsync(candidates);
+    }
+
+    /// <summary>
+    /// Queues files picked, dropped or handed in, each with its fingerprint; a supported file
+    /// already in the archive raises the duplicate banner.
+    /// </summary>
+    public async Task AddPathsAsync(IReadOnlyList<string> candidates)
+    {
         if (candidates.Count == 0) return;
         // Paths already in Files, compared ignoring case, are skipped. Because the set grows
         // inside the loop, a path repeated in one pick is added only once.
@@ -184,9 +192,11 @@ public sealed partial class AddDocumentViewModel : ObservableObject
         foreach (var path in candidates)
         {
             if (!existing.Add(path)) continue;
-            var vm = await AddDocumentFileViewModel.CreateAsync(
-                path, _documentService, o => _dialogService.OpenFilesAsync(o));
+            var vm = new AddDocumentFileViewModel(path, RemoveFile) { Sha256 = await Task.Run(() => TryComputeSha256(path)) };
+            vm.TitleChanged += (_, _) => OnPropertyChanged(nameof(CanAdd));
             Files.Add(vm);
+            if (vm.IsSupported && vm.Sha256 != null)
+                DuplicateOf ??= _documentService.FindBySha256(vm.Sha256);
         }
         RaiseDerived();
     }
@@ -292,9 +302,9 @@ public sealed partial class AddDocumentViewModel : ObservableObject
                     .Select(f => new NewDocument(
                         SourcePath: f.SourcePath,
                         Title: f.Title.Trim(),
-                        KeepOriginalFile: KeepOriginal,
-                        RunOcr: ForceOcr && f.IsPaged,
-                        Tags: tags,
+                        KeepOriginal: KeepOriginal,
+                        ForceOcr: ForceOcr && f.IsPaged,
+                        TagNames: tags,
                         People: _people,
                         DocumentDate: date,
                         Notes: notes))

@@ -463,7 +463,8 @@ public sealed partial class DocumentDetailViewModel : ObservableObject
     [RelayCommand]
     private async Task SaveMetaAsync()
     {
-        await _services.Documents.UpdateMetaAsync(_document.Id, DraftTitle, DraftDate is { } d ? DateOnly.FromDateTime(d) : null, DraftNotes);
+        _services.Documents.UpdateMetadata(_document.Id, new DocumentMetadataUpdate(DraftTitle, DraftDate is { } d ? DateOnly.FromDateTime(d) : null, DraftNotes));
+        await _services.Indexer.IndexAsync(_document.Id, CancellationToken.None);
         IsEditingMeta = false;
         _requestReload();
     }
@@ -479,15 +480,9 @@ public sealed partial class DocumentDetailViewModel : ObservableObject
             {
                 return;
             }
-            // A typed name counts as a facility only when meeting classification is on and the
-            // name has the facility prefix.
-            bool isFacility = _services.Settings.Get(AppSettingKeys.MeetingsClassificationEnabled)
-                && DocumentPeopleField.IsFacilityPrefixed(name);
-            DocumentLinkResult result = await _services.Links.SetDocumentLinkAsync(_document.Id, DocumentLinkKinds.Person, name, confirm: (person, match) =>
-                _services.Dialogs.ConfirmAsync(Strings.DocumentLinkConfirmTitle, string.Format(Strings.DocumentLinkConfirmBody, match, name)));
-            // Only the first resolved partner is linked. If nothing resolves, the list is
-            // unchanged but the links are still committed.
-            if (result.Partners.FirstOrDefault() is { } target)
+            // A typed name links the person of that name, if one is listed. If nothing matches,
+            // the list is unchanged but the links are still committed.
+            if (PersonSuggestions.FirstOrDefault(o => DiacriticFolding.Fold(o.DisplayName) == DiacriticFolding.Fold(name))?.Target is { } target)
             {
                 _people.Add(target);
             }
@@ -550,7 +545,7 @@ public sealed partial class DocumentDetailViewModel : ObservableObject
         {
             return;
         }
-        string? destination = await _services.Dialogs.SaveFileAsync(FileName, ["*" + _document.Extension]);
+        string? destination = await _services.Dialogs.SaveFileAsync(Strings.Save, FileName);
         if (destination is null)
         {
             return;
@@ -595,32 +590,63 @@ public sealed partial class DocumentDetailViewModel : ObservableObject
     [RelayCommand]
     private async Task DeleteAsync()
     {
-        bool confirm = await _services.Dialogs.ConfirmAsync(Strings.DocumentDeleteTitle, string.Format(Strings.DocumentDeleteBody, Title));
+        bool confirm = await _services.Dialogs.ShowConfirmAsync(Strings.DocumentDeleteTitle, string.Format(Strings.DocumentDeleteBody, Title));
         if (!confirm)
         {
             return;
         }
-        await _services.Documents.DeleteAsync(_document.Id);
+        _services.Documents.Delete(_document.Id);
+        await _services.Indexer.RemoveAsync(_document.Id, CancellationToken.None);
         _requestReload();
     }
 
     [RelayCommand]
     private async Task RestoreAsync()
     {
-        await _services.Documents.RestoreFromTrashAsync(_document.Id);
+        _services.Documents.Restore(_document.Id);
+        await _services.Indexer.IndexAsync(_document.Id, CancellationToken.None);
         _requestReload();
     }
 
     [RelayCommand]
     private async Task DeletePermanentlyAsync()
     {
-        bool confirm = await _services.Dialogs.ConfirmAsync(Strings.TrashDeleteForeverTitle, string.Format(Strings.TrashDeleteForeverBody, Title));
+        bool confirm = await _services.Dialogs.ShowConfirmAsync(Strings.TrashDeleteForeverTitle, string.Format(Strings.TrashDeleteForeverBody, Title));
         if (!confirm)
         {
             return;
         }
-        await _services.Documents.DeletePermanentlyAsync(_document.Id);
+        _services.Documents.DeletePermanently(_document.Id);
+        await _services.Indexer.RemoveAsync(_document.Id, CancellationToken.None);
         _requestReload();
+    }
+
+    /// <summary>Stores the links, re-indexes the document and redraws the chips.</summary>
+    private async Task CommitPeopleAsync()
+    {
+        _services.Documents.SetPeople(_document.Id, _people);
+        RebuildPersonChips();
+        OnPropertyChanged(nameof(PersonSuggestions));
+        OnPropertyChanged(nameof(FacilityOptions));
+        await _services.Indexer.IndexAsync(_document.Id, CancellationToken.None);
+        _requestReload();
+    }
+
+    /// <summary>Stores the tags, re-indexes the document and redraws the chips.</summary>
+    private async Task CommitTagsAsync()
+    {
+        _services.Documents.SetTags(_document.Id, _tagNames);
+        RebuildTagChips();
+        OnPropertyChanged(nameof(TagSuggestions));
+        await _services.Indexer.IndexAsync(_document.Id, CancellationToken.None);
+        _requestReload();
+    }
+
+    /// <summary>Stores a corrected page text and re-indexes the document.</summary>
+    internal async Task SavePageTextAsync(int pageNumber, string text)
+    {
+        _services.Documents.SetPageText(_document.Id, pageNumber, text);
+        await _services.Indexer.IndexAsync(_document.Id, CancellationToken.None);
     }
 
     private void RebuildPersonChips()

@@ -92,6 +92,8 @@ public sealed partial class DocumentPreviewPageViewModel : ObservableObject
     /// </summary>
     public bool IsLowConfidence => Confidence is < 70;
 
+    public bool HasConfidence => Confidence is not null;
+
     /// <summary>
     /// Falls back to an empty string rather than null, so pages without a confidence value still
     /// give a bindable string.

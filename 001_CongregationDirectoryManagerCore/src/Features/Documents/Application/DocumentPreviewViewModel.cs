@@ -503,6 +503,53 @@ public sealed partial class DocumentPreviewViewModel : ObservableObject, IDispos
         PendingRender = RunRenderLoopAsync();
     }
 
+    /// <summary>
+    /// The single render worker: loads the real page sizes once, then, after the pending debounce,
+    /// drops renditions outside the window and fills the next needed page (or thumbnail) one at a
+    /// time until the batch settles or a newer request restarts it.
+    /// </summary>
+    private async Task RunRenderLoopAsync()
+    {
+        try
+        {
+            if (!_sizesLoaded)
+            {
+                _sizesLoaded = true;
+                var sizes = await _renderer.GetPageSizesAsync(_document, _cts.Token);
+                for (var i = 0; i < sizes.Count && i < Pages.Count; i++)
+                {
+                    Pages[i].Size = sizes[i];
+                }
+                ApplyLayout();
+            }
+
+            while (_renderRequested && !_cts.IsCancellationRequested)
+            {
+                var delay = _pendingDelay;
+                _renderRequested = false;
+                _pendingDelay = TimeSpan.Zero;
+                if (delay > TimeSpan.Zero)
+                {
+                    await Task.Delay(delay, _cts.Token);
+                }
+                EvictOutsideWindow();
+                while (!_renderRequested && !_cts.IsCancellationRequested && NextRenderItem() is { } item)
+                {
+                    var bytes = await _renderer.RenderPageAsync(_document, item.Page.PageNumber, item.PixelWidth, _cts.Token);
+                    ApplyRender(item, bytes);
+                }
+            }
+        }
+        catch (OperationCanceledException)
+        {
+            // Disposed while rendering: nothing is left to update.
+        }
+        finally
+        {
+            _renderLoopRunning = false;
+        }
+    }
+
     private void EvictOutsideWindow()
     {
         var (first, last) = RenderWindow();

@@ -206,6 +206,67 @@ public sealed partial class DocumentProcessingQueue : IDocumentProcessingQueue, 
         }
     }
 
+    /// <summary>Ids queued and not yet started; the one in flight is not counted. Call under _gate.</summary>
+    private int WaitingCount() => _queued.Count - (_currentId is { } id && _queued.Contains(id) ? 1 : 0);
+
+    /// <summary>
+    /// The single consumer: takes ids in order, skips those cancelled while waiting, runs each under
+    /// its own token linked to the lifetime, and raises Idle when nothing is left.
+    /// </summary>
+    private async Task ConsumeAsync(CancellationToken lifetime)
+    {
+        try
+        {
+            await foreach (int id in _channel.Reader.ReadAllAsync(lifetime))
+            {
+                CancellationTokenSource itemCts;
+                lock (_gate)
+                {
+                    if (!_queued.Contains(id)) continue;
+                    _currentId = id;
+                    itemCts = _currentItemCts = CancellationTokenSource.CreateLinkedTokenSource(lifetime);
+                }
+
+                try
+                {
+                    await _processor.ProcessAsync(id, _fanOut, itemCts.Token).ConfigureAwait(false);
+                }
+                catch (Exception) when (!lifetime.IsCancellationRequested)
+                {
+                    // The processor stores its own failures; anything else must not stop the queue.
+                }
+                finally
+                {
+                    lock (_gate)
+                    {
+                        _queued.Remove(id);
+                        _currentId = null;
+                        _currentItemCts = null;
+                    }
+                    itemCts.Dispose();
+                }
+
+                bool idle;
+                lock (_gate) { idle = _queued.Count == 0; }
+                if (idle) RaiseIdle();
+            }
+        }
+        catch (OperationCanceledException) when (lifetime.IsCancellationRequested)
+        {
+        }
+    }
+
+    public async ValueTask DisposeAsync()
+    {
+        Shutdown();
+        if (_consumerTask is { } consumer)
+        {
+            try { await consumer.WaitAsync(TimeSpan.FromSeconds(5)).ConfigureAwait(false); }
+            catch { /* consumer cancellation/faults must not escape teardown */ }
+        }
+        _lifetime.Dispose();
+    }
+
     // Block-and-join shutdown; Application-layer teardown awaits, see
     // DisposeAsync. Complete the channel, cancel the lifetime token (aborts the
     // in-flight item and the consumer), let the consumer drain and exit, then

@@ -50,6 +50,59 @@ public sealed partial class DocumentProcessor : IDocumentProcessor
         _indexer = indexer;
     }
 
+    /// <summary>
+    /// Marks the document running, extracts (or OCRs) its pages off the caller's thread, stores the
+    /// pages and a first-page thumbnail, drops an original that is not kept, and re-indexes it. A
+    /// failure is stored on the document; a cancelled run leaves it pending for the next start.
+    /// </summary>
+    public async Task ProcessAsync(int id, IProgress<ProcessingEvent> progress, CancellationToken ct)
+    {
+        ArgumentNullException.ThrowIfNull(progress);
+        Document? document = _documents.Get(id);
+        if (document is null || document.IsDeleted)
+        {
+            return;
+        }
+
+        string path = _fileStore.OriginalPath(id, document.Extension);
+        _documents.MarkRunning(id);
+        progress.Report(Event(ProcessingEventKind.Started, document, 0, document.PageCount));
+        try
+        {
+            var (pages, confidence) = await Task.Run(() => ExtractPages(document, path, progress, ct), ct);
+            byte[]? thumbnail = await Task.Run(() => CreateThumbnail(document, path, ct), ct);
+            if (thumbnail is not null)
+            {
+                await _fileStore.SaveThumbnailAsync(id, thumbnail, ct);
+            }
+            _documents.CompleteProcessing(id, pages, confidence);
+            if (!document.HasOriginal)
+            {
+                _fileStore.DeleteOriginal(id, document.Extension);
+            }
+            await _indexer.IndexAsync(id, CancellationToken.None);
+            progress.Report(Event(ProcessingEventKind.Completed, document, pages.Count, pages.Count));
+        }
+        catch (OperationCanceledException) when (ct.IsCancellationRequested)
+        {
+            _documents.RequestProcessing(id, document.ForceOcr);
+            progress.Report(Event(ProcessingEventKind.Cancelled, document, 0, 0));
+        }
+        catch (Exception ex)
+        {
+            _documents.FailProcessing(id, ex.Message);
+            progress.Report(Event(ProcessingEventKind.Failed, document, 0, 0, ex.Message));
+        }
+    }
+
+    /// <summary>A PDF's first page or an image, scaled to the thumbnail width; other kinds have none.</summary>
+    private byte[]? CreateThumbnail(Document document, string path, CancellationToken ct) => document.Kind switch
+    {
+        DocumentKind.Pdf => _thumbnailer.CreatePng(_rasterizer.RenderPagePng(path, 0, ThumbnailDpi, grayscale: false, ct), ThumbnailMaxWidth),
+        DocumentKind.Image => _thumbnailer.CreatePngFromImageFile(path, ThumbnailMaxWidth),
+        _ => null,
+    };
+
     private (IReadOnlyList<ProcessedPage> Pages, int? Confidence) ExtractPages(
         Document document, string path, IProgress<ProcessingEvent>? progress, CancellationToken ct)
     {
@@ -87,7 +140,7 @@ public sealed partial class DocumentProcessor : IDocumentProcessor
             {
                 // The renderer takes the zero-based index i; ProcessedPage stores the one-based
                 // pageNumber.
-                byte[] png = _rasterizer.RenderPagePng(path, i, OcrDpi, striped: true, ct);
+                byte[] png = _rasterizer.RenderPagePng(path, i, OcrDpi, grayscale: true, ct);
                 OcrPageResult ocr = _ocrEngine.Recognize(png, ct);
                 // Only OCR'd pages add a confidence, so text-layer pages do not lift or lower the
                 // document mean.

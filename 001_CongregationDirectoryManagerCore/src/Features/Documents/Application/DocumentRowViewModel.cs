@@ -102,6 +102,7 @@ public sealed partial class DocumentRowViewModel : ObservableObject
     /// A fixed day.month.year pattern, independent of the UI culture.
     /// </summary>
     public string DateText => DocumentDate?.ToString("dd.MM.yyyy") ?? "";
+    public bool HasDate => DocumentDate.HasValue;
     public bool HasMultipleUnits => PageCount > 1;
     public string UnitCountText => HasMultipleUnits
         ? $"{PageCount} {DocumentKindDisplay.UnitShort(Kind)}"

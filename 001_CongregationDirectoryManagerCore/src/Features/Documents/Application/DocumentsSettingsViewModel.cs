@@ -146,7 +146,7 @@ public sealed partial class DocumentsSettingsViewModel : ObservableObject
     {
         // Archived documents are included so the count matches the files that take up space in the
         // store.
-        int total = _documents.List(new DocumentListQuery(IncludeArchived: true)).Count;
+        int total = _documents.List(new DocumentListQuery(IncludeDeleted: true)).Count;
         StorageText = string.Format(Strings.DocumentsStorageFormat, total, FormatSize(_fileStore.TotalSizeBytes()));
 
         SearchIndexStatus index = _searchIndex.Status;

@@ -115,9 +115,9 @@ public sealed partial class LinkedDocumentsViewModel : ObservableObject, IDocume
     private void LoadRows() {
         var keepId = SelectedRow?.Id;
         var docs = (_target is { IsFacility: true } fa
-            ? _documents.List(new DocumentListQuery(FacilityId: fa.Id))
-            : _target is { Kind: LinkTargetKind.Publisher } p ? _documents.List(new DocumentListQuery(PublisherId: p.Id))
-            : _target is { } o ? _documents.List(new DocumentListQuery(OutsiderId: o.Id))
+            ? _documents.List(new DocumentListQuery(LinkedFacilityId: fa.Id))
+            : _target is { Kind: LinkTargetKind.Publisher } p ? _documents.List(new DocumentListQuery(LinkedPublisherId: p.Id))
+            : _target is { } o ? _documents.List(new DocumentListQuery(LinkedOutsiderId: o.Id))
             : Array.Empty<Document>());
         // The flag stays set until the finally block, so an exception while building rows cannot
         // leave it stuck.
@@ -129,7 +129,7 @@ public sealed partial class LinkedDocumentsViewModel : ObservableObject, IDocume
             // it.
             SelectedRow = null;   // re-asserted below
             Rows.Clear();
-            foreach (var doc in docs) Rows.Add(new DocumentRowViewModel(doc, thumbnailPath: ThumbnailFor(doc.Id)));
+            foreach (var doc in docs) Rows.Add(new DocumentRowViewModel(doc, hit: null, thumbnailPath: ThumbnailFor(doc.Id)));
             // The previous document stays selected only if it is still listed, else the first row
             // is chosen; with no rows this is null and the detail is dropped below.
             SelectedRow = Rows.FirstOrDefault(r => r.Id == keepId) ?? Rows.FirstOrDefault();
@@ -181,7 +181,7 @@ public sealed partial class LinkedDocumentsViewModel : ObservableObject, IDocume
         var reusable = _lastPreview is { } lp && lp.DocumentId == value.Id ? lp : null;
         // Link changes made from the card reload the rows, so the list and count stay in step with
         // the subject.
-        var detail = new DocumentDetailViewModel(document, [], _detailServices, onLinksChanged: LoadRows, null, preview: reusable, mode: DocumentDetailMode.ReadOnly);
+        var detail = new DocumentDetailViewModel(document, [], _detailServices, requestReload: LoadRows, null, preview: reusable, mode: DocumentDetailMode.ReadOnly);
         // When a new preview was built, the old one has no owner left and is disposed here; a
         // reused preview is the same instance and is kept.
         if (!ReferenceEquals(detail.Preview, _lastPreview))

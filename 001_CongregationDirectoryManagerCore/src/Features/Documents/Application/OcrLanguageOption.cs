@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using CongregationDirectoryManager.Core.Features.Documents.Data;
 using CongregationDirectoryManager.Core.Features.Documents.Domain;
 using CongregationDirectoryManager.Core.Localization;
 using CongregationDirectoryManager.Core.Shared;

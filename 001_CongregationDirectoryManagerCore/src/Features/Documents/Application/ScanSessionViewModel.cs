@@ -81,6 +81,56 @@ public sealed partial class ScanSessionViewModel : ObservableObject
     [NotifyPropertyChangedFor(nameof(HasError))]
     private string? _errorText;
 
+    /// <summary>Acquires one page from the scanner and appends it; a scanner error is shown and reported.</summary>
+    [RelayCommand(CanExecute = nameof(CanScan))]
+    private async Task ScanPageAsync()
+    {
+        ErrorText = null;
+        IsScanning = true;
+        try
+        {
+            var path = await _scanner.ScanPageAsync(CancellationToken.None);
+            // A null path is a scan the user cancelled in the device dialog: nothing is added.
+            if (path is not null)
+            {
+                Pages.Add(new ScannedPageViewModel(path, Pages.Count + 1));
+            }
+        }
+        catch (ScannerUnavailableException ex)
+        {
+            ErrorText = ex.Message;
+            _statusReporter.Report(StatusSeverity.Error, ex.Message);
+        }
+        finally
+        {
+            IsScanning = false;
+        }
+    }
+
+    /// <summary>Merges the pages into one PDF, drops the page files and hands the PDF to <see cref="Completed"/>.</summary>
+    [RelayCommand(CanExecute = nameof(CanFinish))]
+    private async Task FinishAsync()
+    {
+        var output = BuildOutputPath();
+        IsScanning = true;
+        try
+        {
+            await _assembler.AssembleAsync(Pages.Select(p => p.Path).ToList(), output, CancellationToken.None);
+        }
+        catch (Exception ex) when (ex is IOException or InvalidOperationException)
+        {
+            ErrorText = ex.Message;
+            return;
+        }
+        finally
+        {
+            IsScanning = false;
+        }
+
+        DeletePages();
+        Completed?.Invoke(output);
+    }
+
     [RelayCommand(CanExecute = nameof(CanRemoveLast))]
     private void RemoveLast()
     {

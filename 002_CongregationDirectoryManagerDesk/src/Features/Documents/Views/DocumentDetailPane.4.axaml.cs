@@ -15,11 +15,6 @@ namespace CongregationDirectoryManager.Desktop.Features.Documents.Views;
 public partial class DocumentDetailPane : UserControl
 {
     /// <summary>
-    /// Initializes a new instance of the <see cref="DocumentDetailPane"/> class.
-    /// </summary>
-    public DocumentDetailPane() => AvaloniaXamlLoader.Load(this);
-
-    /// <summary>
     /// Builds the card for one document unit: heading, source and confidence labels,
     /// hit count, highlighted snippet text and the inline text editor.
     /// </summary>

@@ -152,7 +152,7 @@ internal sealed class DocumentPreviewHost : IDisposable
 
         // content resized, no user scroll → restore the captured anchor (rendering pages shift their pages around)
         if (e.ExtentDelta != default(Vector) && e.OffsetDelta == default(Vector) && _anchor is { } anchor
-            && _preview.Layout == DocumentPreviewLayout.ContinuousScroll)
+            && _preview.Layout == DocumentPreviewLayout.Continuous)
         {
             RestoreAnchor(anchor);
         }

@@ -72,9 +72,9 @@ public partial class DocumentsView : UserControl
         var chip = new ToggleButton();
         chip.Classes.Add("filter-toggle");
         chip.Classes.Add("doc-tag-chip");
-        // Two-way, so toggling the chip writes back to the item's IsSelected, not just the button
+        // Two-way, so toggling the chip writes back to the item's IsOn, not just the button
         // state.
-        chip.Bind(ToggleButton.IsCheckedProperty, new Binding("IsSelected") { Mode = BindingMode.TwoWay });
+        chip.Bind(ToggleButton.IsCheckedProperty, new Binding("IsOn") { Mode = BindingMode.TwoWay });
 
         var content = new StackPanel
         {

@@ -222,7 +222,7 @@ public partial class DocumentsView : UserControl
                             [Grid.ColumnProperty] = 0,
                             Classes = { "search" },
                             [!TextBox.TextProperty] = new Binding("SearchText") { Mode = BindingMode.TwoWay },
-                            PlaceholderText = Strings.DocumentsSearchPlaceholder,
+                            Watermark = Strings.DocumentsSearchPlaceholder,
                             [ToolTip.TipProperty] = Strings.DocumentsSearchTooltip,
                         },
                         helpButton,
@@ -258,7 +258,7 @@ public partial class DocumentsView : UserControl
                                 new ItemsControl
                                 {
                                     [!ItemsControl.ItemsSourceProperty] = new Binding("SearchHelpRows"),
-                                    ItemTemplate = new FuncDataTemplate<SearchSyntaxHelpRow>((_, _) => BuildSearchHelpRow()),
+                                    ItemTemplate = new FuncDataTemplate<SearchSyntaxHelpRow>((_, _) => BuildHelpRow()),
                                 },
                             },
                         },
@@ -354,8 +354,8 @@ public partial class DocumentsView : UserControl
                     [Grid.ColumnProperty] = 1,
                     [!ItemsControl.ItemsSourceProperty] = new Binding("TagFilters"),
                     [!IsVisibleProperty] = new Binding("HasTags"),
-                    ItemsPanel = new FuncTemplate<Panel?>(BuildTagFilterPanel),
-                    ItemTemplate = new FuncDataTemplate<TagFilterViewModel>((_, _) => BuildTagFilterItem()),
+                    ItemsPanel = new FuncTemplate<Panel?>(BuildTagPanel),
+                    ItemTemplate = new FuncDataTemplate<TagFilterViewModel>((_, _) => BuildTagChip()),
                 },
                 new TextBlock
                 {
@@ -379,7 +379,7 @@ public partial class DocumentsView : UserControl
                             [!AutoCompleteBox.ItemsSourceProperty] = new Binding("People"),
                             [!AutoCompleteBox.SelectedItemProperty] = new Binding("SelectedPerson") { Mode = BindingMode.TwoWay },
                             [!AutoCompleteBox.TextProperty] = new Binding("PersonFilterText") { Mode = BindingMode.TwoWay },
-                            PlaceholderText = Strings.DocumentsPersonFilterAny,
+                            Watermark = Strings.DocumentsPersonFilterAny,
                             [ToolTip.TipProperty] = Strings.DocumentsPersonFilterTooltip,
                         },
                         new Button
@@ -410,7 +410,7 @@ public partial class DocumentsView : UserControl
                     [!SelectingItemsControl.SelectedItemProperty] = new Binding("SelectedFacility") { Mode = BindingMode.TwoWay },
                     [!IsVisibleProperty] = new Binding("HasFacilities"),
                     [ToolTip.TipProperty] = Strings.DocumentFacilityFilterTooltip,
-                    ItemTemplate = new FuncDataTemplate<LinkTargetOption>((_, _) => BuildFacilityOption()),
+                    ItemTemplate = new FuncDataTemplate<LinkTargetOption>((_, _) => BuildTextBlock("DisplayName")),
                 },
                 new TextBlock
                 {
@@ -427,7 +427,7 @@ public partial class DocumentsView : UserControl
                     [!ItemsControl.ItemsSourceProperty] = new Binding("KindOptions"),
                     [!SelectingItemsControl.SelectedItemProperty] = new Binding("SelectedKind") { Mode = BindingMode.TwoWay },
                     [ToolTip.TipProperty] = Strings.DocumentsKindFilterTooltip,
-                    ItemTemplate = new FuncDataTemplate<DocumentKindOption>((_, _) => BuildKindOption()),
+                    ItemTemplate = new FuncDataTemplate<DocumentKindOption>((_, _) => BuildTextBlock("Label")),
                 },
                 new TextBlock
                 {
@@ -539,7 +539,7 @@ public partial class DocumentsView : UserControl
                     [!ItemsControl.ItemsSourceProperty] = new Binding("SortOptions"),
                     [!SelectingItemsControl.SelectedItemProperty] = new Binding("SelectedSort") { Mode = BindingMode.TwoWay },
                     [ToolTip.TipProperty] = Strings.DocumentsSortTooltip,
-                    ItemTemplate = new FuncDataTemplate<DocumentSortOption>((_, _) => BuildSortOption()),
+                    ItemTemplate = new FuncDataTemplate<DocumentSortOption>((_, _) => BuildTextBlock("Label")),
                 },
                 new Button
                 {

@@ -30,7 +30,7 @@ public sealed class OpenDocumentExtractor : IDocumentTextExtractor
         {
             "ods" => ExtractSpreadsheet(content),
             "odp" => ExtractPresentation(content, ct),
-            _ => [new ExtractedUnit(PageNumber: 1, Label: null, string.Join('\n', ParagraphTexts(content.Root)))],
+            _ => [new ExtractedUnit(Number: 1, Label: null, string.Join('\n', ParagraphTexts(content.Root)))],
         };
     }
 

@@ -1,4 +1,3 @@
-using System.Runtime.Versioning;
 using CongregationDirectoryManager.Core.Features.Documents.Application;
 using CongregationDirectoryManager.Core.Features.Documents.Domain;
 using CongregationDirectoryManager.Core.Features.Documents.Infrastructure.Storage;
@@ -12,7 +11,6 @@ namespace CongregationDirectoryManager.Core.Features.Documents.Infrastructure.Im
 /// directly via Skia; everything that touches a file runs on a background thread so the UI stays
 /// responsive, and every failure degrades to a null/empty result rather than throwing.
 /// </summary>
-[SupportedOSPlatform("windows")]
 public sealed class DocumentPageRenderer : IDocumentPageRenderer
 {
     private const int StoredThumbnailMaxWidth = 240;

@@ -1,4 +1,3 @@
-using System.Runtime.Versioning;
 using CongregationDirectoryManager.Core.Features.Documents.Domain;
 using SkiaSharp;
 
@@ -8,7 +7,6 @@ namespace CongregationDirectoryManager.Core.Features.Documents.Infrastructure.Im
 /// <see cref="IThumbnailer"/> using SkiaSharp: decode → scale only when wider than <c>maxWidth</c>
 /// (linear resample, aspect preserved; never upscales) → encode PNG.
 /// </summary>
-[SupportedOSPlatform("windows")]
 public sealed class SkiaThumbnailer : IThumbnailer
 {
     public byte[] CreatePng(byte[] sourcePng, int maxWidth)
@@ -43,7 +41,7 @@ public sealed class SkiaThumbnailer : IThumbnailer
         var scaledHeight = (int)Math.Round(source.Height * (double)maxWidth / source.Width);
         using var resized = source.Resize(
             new SKImageInfo(maxWidth, Math.Max(1, scaledHeight)),
-            new SKSamplingOptions(SKFilterMode.Linear, SKMipmapMode.None));
+            SKFilterQuality.Medium);
         // If Resize returns null, the unscaled source is encoded instead of failing.
         return EncodePng(resized ?? source);
     }

@@ -1,4 +1,3 @@
-using System.Runtime.Versioning;
 using CongregationDirectoryManager.Core.Features.Documents.Domain;
 using PDFtoImage;
 using SkiaSharp;
@@ -6,12 +5,11 @@ using SkiaSharp;
 namespace CongregationDirectoryManager.Core.Features.Documents.Infrastructure.Pdf;
 
 /// <summary>
-/// Renders PDF pages to PNG with PDFium (PDFtoImage / sc-pdfium-win-x64), which is Windows-only.
+/// Renders PDF pages to PNG with PDFium (PDFtoImage).
 /// </summary>
 /// <remarks>
 /// PDFium is not reentrant, so rendering is guarded by a semaphore.
 /// </remarks>
-[SupportedOSPlatform("windows")]
 public sealed class PdfiumRasterizer : IPdfRasterizer, IDisposable
 {
     /// <summary>

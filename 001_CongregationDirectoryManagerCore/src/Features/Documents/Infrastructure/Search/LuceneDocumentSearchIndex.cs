@@ -10,6 +10,7 @@ using Lucene.Net.Search.Similarities;
 using Lucene.Net.Store;
 using Lucene.Net.Util;
 using Directory = System.IO.Directory;
+using Document = Lucene.Net.Documents.Document;
 
 namespace CongregationDirectoryManager.Core.Features.Documents.Infrastructure.Search;
 
@@ -62,6 +63,32 @@ public sealed class LuceneDocumentSearchIndex : IDocumentIndexer, IDocumentSearc
     }
 
     internal void ReleaseSearcher(IndexSearcher searcher) => _searcherManager?.Release(searcher);
+
+    public Task InitializeAsync(CancellationToken cancellationToken) =>
+        WithWriteGateAsync(() => OpenCore(cancellationToken), cancellationToken);
+
+    public Task RebuildAsync(IProgress<int> percent, CancellationToken cancellationToken) =>
+        WithWriteGateAsync(() => RebuildCore(percent, cancellationToken), cancellationToken);
+
+    public Task IndexAsync(int documentId, CancellationToken cancellationToken) =>
+        WithWriteGateAsync(() => IndexCore(documentId), cancellationToken);
+
+    public Task RemoveAsync(int documentId, CancellationToken cancellationToken) =>
+        WithWriteGateAsync(() => RemoveCore(documentId), cancellationToken);
+
+    /// <summary>Runs one index change at a time, off the caller's thread.</summary>
+    private async Task WithWriteGateAsync(Action work, CancellationToken cancellationToken)
+    {
+        await _writeGate.WaitAsync(cancellationToken).ConfigureAwait(false);
+        try
+        {
+            await Task.Run(work, cancellationToken).ConfigureAwait(false);
+        }
+        finally
+        {
+            _writeGate.Release();
+        }
+    }
 
     private void OpenCore(CancellationToken cancellationToken)
     {
