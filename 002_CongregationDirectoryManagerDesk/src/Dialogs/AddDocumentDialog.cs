@@ -32,7 +32,7 @@ internal static class AddDocumentDialog
     {
         // The result lands in the completion source so the caller awaits
         // either way.
-        return WindowDialogService.ShowOverlayAsync(owner, onClose: null, tcs =>
+        return WindowDialogService.ShowOverlayAsync<IReadOnlyList<NewDocument>?>(owner, null, tcs =>
         {
             var view = new StackPanel { Spacing = 8 };
             // Every relative binding inside the scrolling body resolves against this view model
@@ -245,7 +245,7 @@ internal static class AddDocumentDialog
             var titleBox = new TextBox
             {
                 Classes = { "cd-input", "doc-file-title" },
-                PlaceholderText = Strings.DocumentAddTitlePlaceholder,
+                Watermark = Strings.DocumentAddTitlePlaceholder,
                 VerticalAlignment = VerticalAlignment.Center,
             };
             titleBox[!TextBox.TextProperty] = new Binding(nameof(AddDocumentFileViewModel.Title))
@@ -366,7 +366,7 @@ internal static class AddDocumentDialog
         var tagInput = new AutoCompleteBox
         {
             Classes = { "cd-input", "doc-tag-input" },
-            PlaceholderText = Strings.DocumentTagAddPlaceholder,
+            Watermark = Strings.DocumentTagAddPlaceholder,
             MinimumPrefixLength = 0,
             FilterMode = AutoCompleteFilterMode.ContainsOrdinal,
         };
@@ -422,7 +422,7 @@ internal static class AddDocumentDialog
         var picker = new PersonPickerBox
         {
             Classes = { "cd-input", "doc-person-input" },
-            PlaceholderText = Strings.DocumentPersonAddPlaceholder,
+            Watermark = Strings.DocumentPersonAddPlaceholder,
         };
         picker[!AutoCompleteBox.ItemsSourceProperty] = new Binding(nameof(AddDocumentViewModel.PersonSuggestions));
         picker[!PersonPickerBox.SelectedItemProperty] = new Binding(nameof(AddDocumentViewModel.NewPerson))

@@ -82,6 +82,7 @@ public sealed partial class DocumentsViewModel : ObservableObject, IDocumentList
 
         // Progress posts to the context this page was built on, so rows change on the UI thread.
         _queueSubscription = queue.Subscribe(new Progress<ProcessingEvent>(OnProcessingEvent));
+        Reload();
     }
 
     /// <summary>"1 dokument", "2 dokumenty", "5 dokumentów".</summary>
