@@ -458,7 +458,7 @@ public sealed partial class DocumentsViewModel : ObservableObject, IDocumentList
         foreach (var row in rows) Rows.Add(row);
         BuildTree();
         SelectedRow = Rows.FirstOrDefault(r => r.Id == keepId);
-        if (SelectedRow is null) SelectedDocument = null;
+        if (SelectedRow is null) DropDetail();
 
         var problem = _searchIndex.Status.Problem;
         NoticeMessage = problem ?? "";
@@ -529,6 +529,12 @@ public sealed partial class DocumentsViewModel : ObservableObject, IDocumentList
         }
     }
 
+    private void DropDetail()
+    {
+        SelectedDocument?.Preview?.Dispose();
+        SelectedDocument = null;
+    }
+
     partial void OnSelectedTreeNodeChanged(object? value)
     {
         if (value is DocumentTreeLeafViewModel leaf) SelectedRow = leaf.Document;
@@ -538,18 +544,20 @@ public sealed partial class DocumentsViewModel : ObservableObject, IDocumentList
     {
         if (value is null)
         {
-            if (!_reloading) SelectedDocument = null;
+            if (!_reloading) DropDetail();
             return;
         }
         var document = _documents.Get(value.Id);
         if (document is null)
         {
-            SelectedDocument = null;
+            DropDetail();
             return;
         }
         var search = IsSearching ? new DocumentSearchContext(_search.CreateHighlighter(SearchText), value.BestUnit) : null;
-        var detail = new DocumentDetailViewModel(document, _linkOptions, _detailServices, Reload, search,
-            SelectedDocument?.Id == value.Id ? SelectedDocument.Preview : null);
+        var shared = SelectedDocument?.Id == value.Id ? SelectedDocument.Preview : null;
+        // A preview of another document has no owner left once the detail is replaced.
+        if (shared is null) SelectedDocument?.Preview?.Dispose();
+        var detail = new DocumentDetailViewModel(document, _linkOptions, _detailServices, Reload, search, shared);
         detail.RequeueRequested += (_, id) => _queue.Enqueue(id);
         SelectedDocument = detail;
     }
