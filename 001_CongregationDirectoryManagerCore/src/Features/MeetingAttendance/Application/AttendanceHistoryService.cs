@@ -4,10 +4,10 @@ namespace CongregationDirectoryManager.Core.Features.MeetingAttendance.Applicati
 
 public sealed record AttendanceMonthOption(int Ordinal, string Label);
 public sealed record MeetingSlot(int Id, DateTime MeetingDate, MeetingType MeetingType, int OnSiteCount,
-                          int OnlineCount, bool IsCancelled, bool HasData)
+                          int OnlineCount, bool IsCancelled, bool IsRecorded)
 {
     /// <summary>
-    /// Ignores IsCancelled and HasData: 40 on-site plus 12 online always gives 52.
+    /// Ignores IsCancelled and IsRecorded: 40 on-site plus 12 online always gives 52.
     /// </summary>
     public int Total => OnSiteCount + OnlineCount;
 }

@@ -109,6 +109,40 @@ public sealed partial class ManualMeetingTotalsViewModel : ObservableObject
         LastAutoCommitTask = SafeCommitAsync();
     }
 
+    /// <summary>
+    /// Saves the pair as the month's override (both blank deletes it). Invalid text is not saved;
+    /// failures go to the status bar.
+    /// </summary>
+    private async Task SafeCommitAsync()
+    {
+        if (!TryParseCount(CountText, out var count) || !TryParseCount(TotalText, out var total))
+        {
+            _statusReporter.Report(StatusSeverity.Warning, "Wpisz liczbę całkowitą nie mniejszą niż 0.");
+            return;
+        }
+
+        string committedCount = CountText, committedTotal = TotalText;
+        try
+        {
+            if (count is null && total is null)
+            {
+                await _service.DeleteMonthlyOverrideAsync(_year, MeetingType, _serviceMonthOrdinal);
+            }
+            else
+            {
+                await _service.UpsertMonthlyOverrideAsync(new MonthlyOverrideEditData(
+                    _year, MeetingType, _serviceMonthOrdinal, count ?? 0, total ?? 0));
+            }
+
+            _baselineCount = committedCount;
+            _baselineTotal = committedTotal;
+        }
+        catch (Exception ex)
+        {
+            _statusReporter.Report(StatusSeverity.Error, ex.Message);
+        }
+    }
+
     private bool IsDirty()
     {
         return !string.Equals(CountText, _baselineCount, StringComparison.Ordinal)

@@ -45,7 +45,7 @@ public static class S88DocumentWriter
     /// </summary>
     private static S88Document CreateAndPopulate(S88ExportModel model)
     {
-        S88Document document = S88Document.Create(S88FormVersion.FormVersion1);
+        S88Document document = S88Document.Create(S88FormVersion.Current);
 
         // Column 1 is the previous year; blank it entirely when there is no prior-year data.
         if (model.PreviousYear is { } previousYear)

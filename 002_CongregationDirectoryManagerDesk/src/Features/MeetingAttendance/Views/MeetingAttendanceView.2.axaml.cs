@@ -4,6 +4,7 @@ namespace CongregationDirectoryManager.Desktop.Features.MeetingAttendance.Views
     using global::Avalonia.Controls;
     using global::Avalonia.Controls.Templates;
     using global::Avalonia.Data;
+    using global::Avalonia.Input;
     using global::Avalonia.Layout;
     using global::CongregationDirectoryManager.Core.Features.MeetingAttendance.Application;
     using global::CongregationDirectoryManager.Core.Localization;

@@ -9,14 +9,9 @@ namespace CongregationDirectoryManager.Desktop.Features.MeetingAttendance.Views;
 
 public partial class MeetingAttendanceView : UserControl
 {
-    public MeetingAttendanceView()
-    {
-        InitializeComponent();
-    }
-
     /// <summary>
     /// Bindings are path-only, so they resolve against the card's DataContext, which must expose
-    /// Title, Average, NumberOfMeetings and TotalAttendance.
+    /// Title, AverageDisplay, CountText and TotalText (a ManualMeetingTotalsViewModel).
     /// </summary>
     private static Control BuildMeetingCard()
     {
@@ -54,8 +49,8 @@ public partial class MeetingAttendanceView : UserControl
         var average = new TextBlock();
         Grid.SetColumn(average, 1);
         average.Classes.Add("att-card-stat");
-        // StringFormat shapes only the displayed text of Average.
-        average.Bind(TextBlock.TextProperty, new Binding("Average")
+        // StringFormat shapes only the displayed text of AverageDisplay.
+        average.Bind(TextBlock.TextProperty, new Binding("AverageDisplay")
         {
             StringFormat = Strings.MeetingAverageFormat
         });
@@ -74,8 +69,8 @@ public partial class MeetingAttendanceView : UserControl
             HorizontalAlignment = HorizontalAlignment.Left
         };
         meetingsInput.Classes.Add("cd-input");
-        // TwoWay writes each edit back to the bound NumberOfMeetings property.
-        meetingsInput.Bind(TextBox.TextProperty, new Binding("NumberOfMeetings")
+        // TwoWay writes each edit back to the bound CountText property.
+        meetingsInput.Bind(TextBox.TextProperty, new Binding("CountText")
         {
             Mode = BindingMode.TwoWay
         });
@@ -96,7 +91,7 @@ public partial class MeetingAttendanceView : UserControl
             HorizontalAlignment = HorizontalAlignment.Left
         };
         attendanceInput.Classes.Add("cd-input");
-        attendanceInput.Bind(TextBox.TextProperty, new Binding("TotalAttendance")
+        attendanceInput.Bind(TextBox.TextProperty, new Binding("TotalText")
         {
             Mode = BindingMode.TwoWay
         });
@@ -104,4 +99,7 @@ public partial class MeetingAttendanceView : UserControl
 
         return card;
     }
+
+    /// <summary>The manual monthly-totals card shown instead of the meeting grid.</summary>
+    private static Control CreateSecondaryTemplateContent() => BuildMeetingCard();
 }

@@ -1,4 +1,5 @@
 using Avalonia.Controls;
+using Avalonia.Controls.Templates;
 
 namespace CongregationDirectoryManager.Desktop.Features.MeetingAttendance.Views;
 
@@ -11,5 +12,9 @@ public partial class MeetingAttendanceView : UserControl
     {
         // Must run first so controls declared in the markup exist.
         InitializeComponent();
+        MidweekGrid.ContentTemplate = WeekendGrid.ContentTemplate = CreateMeetingGridTemplate();
+        ManualMidweekCard.ContentTemplate = ManualWeekendCard.ContentTemplate = CreateSecondaryTemplate();
+        MidweekYearRows.ItemTemplate = WeekendYearRows.ItemTemplate =
+            new FuncDataTemplate(_ => true, (_, _) => BuildYearMonthRow());
     }
 }

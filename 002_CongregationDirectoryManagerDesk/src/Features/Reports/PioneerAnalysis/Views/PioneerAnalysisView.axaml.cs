@@ -63,7 +63,7 @@ public partial class PioneerAnalysisView : UserControl
 
         var monthPicker = new MonthPicker();
         Grid.SetColumn(monthPicker, 0);
-        monthPicker.Bind(MonthPicker.MonthTextProperty, new Binding("MonthText"));
+        monthPicker.Bind(MonthPicker.MonthTextProperty, new Binding("SelectedMonthDisplay"));
         monthPicker.Bind(MonthPicker.PreviousCommandProperty, new Binding("PreviousMonthCommand"));
         monthPicker.Bind(MonthPicker.NextCommandProperty, new Binding("NextMonthCommand"));
         monthPicker.Bind(MonthPicker.CanGoPreviousProperty, new Binding("CanGoPreviousMonth"));
@@ -78,7 +78,7 @@ public partial class PioneerAnalysisView : UserControl
             FontSize = 12,
         };
         Grid.SetColumn(summary, 1);
-        summary.Bind(TextBlock.TextProperty, new Binding("MonthSummary"));
+        summary.Bind(TextBlock.TextProperty, new Binding("WindowHint"));
         summary.Bind(TextBlock.ForegroundProperty, summary.GetResourceObservable("SystemControlForegroundBaseMediumHighBrush"));
         grid.Children.Add(summary);
 
@@ -120,7 +120,7 @@ public partial class PioneerAnalysisView : UserControl
         ToolTip.SetTip(paging, Strings.PioneerAnalysisPagingTooltip);
 
         var pagingEnabled = new CheckBox { Content = Strings.Paging };
-        pagingEnabled.Bind(ToggleButton.IsCheckedProperty, new Binding("IsPagingEnabled"));
+        pagingEnabled.Bind(ToggleButton.IsCheckedProperty, new Binding("PagingEnabled"));
         paging.Children.Add(pagingEnabled);
 
         var perPage = new TextBlock
@@ -140,7 +140,7 @@ public partial class PioneerAnalysisView : UserControl
             Increment = 1,
         };
         pageSize.Bind(NumericUpDown.ValueProperty, new Binding("PageSize"));
-        pageSize.Bind(InputElement.IsEnabledProperty, new Binding("IsPagingEnabled"));
+        pageSize.Bind(InputElement.IsEnabledProperty, new Binding("PagingEnabled"));
         paging.Children.Add(pageSize);
         grid.Children.Add(paging);
 
@@ -214,23 +214,23 @@ public partial class PioneerAnalysisView : UserControl
         DockPanel.SetDock(pager, Dock.Bottom);
         // The pager strip is shown only when there is more than one page, so a single page of
         // results shows no navigation.
-        pager.Bind(Visual.IsVisibleProperty, new Binding("Pager.HasMultiplePages"));
+        pager.Bind(Visual.IsVisibleProperty, new Binding("Paged.HasMultiplePages"));
 
         var previousPage = new Button { Content = CreateIcon(AppIcon.ChevronLeft) };
         previousPage.Classes.Add("gm-pager-btn");
         ToolTip.SetTip(previousPage, Strings.PreviousPage);
-        previousPage.Bind(Button.CommandProperty, new Binding("Pager.PreviousPageCommand"));
+        previousPage.Bind(Button.CommandProperty, new Binding("Paged.PreviousPageCommand"));
         pager.Children.Add(previousPage);
 
         var pageInfo = new TextBlock();
         pageInfo.Classes.Add("gm-pager-info");
-        pageInfo.Bind(TextBlock.TextProperty, new Binding("Pager.PageInfo"));
+        pageInfo.Bind(TextBlock.TextProperty, new Binding("Paged.PageInfo"));
         pager.Children.Add(pageInfo);
 
         var nextPage = new Button { Content = CreateIcon(AppIcon.ChevronRight) };
         nextPage.Classes.Add("gm-pager-btn");
         ToolTip.SetTip(nextPage, Strings.NextPage);
-        nextPage.Bind(Button.CommandProperty, new Binding("Pager.NextPageCommand"));
+        nextPage.Bind(Button.CommandProperty, new Binding("Paged.NextPageCommand"));
         pager.Children.Add(nextPage);
         table.Children.Add(pager);
 
@@ -244,7 +244,7 @@ public partial class PioneerAnalysisView : UserControl
         list.Classes.Add("pa-table");
         // Rows come from the pager's current page rather than the full list, so sorting and month
         // changes only appear here once the pager has refreshed.
-        list.Bind(ItemsControl.ItemsSourceProperty, new Binding("Pager.PageItems"));
+        list.Bind(ItemsControl.ItemsSourceProperty, new Binding("Paged.PageItems"));
         list.Bind(RowDoubleTapBehavior.CommandProperty, new Binding("OpenRowCommand"));
         // The template builds a fresh row layout for each item; the two ignored arguments are the
         // data item and the name scope, and BuildRowTemplate binds through its data context

@@ -197,7 +197,7 @@ public sealed partial class PioneerListBrowserViewModel : ObservableObject {
     /// Calendar year of the service month. Sep–Dec belong to the previous calendar year.
     /// </summary>
     private static int CalendarYearOf(ServiceMonthSelection selection) =>
-        selection.Month is ServiceMonth.Sep or ServiceMonth.Oct or ServiceMonth.Nov or ServiceMonth.Dec
+        selection.Month is ServiceMonth.September or ServiceMonth.October or ServiceMonth.November or ServiceMonth.December
             ? selection.ServiceYear - 1
             : selection.ServiceYear;
 }
