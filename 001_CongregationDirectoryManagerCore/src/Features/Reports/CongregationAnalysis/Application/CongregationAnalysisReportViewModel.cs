@@ -203,6 +203,32 @@ public sealed partial class CongregationAnalysisReportViewModel : ObservableObje
     }
 
     /// <summary>
+    /// Zapisuje analizę wybranej grupy (z celami pionierów) jako plik PDF wskazany przez użytkownika.
+    /// </summary>
+    [RelayCommand(CanExecute = nameof(HasSelectedGroup))]
+    private async Task GenerateGroupPdfAsync()
+    {
+        try
+        {
+            var group = _projection.BuildGroupFiles(_activeYear.ActiveYear, IncludeOutOfRangePioneers)
+                .FirstOrDefault(g => g.Number == SelectedGroup?.Number);
+            if (group is null)
+                return;
+            var path = await _dialogs.SaveFileAsync(
+                Strings.CongregationAnalysisGeneratePdfTooltip, group.File.FileBaseName + ".pdf", ".pdf", "PDF");
+            if (string.IsNullOrEmpty(path))
+                return;
+            await Task.Run(() => CoVisitPdfWriter.Write(path, group.File with { ShowPioneerGoals = true }, null));
+            _dialogs.OpenFile(path);
+        }
+        catch (Exception ex)
+        {
+            _status.Report(StatusSeverity.Error,
+                string.Format(Strings.CongregationAnalysisLoadErrorFormat, ex.Message));
+        }
+    }
+
+    /// <summary>
     /// Przelicza wszystkie grupy zboru dla aktywnego roku służbowego,
     /// zachowując wybraną grupę, jeśli nadal istnieje w nowym wyniku.
     /// </summary>
