@@ -1,9 +1,7 @@
 using Avalonia.Controls;
 using Avalonia.Layout;
 using Avalonia.Media;
-using CongregationDirectoryManager.Core.Application;
 using CongregationDirectoryManager.Core.Features.PublisherRecords.Domain;
-using CongregationDirectoryManager.Core.Features.PublisherRecords.Presentation;
 using CongregationDirectoryManager.Core.Localization;
 using CongregationDirectoryManager.Core.Shared;
 

@@ -61,7 +61,7 @@ public sealed class DbGroupManagementService : IGroupManagementService
                 g => g.OrderBy(c => c.Publisher!.DisplayName, NameCollation.Comparer)
                     .Select(c => new GroupMemberView(
                         c.PublisherId, c.Publisher!.IdentityHash,
-                        c.Publisher.DisplayName, c.Appointments, InactiveCard: false))
+                        c.Publisher.DisplayName, c.Appointments, IsInactive: false))
                     .ToList());
 
         var assignments = db.InactiveGroupAssignments.AsNoTracking()
@@ -79,7 +79,7 @@ public sealed class DbGroupManagementService : IGroupManagementService
                 g => g.Key,
                 g => g.Select(a => inactiveByPublisher[a.PublisherId] is var c
                         ? new GroupMemberView(c.PublisherId, c.Publisher!.IdentityHash,
-                            c.Publisher.DisplayName, c.Appointments, InactiveCard: true)
+                            c.Publisher.DisplayName, c.Appointments, IsInactive: true)
                         : null!)
                     .OrderBy(v => v.DisplayName, NameCollation.Comparer)
                     .ToList());
@@ -106,7 +106,7 @@ public sealed class DbGroupManagementService : IGroupManagementService
                         && !transferredIds.Contains(c.PublisherId))
             .OrderBy(c => c.Publisher!.DisplayName, NameCollation.Comparer)
             .Select(c => new GroupMemberView(c.PublisherId, c.Publisher!.IdentityHash,
-                c.Publisher.DisplayName, c.Appointments, InactiveCard: false))
+                c.Publisher.DisplayName, c.Appointments, IsInactive: false))
             .ToList();
 
         // assignedPublisherIds includes assignments pointing at any group of the year, so an
@@ -115,7 +115,7 @@ public sealed class DbGroupManagementService : IGroupManagementService
             .Where(c => !assignedPublisherIds.Contains(c.PublisherId))
             .OrderBy(c => c.Publisher.DisplayName, NameCollation.Comparer)
             .Select(c => new GroupMemberView(c.PublisherId, c.Publisher.IdentityHash,
-                c.Publisher.DisplayName, c.Appointments, InactiveCard: true))
+                c.Publisher.DisplayName, c.Appointments, IsInactive: true))
             .ToList();
 
         return new GroupManagementSnapshot(year, groupViews, ungrouped, inactiveUnassigned);
@@ -419,9 +419,9 @@ public sealed class DbGroupManagementService : IGroupManagementService
         db.SaveChanges();
         tx.Commit();
         return new GroupImportResult(sourceYear, targetYear,
-            GroupsImported: newGroups.Count, MembersImported: imported.Count,
+            GroupsCreated: newGroups.Count, MembersAssigned: imported.Count,
             MembersSkipped: skipped,
-            InactiveGroupAssignmentsImported: importedInactiveAssignments);
+            InactiveAssigned: importedInactiveAssignments);
     }
 
     private void SetRole(int groupId, int? publisherId, bool overseer)

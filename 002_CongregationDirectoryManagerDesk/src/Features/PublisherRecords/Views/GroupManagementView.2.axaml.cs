@@ -2,7 +2,6 @@ using System;
 using Avalonia;
 using Avalonia.Interactivity;
 using CongregationDirectoryManager.Core.Localization;
-using CongregationDirectoryManager.Desktop.Features.PublisherRecords.ViewModels;
 using Avalonia.Controls;
 using Avalonia.Controls.Shapes;
 using Avalonia.Data;
@@ -15,22 +14,6 @@ namespace CongregationDirectoryManager.Desktop.Features.PublisherRecords.Views;
 
 public partial class GroupManagementView : UserControl
 {
-    private void OnAddToGroupClick(object? sender, RoutedEventArgs e)
-    {
-        // Returns without effect unless the button's Tag holds a GroupEditorMemberVm and the
-        // view's DataContext is a GroupManagementViewModel.
-        if ((sender as Avalonia.Controls.Button)?.Tag is not GroupEditorMemberVm m || DataContext is not GroupManagementViewModel vm) return;
-        vm.AddGridMemberToShownGroupCommand.Execute(m);
-    }
-
-    private void OnAssignToGroupClick(object? sender, RoutedEventArgs e)
-    {
-        // Same guard as the add handler, but it runs the command that assigns the member's group
-        // rather than adding the member.
-        if ((sender as Avalonia.Controls.Button)?.Tag is not GroupEditorMemberVm m || DataContext is not GroupManagementViewModel vm) return;
-        vm.AssignGridGroupToShownGroupCommand.Execute(m);
-    }
-
     private Border BuildAddableMemberChip()
     {
         // Columns are grip, status dot, name and add button. Only the name column is star-sized,
@@ -51,9 +34,9 @@ public partial class GroupManagementView : UserControl
         Grid.SetColumn(dot, 1);
         // None of these bindings sets a Source, so they resolve against the chip's DataContext. A
         // hidden dot takes no layout space.
-        dot.Bind(Visual.IsVisibleProperty, new Binding("ShowDot"));
+        dot.Bind(Visual.IsVisibleProperty, new Binding("HasDot"));
         dot.Bind(Shape.FillProperty, new Binding("Dot") { Converter = MemberDotToBrushConverter.Instance });
-        dot.Bind(ToolTip.TipProperty, new Binding("DotTooltip"));
+        dot.Bind(ToolTip.TipProperty, new Binding("AppointmentDisplay"));
         grid.Children.Add(dot);
 
         var name = new TextBlock();

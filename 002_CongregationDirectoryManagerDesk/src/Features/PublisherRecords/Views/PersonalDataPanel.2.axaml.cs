@@ -43,7 +43,7 @@ public partial class PersonalDataPanel : Avalonia.Controls.UserControl
     private static readonly FuncDataTemplate<object> PhoneRowTemplate =
         new((_, _) => BuildRemovableEntryRow(
             Strings.PhonePlaceholder,
-            "RemovePhoneNumberCommand",
+            "RemovePhoneCommand",
             Strings.RemovePhoneNumber,
             "cd-input",
             "phone-input"));

@@ -46,7 +46,7 @@ public partial class PersonalDataPanel : UserControl
         Grid.SetColumn(phoneBox, 2);
         phoneBox.Classes.Add("cd-input");
         phoneBox.Classes.Add("phone-input");
-        phoneBox.Bind(TextBox.TextProperty, new Binding("PhoneNumber") { Mode = BindingMode.TwoWay });
+        phoneBox.Bind(TextBox.TextProperty, new Binding("Phone") { Mode = BindingMode.TwoWay });
         grid.Children.Add(phoneBox);
 
         var removeButton = new Button
@@ -58,7 +58,7 @@ public partial class PersonalDataPanel : UserControl
         removeButton.Classes.Add("icon-remove");
         // The row's DataContext is the contact entry, so the command is looked up on the nearest
         // ancestor UserControl's DataContext instead.
-        removeButton.Bind(Button.CommandProperty, new Binding("DataContext.RemoveContactCommand")
+        removeButton.Bind(Button.CommandProperty, new Binding("DataContext.RemoveEmergencyCommand")
         {
             RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor)
             {

@@ -1,7 +1,5 @@
 using Avalonia.Controls;
 using Avalonia.Interactivity;
-using CongregationDirectoryManager.Desktop.Features.PublisherRecords.ViewModels;
-using CongregationDirectoryManager.Desktop.ViewModels;
 
 namespace CongregationDirectoryManager.Desktop.Features.PublisherRecords.Views;
 

@@ -30,7 +30,7 @@ public partial class PersonalDataPanel : UserControl
         {
             HorizontalScrollBarVisibility = ScrollBarVisibility.Disabled,
             VerticalScrollBarVisibility = ScrollBarVisibility.Auto,
-            [!Visual.IsVisibleProperty] = new Binding("HasPublisher"),
+            [!Visual.IsVisibleProperty] = new Binding("HasSelection"),
             Content = new StackPanel
             {
                 Margin = new Thickness(12, 8, 12, 8),
@@ -83,7 +83,7 @@ public partial class PersonalDataPanel : UserControl
                     new TextBlock
                     {
                         Classes = { "card-subtitle" },
-                        [!TextBlock.TextProperty] = new Binding("Subtitle"),
+                        [!TextBlock.TextProperty] = new Binding("GroupLabel"),
                     },
                 },
             },
@@ -99,7 +99,7 @@ public partial class PersonalDataPanel : UserControl
                     Children =
                     {
                         new FluentIcon { Icon = AppIcon.Document },
-                        new TextBlock { [!TextBlock.TextProperty] = new Binding("DocumentsButtonLabel") },
+                        new TextBlock { [!TextBlock.TextProperty] = new Binding("DocumentsLabel") },
                     },
                 },
             },
@@ -113,7 +113,7 @@ public partial class PersonalDataPanel : UserControl
     /// </summary>
     private static InfoBar CreateDeletedBanner() => new()
     {
-        [!InfoBar.IsOpenProperty] = new Binding("IsDeleted"),
+        [!InfoBar.IsOpenProperty] = new Binding("IsSelectedDeleted"),
         Margin = new Thickness(0, 0, 0, 12),
         Icon = AppIcon.Delete,
         Title = Strings.PublisherDeletedBannerTitle,
@@ -166,31 +166,31 @@ public partial class PersonalDataPanel : UserControl
             {
                 CreateSectionHeader(
                     Strings.S21Data,
-                    "IsEditingS21Data",
-                    "EditS21DataCommand",
-                    "CancelS21DataCommand",
-                    "SaveS21DataCommand",
+                    "IsS21Editing",
+                    "BeginS21EditCommand",
+                    "CancelS21EditCommand",
+                    "SaveS21Command",
                     Strings.EditS21DataTooltip),
                 new StackPanel
                 {
-                    [!Visual.IsVisibleProperty] = new Binding("!IsEditingS21Data"),
+                    [!Visual.IsVisibleProperty] = new Binding("!IsS21Editing"),
                     Children =
                     {
                         CreateText("field-label", Strings.ColumnFullName),
-                        CreateFieldValue("FullName"),
+                        CreateFieldValue("PersonName"),
                         CreateTwoColumnRow(
                             new StackPanel
                             {
-                                Children = { CreateText("field-label", Strings.FieldBirthDate), CreateFieldValue("BirthDate") },
+                                Children = { CreateText("field-label", Strings.FieldBirthDate), CreateFieldValue("DateOfBirth") },
                             },
                             new StackPanel
                             {
-                                Children = { CreateText("field-label", Strings.FieldBaptismDate), CreateFieldValue("BaptismDate") },
+                                Children = { CreateText("field-label", Strings.FieldBaptismDate), CreateFieldValue("DateOfBaptism") },
                             }),
                         CreateTwoColumnRow(
                             new StackPanel
                             {
-                                Children = { CreateText("field-label", Strings.FieldAge), CreateFieldValue("Age") },
+                                Children = { CreateText("field-label", Strings.FieldAge), CreateFieldValue("AgeText") },
                             },
                             new StackPanel
                             {
@@ -201,9 +201,9 @@ public partial class PersonalDataPanel : UserControl
                                         // The label text is bound, not fixed like the other
                                         // labels, so its wording can follow the record's state.
                                         Classes = { "field-label" },
-                                        [!TextBlock.TextProperty] = new Binding("StatusLabel"),
+                                        [!TextBlock.TextProperty] = new Binding("BaptizedYearsLabel"),
                                     },
-                                    CreateFieldValue("StatusText"),
+                                    CreateFieldValue("BaptizedYearsText"),
                                 },
                             }),
                         CreateText("field-label", Strings.Privileges),
@@ -237,7 +237,7 @@ public partial class PersonalDataPanel : UserControl
                 },
                 new StackPanel
                 {
-                    [!Visual.IsVisibleProperty] = new Binding("IsEditingS21Data"),
+                    [!Visual.IsVisibleProperty] = new Binding("IsS21Editing"),
                     Children =
                     {
                         new TextBlock
@@ -253,16 +253,16 @@ public partial class PersonalDataPanel : UserControl
                         {
                             Classes = { "cd-input" },
                             Margin = new Thickness(0, 0, 0, 12),
-                            [!TextBox.TextProperty] = new Binding("EditFullName", BindingMode.TwoWay),
+                            [!TextBox.TextProperty] = new Binding("PersonNameDraft", BindingMode.TwoWay),
                         },
                         CreateTwoColumnRow(
                             new StackPanel
                             {
-                                Children = { CreateText("cd-field-label", Strings.FieldBirthDate), CreateDatePicker("EditBirthDate") },
+                                Children = { CreateText("cd-field-label", Strings.FieldBirthDate), CreateDatePicker("DateOfBirthDraft") },
                             },
                             new StackPanel
                             {
-                                Children = { CreateText("cd-field-label", Strings.FieldBaptismDate), CreateDatePicker("EditBaptismDate") },
+                                Children = { CreateText("cd-field-label", Strings.FieldBaptismDate), CreateDatePicker("DateOfBaptismDraft") },
                             }),
                         CreateText("cd-section-label", Strings.Privileges),
                         new WrapPanel
@@ -270,9 +270,9 @@ public partial class PersonalDataPanel : UserControl
                             Margin = new Thickness(0, 0, 0, 4),
                             Children =
                             {
-                                CreateChoice("PdOffice", Strings.AppointmentNone, "EditOfficeAppointment", OfficeAppointment.None),
-                                CreateChoice("PdOffice", Strings.AppointmentElder, "EditOfficeAppointment", OfficeAppointment.Elder),
-                                CreateChoice("PdOffice", Strings.AppointmentMinisterialServant, "EditOfficeAppointment", OfficeAppointment.MinisterialServant),
+                                CreateChoice("PdOffice", Strings.AppointmentNone, "OfficeDraft", OfficeAppointment.None),
+                                CreateChoice("PdOffice", Strings.AppointmentElder, "OfficeDraft", OfficeAppointment.Elder),
+                                CreateChoice("PdOffice", Strings.AppointmentMinisterialServant, "OfficeDraft", OfficeAppointment.MinisterialServant),
                             },
                         },
                         new WrapPanel
@@ -280,10 +280,10 @@ public partial class PersonalDataPanel : UserControl
                             Margin = new Thickness(0, 0, 0, 4),
                             Children =
                             {
-                                CreateChoice("PdPioneer", Strings.AppointmentNone, "EditPioneerAppointment", PioneerAppointment.None),
-                                CreateChoice("PdPioneer", Strings.AppointmentRegularPioneer, "EditPioneerAppointment", PioneerAppointment.RegularPioneer),
-                                CreateChoice("PdPioneer", Strings.AppointmentSpecialPioneer, "EditPioneerAppointment", PioneerAppointment.SpecialPioneer),
-                                CreateChoice("PdPioneer", Strings.AppointmentFieldMissionary, "EditPioneerAppointment", PioneerAppointment.FieldMissionary),
+                                CreateChoice("PdPioneer", Strings.AppointmentNone, "PioneerDraft", PioneerAppointment.None),
+                                CreateChoice("PdPioneer", Strings.AppointmentRegularPioneer, "PioneerDraft", PioneerAppointment.RegularPioneer),
+                                CreateChoice("PdPioneer", Strings.AppointmentSpecialPioneer, "PioneerDraft", PioneerAppointment.SpecialPioneer),
+                                CreateChoice("PdPioneer", Strings.AppointmentFieldMissionary, "PioneerDraft", PioneerAppointment.FieldMissionary),
                             },
                         },
                         CreateText("cd-section-label", Strings.Hope),
@@ -291,8 +291,8 @@ public partial class PersonalDataPanel : UserControl
                         {
                             Children =
                             {
-                                CreateChoice("PdHope", Strings.HopeOtherSheep, "EditHope", HopeDesignation.OtherSheep),
-                                CreateChoice("PdHope", Strings.HopeAnointed, "EditHope", HopeDesignation.Anointed),
+                                CreateChoice("PdHope", Strings.HopeOtherSheep, "HopeDraft", HopeDesignation.OtherSheep),
+                                CreateChoice("PdHope", Strings.HopeAnointed, "HopeDraft", HopeDesignation.Anointed),
                             },
                         },
                     },
@@ -314,14 +314,14 @@ public partial class PersonalDataPanel : UserControl
             {
                 CreateSectionHeader(
                     Strings.ContactData,
-                    "IsEditingContactData",
-                    "EditContactDataCommand",
-                    "CancelContactDataCommand",
-                    "SaveContactDataCommand",
+                    "IsContactEditing",
+                    "BeginContactEditCommand",
+                    "CancelContactEditCommand",
+                    "SaveContactCommand",
                     Strings.EditContactDataTooltip),
                 new StackPanel
                 {
-                    [!Visual.IsVisibleProperty] = new Binding("!IsEditingContactData"),
+                    [!Visual.IsVisibleProperty] = new Binding("!IsContactEditing"),
                     Children =
                     {
                         CreateText("field-label", Strings.FieldAddress),
@@ -343,10 +343,10 @@ public partial class PersonalDataPanel : UserControl
                                     // The view mode lists plain strings, while the edit mode below
                                     // binds to editable items. The two collections are separate,
                                     // so edits appear here only after a save.
-                                    [!ItemsControl.ItemsSourceProperty] = new Binding("PhoneNumbers"),
+                                    [!ItemsControl.ItemsSourceProperty] = new Binding("Phones"),
                                     ItemTemplate = new FuncDataTemplate<string>((phone, _) => CreatePhoneNumberText(phone)),
                                 },
-                                CreateEmptyPlaceholder("HasPhoneNumbers"),
+                                CreateEmptyPlaceholder("HasPhones"),
                             },
                         },
                         CreateText("field-label", Strings.FieldEmailAddresses),
@@ -356,17 +356,17 @@ public partial class PersonalDataPanel : UserControl
                             {
                                 new ItemsControl
                                 {
-                                    [!ItemsControl.ItemsSourceProperty] = new Binding("EmailAddresses"),
+                                    [!ItemsControl.ItemsSourceProperty] = new Binding("Emails"),
                                     ItemTemplate = new FuncDataTemplate<string>((email, _) => CreateEmailAddressText(email)),
                                 },
-                                CreateEmptyPlaceholder("HasEmailAddresses"),
+                                CreateEmptyPlaceholder("HasEmails"),
                             },
                         },
                     },
                 },
                 new StackPanel
                 {
-                    [!Visual.IsVisibleProperty] = new Binding("IsEditingContactData"),
+                    [!Visual.IsVisibleProperty] = new Binding("IsContactEditing"),
                     Children =
                     {
                         CreateText("cd-field-label", Strings.FieldAddress),
@@ -377,16 +377,16 @@ public partial class PersonalDataPanel : UserControl
                             AcceptsReturn = true,
                             TextWrapping = TextWrapping.Wrap,
                             MinHeight = 56,
-                            [!TextBox.TextProperty] = new Binding("EditAddress", BindingMode.TwoWay),
+                            [!TextBox.TextProperty] = new Binding("AddressDraft", BindingMode.TwoWay),
                             PlaceholderText = Strings.AddressPlaceholder,
                         },
                         CreateText("cd-section-label", Strings.FieldPhoneNumbers),
                         new ItemsControl
                         {
-                            [!ItemsControl.ItemsSourceProperty] = new Binding("EditPhoneNumbers"),
+                            [!ItemsControl.ItemsSourceProperty] = new Binding("PhoneDrafts"),
                             ItemTemplate = new FuncDataTemplate<EditableTextItem>((item, _) => CreatePhoneNumberEditor(item)),
                         },
-                        CreateAddButton("AddPhoneNumberCommand", Strings.AddPhoneNumber),
+                        CreateAddButton("AddPhoneCommand", Strings.AddPhoneNumber),
                         new TextBlock
                         {
                             Classes = { "cd-section-label" },
@@ -395,7 +395,7 @@ public partial class PersonalDataPanel : UserControl
                         },
                         new ItemsControl
                         {
-                            [!ItemsControl.ItemsSourceProperty] = new Binding("EditEmailAddresses"),
+                            [!ItemsControl.ItemsSourceProperty] = new Binding("EmailDrafts"),
                             ItemTemplate = new FuncDataTemplate<EditableTextItem>((item, _) => CreateEmailAddressEditor(item)),
                         },
                         CreateAddButton("AddEmailCommand", Strings.AddEmail),
@@ -418,15 +418,15 @@ public partial class PersonalDataPanel : UserControl
             {
                 CreateSectionHeader(
                     Strings.EmergencyContact,
-                    "IsEditingEmergencyContacts",
-                    "EditEmergencyContactsCommand",
-                    "CancelEmergencyContactsCommand",
-                    "SaveEmergencyContactsCommand",
+                    "IsSosEditing",
+                    "BeginSosEditCommand",
+                    "CancelSosEditCommand",
+                    "SaveSosCommand",
                     Strings.EditEmergencyContactTooltip,
                     wrapTitle: true),
                 new StackPanel
                 {
-                    [!Visual.IsVisibleProperty] = new Binding("!IsEditingEmergencyContacts"),
+                    [!Visual.IsVisibleProperty] = new Binding("!IsSosEditing"),
                     Children =
                     {
                         new ItemsControl
@@ -441,7 +441,7 @@ public partial class PersonalDataPanel : UserControl
                 },
                 new StackPanel
                 {
-                    [!Visual.IsVisibleProperty] = new Binding("IsEditingEmergencyContacts"),
+                    [!Visual.IsVisibleProperty] = new Binding("IsSosEditing"),
                     Children =
                     {
                         new TextBlock
@@ -453,10 +453,10 @@ public partial class PersonalDataPanel : UserControl
                         },
                         new ItemsControl
                         {
-                            [!ItemsControl.ItemsSourceProperty] = new Binding("EditEmergencyContacts"),
+                            [!ItemsControl.ItemsSourceProperty] = new Binding("EmergencyDrafts"),
                             ItemTemplate = new FuncDataTemplate<EditableEmergencyContact>((contact, _) => CreateEmergencyContactEditor(contact)),
                         },
-                        CreateAddButton("AddEmergencyContactCommand", Strings.OutsidersAddPerson),
+                        CreateAddButton("AddEmergencyCommand", Strings.OutsidersAddPerson),
                     },
                 },
             },
@@ -470,7 +470,7 @@ public partial class PersonalDataPanel : UserControl
     private static Border CreateDangerZone() => new()
     {
         Classes = { "card", "section", "danger-zone" },
-        [!Visual.IsVisibleProperty] = new Binding("!IsDeleted"),
+        [!Visual.IsVisibleProperty] = new Binding("!IsSelectedDeleted"),
         Child = new StackPanel
         {
             Children =
@@ -496,7 +496,7 @@ public partial class PersonalDataPanel : UserControl
                         new Button
                         {
                             Classes = { "danger" },
-                            [!Button.CommandProperty] = new Binding("DeletePublisherCommand"),
+                            [!Button.CommandProperty] = new Binding("SoftDeleteCommand"),
                             [AutomationProperties.NameProperty] = Strings.DeletePublisher,
                             Content = CreateIconLabel(AppIcon.Delete, Strings.DeletePublisherButtonLabel),
                         },

@@ -17,43 +17,38 @@ public partial class ServiceReportPanel : UserControl
     /// </summary>
     internal static readonly IDataTemplate OtherServiceHoursCellTemplate =
         new FuncDataTemplate<object>((_, _) => CreateEditableCell(
-            "OtherServiceHours",
-            "IsPioneerPeriod",
+            "OtherActivityHours",
+            "InnaSluzbaEditable",
             Strings.OtherServiceHoursTooltip,
             null,
             Strings.OutsidePioneerPeriodTooltip));
 
     internal static readonly IDataTemplate OtherServiceDescriptionCellTemplate =
         new FuncDataTemplate<object>((_, _) => CreateEditableCell(
-            "OtherServiceDescription",
-            "IsPioneerPeriod",
+            "OtherActivityDescription",
+            "InnaSluzbaEditable",
             Strings.OtherServiceDescriptionTooltip,
             Strings.OtherServiceDescriptionWatermark,
             Strings.OutsidePioneerPeriodTooltip));
 
     internal static readonly IDataTemplate IllnessDaysCellTemplate =
         new FuncDataTemplate<object>((_, _) => CreateEditableCell(
-            "IllnessDays",
-            "IsIllnessDaysVisible",
+            "IllnessDaysText",
+            "ChorobaApplicable",
             Strings.IllnessDaysTooltip,
             null,
             null));
 
     internal static readonly IDataTemplate VacationDaysCellTemplate =
         new FuncDataTemplate<object>((_, _) => CreateEditableCell(
-            "VacationDays",
-            "IsVacationDaysVisible",
+            "VacationDaysText",
+            "UrlopApplicable",
             Strings.VacationDaysTooltip,
             null,
             null));
 
     internal static readonly IDataTemplate AutoNotesCellTemplate =
         new FuncDataTemplate<object>((_, _) => CreateAutoNotesCell());
-
-    public ServiceReportPanel()
-    {
-        AvaloniaXamlLoader.Load(this);
-    }
 
     private static Panel CreateEditableCell(
         string valuePath,
@@ -107,7 +102,7 @@ public partial class ServiceReportPanel : UserControl
     {
         var text = new TextBlock();
         text.Classes.Add("auto-note");
-        text.Bind(TextBlock.TextProperty, new Binding("AutoNotes"));
+        text.Bind(TextBlock.TextProperty, new Binding("AutoComment"));
         text.VerticalAlignment = VerticalAlignment.Center;
         text.Padding = new Thickness(8, 4, 8, 4);
         ToolTip.SetTip(text, Strings.AutoNotesTooltip);

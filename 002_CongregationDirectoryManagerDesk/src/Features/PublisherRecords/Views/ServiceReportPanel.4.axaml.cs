@@ -18,7 +18,7 @@ partial class ServiceReportPanel : global::Avalonia.Controls.UserControl
     {
         var result = new TextBox();
         // TwoWay writes edits back to Notes as well as reading them.
-        result.Bind(TextBox.TextProperty, new Binding("Notes") { Mode = BindingMode.TwoWay });
+        result.Bind(TextBox.TextProperty, new Binding("Remarks") { Mode = BindingMode.TwoWay });
         result.Bind(InputElement.IsEnabledProperty, new Binding("IsEditable"));
         result.TextWrapping = TextWrapping.Wrap;
         result.AcceptsReturn = true;

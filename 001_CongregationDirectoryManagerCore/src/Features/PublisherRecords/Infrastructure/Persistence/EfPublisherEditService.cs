@@ -273,7 +273,7 @@ public sealed class EfPublisherEditService : IPublisherEditService
             if (activeYear == 0)        // no service-year placement → no card yet, valid
             {
                 db.SaveChanges();
-                return new ReactivateResult(CardCreated: false, ActiveYear: 0);
+                return new ReactivateResult(CardSeeded: false, ActiveYear: 0);
             }
 
             // The group is resolved before any card work so a missing group number throws before
@@ -292,7 +292,7 @@ public sealed class EfPublisherEditService : IPublisherEditService
                 existing.DeletedAtUtc = null;
                 existing.ServiceGroupId = groupId;
                 db.SaveChanges();
-                return new ReactivateResult(CardCreated: false, ActiveYear: activeYear);
+                return new ReactivateResult(CardSeeded: false, ActiveYear: activeYear);
             }
 
             var registryYear = RequireRegistryYear(db, activeYear);
@@ -310,7 +310,7 @@ public sealed class EfPublisherEditService : IPublisherEditService
 
             publisher.Cards.Add(card);
             db.SaveChanges();
-            return new ReactivateResult(CardCreated: true, ActiveYear: activeYear);
+            return new ReactivateResult(CardSeeded: true, ActiveYear: activeYear);
         }
         catch (Exception ex) when (ex is not PublisherRepositoryException)
         {

@@ -93,12 +93,12 @@ public sealed class EfPublisherRemovalService : IPublisherRemovalService
     private static PublisherLinkEffects FindLinks(CdmDbContext db, PublisherEntity publisher, int serviceYear)
     {
         if (IsPersonLevel(publisher, serviceYear))
-            return PublisherLinkEffects.Find(db, publisher.Id, fromYear: serviceYear, fromYearMonth: null, includeInactive: true);
+            return PublisherLinkEffects.Find(db, publisher.Id, fromYear: serviceYear, toYear: null, includeYearless: true);
         // A later live card means this is not the last card, so the inactive record stays out of
         // the link effects. Example: removing 2023 while a 2024 card exists leaves inactive links
         // untouched.
         bool lastCard = publisher.Cards.Any(c => !c.IsDeleted && c.ServiceYear is { } y && y.Year > serviceYear);
-        return PublisherLinkEffects.Find(db, publisher.Id, fromYear: serviceYear, fromYearMonth: serviceYear, includeInactive: !lastCard);
+        return PublisherLinkEffects.Find(db, publisher.Id, fromYear: serviceYear, toYear: serviceYear, includeYearless: !lastCard);
     }
 
     /// <summary>

@@ -33,7 +33,7 @@ public sealed class EfPublisherTransferService : IPublisherTransferService
 
             return new TransferPreview(
                 IsInactive: IsInactive(publisher),
-                Cleared: effects.Cleared.Links,
+                LinksToClear: effects.Cleared.Links,
                 LaterMonthsWithEntries: effects.LaterMonthsWithEntries,
                 Refusal: Refusal(publisher, transferDate, lastServiceMonth));
         });
@@ -460,7 +460,7 @@ public sealed class EfPublisherTransferService : IPublisherTransferService
 
     /// <summary>A month row that carries anything at all.</summary>
     internal static bool HasEntries(MonthlyRecordEntity month)
-        => month.Participation != MonthlyParticipation.None
+        => month.Participation != ServiceParticipation.None
            || month.AuxiliaryPioneer
            || month.Hours != null
            || month.OtherActivityHours != null

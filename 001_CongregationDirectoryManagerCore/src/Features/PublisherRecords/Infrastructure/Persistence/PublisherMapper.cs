@@ -48,15 +48,15 @@ internal static class PublisherMapper
             entity.IdentityHash,
             BuildDisplayName(entity),
             activeEntityCard?.ServiceGroup?.Number,
-            IsDeleted: entity.InactiveCard is not null, // inactive card exists ⇒ row-level mark
-            OriginalYear: entity.InactiveCard?.OriginalYear,
+            IsInactive: entity.InactiveCard is not null, // inactive card exists ⇒ row-level mark
+            InactiveOriginalYear: entity.InactiveCard?.OriginalYear,
             PersonName: entity.PersonName,
             DateOfBirth: entity.DateOfBirth,
             DateOfBaptism: entity.DateOfBaptism,
             Gender: entity.Gender,
             ServiceYears: years,
-            Cards: card,
-            ActiveYear: activeYear)
+            ServiceYearCards: card,
+            ActiveServiceYear: activeYear)
         {
             // Soft delete moved to Person (#70): the aktywna kartka of a soft-deleted Person is
             // read-only, like the plan view. The legacy per-card flag still counts.
@@ -78,7 +78,7 @@ internal static class PublisherMapper
         // the count added differs from that capacity.
         var months = ImmutableArray.CreateBuilder<MonthlyRecord>(ServiceMonthNames.All.Length);
         foreach (var m in ServiceMonthNames.All)
-            months.Add(new MonthlyRecord(m, ServiceMonthNames.Map[m], ServiceParticipation.None));
+            months.Add(new MonthlyRecord(m, ServiceMonthNames.Map[m], ServiceParticipation.None, "", false, null, ""));
         // The year label uses the invariant culture so the same year always prints the same
         // digits.
         return new ServiceYearCard(year, year.ToString(System.Globalization.CultureInfo.InvariantCulture),
