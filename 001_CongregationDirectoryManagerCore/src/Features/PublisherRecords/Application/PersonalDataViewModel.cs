@@ -851,12 +851,12 @@ public sealed partial class PersonalDataViewModel : ObservableObject
             IReadOnlyList<Outsiders.Domain.OutsiderRow> existing = _outsiderService.List(year);
             _outsiderService.AddPerson(year, new Outsiders.Domain.NewOutsider(
                 FullName: fullName,
-                TerminationDate: removalDate,
-                MeetStatus: null,
-                RegistrationForm: null,
-                LastReportMonth: null,
-                ContactBy: Outsiders.Domain.ContactWindow.SharedDeadline(existing, year, 1),
-                ContactAndReturnBy: Outsiders.Domain.ContactWindow.SharedDeadline(existing, year, 2)));
+                RemovalDate: removalDate,
+                Notes: null,
+                ContactInfo: null,
+                ResponsibleElderPublisherId: null,
+                Period1Deadline: Outsiders.Domain.ContactWindow.SharedDeadline(existing, year, 1),
+                Period2Deadline: Outsiders.Domain.ContactWindow.SharedDeadline(existing, year, 2)));
             error = string.Empty;
             return true;
         }

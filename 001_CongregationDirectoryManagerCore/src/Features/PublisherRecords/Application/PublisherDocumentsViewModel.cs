@@ -110,10 +110,9 @@ public sealed partial class PublisherDocumentsViewModel : ObservableObject, IDoc
     {
         _rowsStale = false;
         var documents = _target is { } target
-            ? _documents.List(new DocumentListQuery(IncludeTrashed: false, OnlyUntagged: false, PublisherIds: null,
-                PublisherCongregationId: target.Id, OnlyConductor: null, Kinds: null, IssuedFrom: null, IssuedTo: null, MonthId: null))
+            ? _documents.List(new DocumentListQuery(LinkedPublisherId: target.Id))
             : (IReadOnlyList<Document>)[];
-        var fresh = documents.Select(d => new DocumentRowViewModel(d, processing: null, ThumbnailFor(d.Id))).ToList();
+        var fresh = documents.Select(d => new DocumentRowViewModel(d, hit: null, ThumbnailFor(d.Id))).ToList();
 
         // While set, clearing the selection during the swap keeps the detail and its preview
         // alive, so the same document's preview can be reused when its row is reselected.

@@ -6,6 +6,7 @@ using CommunityToolkit.Mvvm.Input;
 using CongregationDirectoryManager.Core.Features.PublisherRecords.Domain;
 using CongregationDirectoryManager.Core.Features.PublisherRecords.Infrastructure;
 using CongregationDirectoryManager.Core.Features.Reports.Inactive.Application;
+using CongregationDirectoryManager.Core.Features.Reports.Inactive.Domain;
 using CongregationDirectoryManager.Core.Features.Reports.PioneerAnalysis.Application;
 using CongregationDirectoryManager.Core.Features.Reports.PioneerAnalysis.Domain;
 using CongregationDirectoryManager.Core.Features.Settings.Domain;

@@ -60,7 +60,7 @@ public sealed class DbPioneerAnalysisService : IPioneerAnalysisService
             // Only cards with a publisher and a regular pioneer
             // appointment are analysed.
             .Where(c => c.Publisher is not null &&
-                        c.Appointments.HasFlag(AppointmentType.PioneerRegular))
+                        c.Appointments.HasFlag(AppointmentType.RegularPioneer))
             .ToList();
 
         // Annotations are keyed by publisher; ToDictionary throws if the year holds two annotation
@@ -211,7 +211,7 @@ public sealed class DbPioneerAnalysisService : IPioneerAnalysisService
                 .Where(m => m.Hours != null || m.OtherActivityHours != null)
                 .Select(m => new { c.Appointments, m.ServiceMonth }))
             .ToList()
-            .Where(x => x.Appointments.HasFlag(AppointmentType.PioneerRegular))
+            .Where(x => x.Appointments.HasFlag(AppointmentType.RegularPioneer))
             .Select(x => x.ServiceMonth)
             .Where(o => o >= 0 && o <= 11)
             .ToList();

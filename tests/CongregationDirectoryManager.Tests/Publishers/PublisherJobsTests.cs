@@ -1,0 +1,197 @@
+using CongregationDirectoryManager.Core.Features.Documents.Application;
+using CongregationDirectoryManager.Core.Features.Documents.Domain;
+using CongregationDirectoryManager.Core.Features.PublisherRecords.Application;
+using CongregationDirectoryManager.Core.Features.PublisherRecords.Application.GroupManagement;
+using CongregationDirectoryManager.Core.Features.PublisherRecords.Application.GroupList;
+using CongregationDirectoryManager.Core.Features.PublisherRecords.Domain;
+using CongregationDirectoryManager.Core.Features.PublisherRecords.Infrastructure.GroupList;
+using CongregationDirectoryManager.Core.Shared;
+using JwPdfManagement.Documents.S21;
+using Xunit;
+
+namespace CongregationDirectoryManager.Tests.Publishers;
+
+/// <summary>The publisher-record jobs, each through the program's own view models and services.</summary>
+public sealed class PublisherJobsTests : IDisposable
+{
+    private readonly PublisherHost _host = new();
+
+    [Fact]
+    public async Task KartotekaFiltersSortsAndSavesPersonalDataAndShowsLinkedDocuments()
+    {
+        _host.Add("Anna Zielińska");
+        string key = _host.Add("Jan Kowalski");
+        _host.Add("Piotr Adamski");
+        var list = _host.List;
+        list.IsGrouped = false;
+        await list.LoadCommand.ExecuteAsync(null);
+        Assert.Equal(["Anna Zielińska", "Jan Kowalski", "Piotr Adamski"], list.Items.Select(i => i.Display));
+        list.SearchText = "zielinska";
+        Assert.Equal("Anna Zielińska", Assert.Single(list.Items).Display);
+        list.SearchText = "";
+
+        var data = _host.PersonalData();
+        Assert.True(list.TrySelectByKey(key));
+        data.BeginContactEditCommand.Execute(null);
+        data.AddressDraft = "ul. Długa 1";
+        data.AddPhoneCommand.Execute(null);
+        data.PhoneDrafts[0].Value = "600 100 200";
+        data.SaveContactCommand.Execute(null);
+        data.BeginSosEditCommand.Execute(null);
+        data.AddEmergencyCommand.Execute(null);
+        data.EmergencyDrafts[0].Name = "Ewa";
+        data.SaveSosCommand.Execute(null);
+        data.BeginS21EditCommand.Execute(null);
+        data.HopeDraft = HopeDesignation.Anointed;
+        data.PioneerDraft = PioneerAppointment.RegularPioneer;
+        await data.SaveS21Command.ExecuteAsync(null);
+
+        var contact = _host.Contacts.Get(list.SelectedRow!.Publisher);
+        Assert.Equal("ul. Długa 1", contact.Address);
+        Assert.Single(contact.Phones);
+        Assert.Equal("Ewa", Assert.Single(contact.EmergencyContacts).Name);
+        Assert.Equal(HopeDesignation.Anointed, data.Hope);
+        Assert.Equal(AppointmentType.RegularPioneer, list.SelectedRow.Publisher.Details.Appointments);
+
+        string file = Path.Combine(_host.Directory, "list.txt");
+        File.WriteAllText(file, "list");
+        await _host.Documents.AddAsync(new NewDocument(file, "List", false, false, [],
+            [_host.Documents.FindPublisherTarget(key)!], null, null), default);
+        data.RefreshDocumentCount();
+        Assert.Equal(1, data.DocumentCount);
+    }
+
+    [Fact]
+    public async Task ServiceYearIsCreatedAndSavedMonthsMakeTheYearlyTotal()
+    {
+        _host.Answer<int?>("ShowNewServiceYearAsync", 2026);
+        var selector = new YearSelectorViewModel(_host.ServiceYears, _host.Years, _host.Dialogs, _host.Reporter,
+            _host.Fake<IGroupManagementNavigator>());
+        await selector.CreateYearCommand.ExecuteAsync(null);
+        Assert.Equal([2025, 2026], selector.Years.Order());
+        Assert.Equal(2026, _host.Years.ActiveYear);
+
+        var row = await _host.SelectAsync(_host.Add("Ewa Nowak"));
+        var september = row.EditableMonths[0];
+        september.HoursText = "12";
+        september.BibleStudies = "2";
+        await september.CommitAsync();
+        var october = row.EditableMonths[1];
+        october.HoursText = "8";
+        october.SetParticipationCommand.Execute(ServiceParticipation.NotSubmitted);
+        await october.CommitAsync();
+
+        var saved = _host.Repository.Reload(row.Publisher.Key).Details;
+        Assert.Equal(ServiceParticipation.Participated, saved.Months[0].Participation);
+        Assert.Equal("2", saved.Months[0].BibleStudies);
+        Assert.Equal(ServiceParticipation.NotSubmitted, saved.Months[1].Participation);
+        Assert.Equal(20, row.Publisher.Details.TotalHours);
+    }
+
+    [Fact]
+    public async Task PublisherIsAddedSoftDeletedRestoredAndDeletedPermanently()
+    {
+        _host.Answer<AddPublisherDialogResult?>("ShowAddPublisherAsync", new AddPublisherDialogResult.Submitted(
+            new AddPublisherFormData("Jan Kowalski", "1980-01-01", "", Gender.Male, HopeDesignation.OtherSheep,
+                AppointmentType.None, "", "", "")));
+        await _host.List.AddPublisherCommand.ExecuteAsync(null);
+        var publisher = _host.List.SelectedRow!.Publisher;
+        Assert.Equal("Jan Kowalski", publisher.DisplayName);
+
+        var data = _host.PersonalData();
+        _host.Answer<RemovalDialogResult?>("ShowRemovalDialogAsync", new RemovalDialogResult(3, null));
+        await data.SoftDeleteCommand.ExecuteAsync(null);
+        Assert.Equal(3, _host.Repository.Reload(publisher.Key).Details.RemovalMonth);
+        _host.List.SetShowDeletedSilently(true);
+        Assert.True((await _host.SelectAsync(publisher.Key)).Publisher.IsDeleted);
+
+        await data.RestoreCommand.ExecuteAsync(null);
+        Assert.False(_host.Repository.Reload(publisher.Key).IsDeleted);
+
+        _host.List.SetShowDeletedSilently(false);
+        await _host.SelectAsync(publisher.Key);
+        await data.SoftDeleteCommand.ExecuteAsync(null);
+        _host.List.SetShowDeletedSilently(true);
+        await _host.SelectAsync(publisher.Key);
+        _host.Answer("ShowTypeToConfirmDeleteAsync", true);
+        await data.HardDeleteCommand.ExecuteAsync(null);
+        Assert.Empty(_host.Repository.LoadAll(includeDeleted: true).Publishers);
+    }
+
+    [Fact]
+    public async Task PublisherMovesToInactiveAndBackIntoAGroup()
+    {
+        _host.Groups.CreateGroup(2025);
+        await _host.SelectAsync(_host.Add("Adam Lis"));
+        _host.Answer("ShowConfirmAsync", true);
+        await _host.List.MoveSelectedToInactiveCommand.ExecuteAsync(null);
+        Assert.True(_host.List.IsSelectedInactive);
+
+        _host.Answer<string?>("ShowGroupPickerAsync", "Grupa 1");
+        await _host.List.AddSelectedToGroupCommand.ExecuteAsync(null);
+        Assert.False(_host.List.IsSelectedInactive);
+        Assert.Equal(1, _host.List.SelectedRow!.Publisher.ActiveGroupNumber);
+    }
+
+    [Fact]
+    public async Task PublisherIsTransferredAndReturns()
+    {
+        _host.Groups.CreateGroup(2025);
+        string key = _host.Add("Marek Wolny", group: 1);
+        await _host.SelectAsync(key);
+        var last = new ServiceMonthPosition(2025, 5);
+        _host.Answer<TransferDialogResult?>("ShowTransferDialogAsync",
+            new TransferDialogResult(new DateOnly(2025, 3, 10), last, new TransferDetails("Zbór Wschód", "", "", null)));
+        await _host.PersonalData().TransferCommand.ExecuteAsync(null);
+        Assert.DoesNotContain(_host.List.Items, i => i.Display == "Marek Wolny");
+
+        var transferred = new TransferredPublishersViewModel(_host.Transfers, _host.List, _host.Contacts,
+            new Core.Features.PublisherRecords.Infrastructure.KartotekaExportService(_host.Factory), _host.Groups,
+            _host.Dialogs, _host.Reporter, new LinkedDocumentsViewModel(_host.Documents, _host.Fake<IDocumentsNavigator>(),
+                new DocumentDetailServices(_host.Documents, _host.Fake<ITagService>(), _host.Fake<IDocumentIndexer>(),
+                    _host.Fake<IDocumentPageRenderer>(), _host.Fake<Core.Features.Documents.Infrastructure.Storage.IDocumentFileStore>(),
+                    _host.Dialogs, _host.Reporter, _host.Settings)));
+        transferred.Reload();
+        Assert.Equal("Zbór Wschód · 10.03.2025", Assert.Single(transferred.Rows).Subtitle);
+
+        _host.Answer<TransferReturnDialogResult?>("ShowTransferReturnDialogAsync",
+            new TransferReturnDialogResult(new DateOnly(2025, 6, 1), last.Next, false, 1));
+        await transferred.ReturnCommand.ExecuteAsync(null);
+        Assert.True(transferred.IsEmpty);
+        Assert.Contains(_host.List.Items, i => i.Display == "Marek Wolny");
+    }
+
+    [Fact]
+    public async Task GroupsAreAddedFilledAndImportedFromThePreviousYear()
+    {
+        string member = _host.Add("Ola Bąk");
+        _host.Add("Olaf Cis");
+        var groups = new GroupManagementViewModel(_host.Groups, _host.Years, _host.Reporter, _host.Dialogs, _host.Settings,
+            _host.Fake<IKartotekaNavigator>(), _host.Fake<Core.Features.PublisherRecords.Infrastructure.CircuitOverseerVisit.ICircuitOverseerVisitExportService>(),
+            new GroupListExportFlow(_host.Dialogs, _host.Settings, _host.Reporter, _host.Fake<IGroupListExportService>()));
+        groups.AddGroupCommand.Execute(null);
+        groups.AddGroupCommand.Execute(null);
+        groups.AddToSelectedGroup(member);
+        Assert.Equal(["Ola Bąk"], groups.SelectedGroup!.Members.Select(m => m.DisplayName));
+        groups.MoveMember(member, 1);
+        Assert.Equal(["Ola Bąk"], groups.Groups[0].Members.Select(m => m.DisplayName));
+        Assert.Equal(["Olaf Cis"], groups.Ungrouped.Select(m => m.DisplayName));
+
+        await _host.SelectAsync(_host.Add("Iza Dąb"));
+        _host.Answer("ShowConfirmAsync", true);
+        await _host.List.MoveSelectedToInactiveCommand.ExecuteAsync(null);
+        groups.Reload();
+        groups.SelectInactiveTabCommand.Execute(null);
+        groups.AssignInactive(groups.UnassignedInactive[0].PublisherId, groups.Groups[0].GroupId);
+        Assert.Equal(["Iza Dąb"], groups.Groups[0].InactiveMembers.Select(m => m.DisplayName));
+
+        _host.ServiceYears.CreateYear(2026);
+        _host.Years.SetActiveYear(2026);
+        Assert.Equal(2025, groups.ImportSourceYear);
+        await groups.ImportGroupsFromPreviousYearCommand.ExecuteAsync(null);
+        Assert.Equal(2, groups.Groups.Count);
+        Assert.Equal(["Ola Bąk"], groups.Groups[0].Members.Select(m => m.DisplayName));
+    }
+
+    public void Dispose() => _host.Dispose();
+}

@@ -1,0 +1,72 @@
+using CongregationDirectoryManager.Core.Features.PublisherRecords.Application;
+using CongregationDirectoryManager.Core.Features.PublisherRecords.Domain;
+using CongregationDirectoryManager.Core.Shared;
+using JwPdfManagement.Documents.S21;
+using Xunit;
+
+namespace CongregationDirectoryManager.Tests.Publishers;
+
+/// <summary>The rules the publisher jobs rest on.</summary>
+public sealed class PublisherRulesTests : IDisposable
+{
+    private readonly PublisherHost _host = new();
+
+    [Fact]
+    public void AddRefusesAnEmptyNameAndFindsTheSamePersonAgain()
+    {
+        Assert.ThrowsAny<ArgumentException>(() => _host.Add("  "));
+        string key = _host.Add("Jan Kowalski");
+
+        var again = _host.Edit.AddPublisher(new AddPublisherRequest(2025, "jan  kowalski", "1980-01-01", "2000-01-01",
+            Gender.Male, null, AppointmentType.None, null, false, null, null));
+
+        Assert.Equal(AddPublisherOutcome.ExistingActive, again.Outcome);
+        Assert.Equal(key, again.PublisherKey);
+    }
+
+    [Fact]
+    public async Task MonthWithTextForANumberIsNotSavedAndShowsTheError()
+    {
+        var row = await _host.SelectAsync(_host.Add("Ewa Nowak"));
+        var month = row.EditableMonths[2];
+
+        month.HoursText = "dwie";
+        month.BibleStudies = "3";
+        await month.CommitAsync();
+
+        Assert.Single(month.GetErrors(nameof(EditableMonthViewModel.HoursText)).Cast<string>());
+        Assert.True(string.IsNullOrEmpty(_host.Repository.Reload(row.Publisher.Key).Details.Months[2].BibleStudies));
+    }
+
+    [Fact]
+    public void TransferPreviewNamesTheRolesItClearsAndTheTransferClearsThem()
+    {
+        _host.Groups.CreateGroup(2025);
+        int groupId = _host.Groups.ListGroups(2025).Groups.Single().Id;
+        string key = _host.Add("Marek Wolny", group: 1);
+        var member = _host.Groups.ListGroups(2025).Groups.Single().Members.Single();
+        _host.Groups.SetOverseer(groupId, member.PublisherId);
+        var last = new ServiceMonthPosition(2025, 5);
+
+        var preview = _host.Transfers.Preview(key, new DateOnly(2025, 3, 1), last);
+        _host.Transfers.Transfer(new TransferRequest(key, new DateOnly(2025, 3, 1), last, new TransferDetails("", "", "", null)));
+
+        Assert.Equal(TransferLinkKind.GroupOverseer, Assert.Single(preview.LinksToClear).Kind);
+        Assert.Null(_host.Groups.ListGroups(2025).Groups.Single().Overseer);
+    }
+
+    [Fact]
+    public void AppointmentsSplitIntoOneOfficeAndOnePioneerChoiceAndHoursSumOnlyWhatWasEntered()
+    {
+        var both = AppointmentType.Elder | AppointmentType.MinisterialServant | AppointmentType.RegularPioneer | AppointmentType.SpecialPioneer;
+
+        Assert.Equal(AppointmentType.Elder | AppointmentType.SpecialPioneer,
+            AppointmentSelection.Combine(AppointmentSelection.OfficeOf(both), AppointmentSelection.PioneerOf(both)));
+        Assert.Null(AnnualHoursTotal.Of([null, null]));
+        Assert.Equal(0, AnnualHoursTotal.Of([0, null]));
+        Assert.Equal(4.5m, ElapsedYears.Since("10.03.2020", new DateOnly(2024, 9, 10)));
+        Assert.Null(ElapsedYears.Since("2030-01-01", new DateOnly(2024, 9, 10)));
+    }
+
+    public void Dispose() => _host.Dispose();
+}
