@@ -1,11 +1,20 @@
 using Avalonia;
 using Avalonia.Controls;
+using Avalonia.Controls.Templates;
 using Avalonia.Layout;
 
 namespace CongregationDirectoryManager.Desktop.Shell.Views;
 
 public partial class MainWindow : Window
 {
+    public MainWindow()
+    {
+        InitializeComponent();
+        // The status bar's chips: one row of "label value" texts.
+        StatusChips.ItemsPanel = new FuncTemplate<Panel?>(BuildRowPanel);
+        StatusChips.ItemTemplate = new FuncDataTemplate<object>((_, _) => BuildChip());
+    }
+
     private static StackPanel BuildRowPanel()
     {
         var panel = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 16 };
