@@ -5,7 +5,7 @@ using CongregationDirectoryManager.Core.Shared;
 
 namespace CongregationDirectoryManager.Desktop.Composition;
 
-internal sealed class AvaloniaApplicationLifetime : IApplicationLifetime
+internal sealed class AvaloniaApplicationLifetime : Core.Shared.IApplicationLifetime
 {
     public void Shutdown()
     {

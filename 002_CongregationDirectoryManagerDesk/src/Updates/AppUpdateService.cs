@@ -19,7 +19,7 @@ public sealed class AppUpdateService(
     IStatusReporter statusReporter,
     string feedUrl)
 {
-    internal static readonly SettingDefinition<string?> FeedUrlOverride = Setting.String(key: "update-feed-url");
+    public static readonly SettingDefinition<string?> FeedUrlOverride = Setting.String(key: "update-feed-url");
 
     private const string AppId = "cdm";
 
@@ -114,11 +114,11 @@ public sealed class AppUpdateService(
             ? new SimpleWebSource(uri)
             : new SimpleFileSource(new DirectoryInfo(uri?.IsFile == true ? uri.LocalPath : feed));
 
-        var installed = new UpdateManager(source);
-        // A copy that no Velopack installer put in place (run from a build folder) still checks and
-        // downloads, as this version, into a folder of its own; installing then needs the installed
-        // program's updater, which such a copy doesn't have.
-        return installed.IsInstalled
+        // Program.Main sets Velopack's locator up. A copy that no Velopack installer put in place (run
+        // from a build folder) still checks and downloads, as this version, into a folder of its own;
+        // installing then needs the installed program's updater, which such a copy doesn't have.
+        var installed = VelopackLocator.IsCurrentSet ? new UpdateManager(source) : null;
+        return installed?.IsInstalled == true
             ? installed
             : new UpdateManager(source, null, new TestVelopackLocator(
                 AppId, AppVersion.DisplayText, Path.Combine(Path.GetTempPath(), "cdm-updates"), null));
