@@ -1095,7 +1095,7 @@ public sealed class WindowDialogService : IDialogService
 
     // The host window's content is swapped for a grid carrying a full-bleed scrim and
     // the dialog surface; the original content is restored once the dialog completes.
-    private async Task<T> ShowOverlayAsync<T>(
+    internal static async Task<T> ShowOverlayAsync<T>(
         Window owner,
         T cancelResult,
         Func<TaskCompletionSource<T>, DialogParts> buildDialog)
