@@ -19,11 +19,10 @@ internal static class Program
     public static AppBuilder BuildAvaloniaApp() =>
         AppBuilder.Configure<App>()
             .UsePlatformDetect()
-            .With(new FontManagerOptions
-            {
-                DefaultFamilyName = UiFont.DefaultFamilyName,
-                // Where Segoe UI isn't installed (outside Windows) text falls back to these.
-                FontFallbacks = [new FontFallback { FontFamily = new FontFamily("DejaVu Sans") }],
-            })
+            // Segoe UI ships with Windows only; elsewhere the system's default font stays (naming a
+            // missing default font stops the program at its first window).
+            .With(OperatingSystem.IsWindows()
+                ? new FontManagerOptions { DefaultFamilyName = UiFont.DefaultFamilyName }
+                : new FontManagerOptions())
             .LogToTrace();
 }
