@@ -77,6 +77,15 @@ public sealed class AutomaticBackupRunner
     }
 
     /// <summary>
+    /// Whether a pass now would write a backup: switched on, its password readable, and the newest
+    /// backup older than the interval. The exit backup asks this before holding the window open.
+    /// </summary>
+    public Task<bool> IsDueAsync(CancellationToken cancellationToken = default)
+        => IsEnabled && TryResolvePassword(out var password)
+            ? CreateService(password).IsDueAsync(cancellationToken)
+            : Task.FromResult(false);
+
+    /// <summary>
     /// Builds a service from a freshly read snapshot of the settings, so it's never stored between
     /// passes — a setting change takes effect on the very next pass.
     /// </summary>

@@ -79,6 +79,13 @@ public sealed class AutomaticBackupService
         }
     }
 
+    /// <summary>Whether <see cref="RunAsync"/> would write a backup now: there is data and no recent backup.</summary>
+    public async Task<bool> IsDueAsync(CancellationToken cancellationToken = default)
+    {
+        await using var db = await _factory.CreateDbContextAsync(cancellationToken).ConfigureAwait(false);
+        return await db.Publishers.AnyAsync(cancellationToken).ConfigureAwait(false) && !IsThrottled(_options.Directory);
+    }
+
     /// <summary>
     /// True when there's somewhere genuinely different to fall back to — the configured folder is distinct
     /// from the fallback. Under the default configuration there isn't: the two are the same folder, which is
