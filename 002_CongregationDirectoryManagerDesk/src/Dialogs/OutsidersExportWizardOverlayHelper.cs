@@ -7,6 +7,7 @@ using Avalonia.Layout;
 using Avalonia.Reactive;
 using CongregationDirectoryManager.Core.Features.Outsiders.Domain;
 using CongregationDirectoryManager.Desktop.Shell.ViewModels;
+using CongregationDirectoryManager.Desktop.Shell.Views;
 using CongregationDirectoryManager.Desktop.Theming;
 using static CongregationDirectoryManager.Desktop.Dialogs.DialogFormParts;
 
@@ -27,12 +28,15 @@ public static class OutsidersExportWizardOverlayHelper
             return false;
         }
 
+        vm.Reset();
         var tcs = new TaskCompletionSource<bool>();
         var scrim = new Border
         {
             Background = ThemeResources.Brush("ScrimBrush"),
             Cursor = new Cursor(StandardCursorType.Hand)
         };
+        // A self-close by the wizard is the only path that yields true.
+        vm.WizardCloseRequested += (_, _) => tcs.TrySetResult(true);
         var surface = new OutsidersExportWizardView
         {
             DataContext = vm,
@@ -54,6 +58,7 @@ public static class OutsidersExportWizardOverlayHelper
         shell.Children.Add(pickerRoot);
 
         Action close = () => tcs.TrySetResult(false);
+        surface.SetCancelCallback(close);
         // Only a press on the scrim itself counts; presses bubbling up from the wizard surface
         // have a different source.
         scrim.PointerPressed += (_, e) =>
@@ -66,8 +71,6 @@ public static class OutsidersExportWizardOverlayHelper
                 tcs.TrySetResult(false);
             }
         };
-        // A self-close by the wizard is the only path that yields true.
-        vm.CloseRequested += (_, _) => tcs.TrySetResult(true);
 
         void OnKeyDown(object? _, KeyEventArgs e)
         {

@@ -6,6 +6,7 @@ using Avalonia.Interactivity;
 using Avalonia.Layout;
 using Avalonia.Reactive;
 using CongregationDirectoryManager.Desktop.Shell.ViewModels;
+using CongregationDirectoryManager.Desktop.Shell.Views;
 using CongregationDirectoryManager.Desktop.Theming;
 
 namespace CongregationDirectoryManager.Desktop.Dialogs;
@@ -23,12 +24,15 @@ public static class OutsidersImportWizardOverlayHelper
             return false;
         }
 
+        vm.Reset();
         var tcs = new TaskCompletionSource<bool>();
         var scrim = new Border
         {
             Background = ThemeResources.Brush("ScrimBrush"),
             Cursor = new Cursor(StandardCursorType.Hand)
         };
+        // Subscribed before the view's own handler, so a self-close by the wizard yields true.
+        vm.WizardCloseRequested += (_, _) => tcs.TrySetResult(true);
         var surface = new OutsidersImportWizardView
         {
             DataContext = vm,
@@ -43,6 +47,7 @@ public static class OutsidersImportWizardOverlayHelper
         overlay.Children.Add(surface);
 
         Action close = () => tcs.TrySetResult(false);
+        surface.SetCancelCallback(close);
         // Unlike the export wizard, dismissing here ignores any blocked state and never runs a
         // cancel command on the view model.
         scrim.PointerPressed += (_, e) =>
@@ -52,7 +57,6 @@ public static class OutsidersImportWizardOverlayHelper
                 tcs.TrySetResult(false);
             }
         };
-        vm.CloseRequested += (_, _) => tcs.TrySetResult(true);
         void OnKeyDown(object? _, KeyEventArgs e)
         {
             // Escape always dismisses with false and is marked handled so other window key

@@ -4,6 +4,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CongregationDirectoryManager.Core.Features.Outsiders.Domain;
 using CongregationDirectoryManager.Core.Features.Outsiders.Infrastructure;
+using CongregationDirectoryManager.Core.Features.Outsiders.Infrastructure.Pdf;
 using CongregationDirectoryManager.Core.Features.PublisherRecords.Domain;
 using CongregationDirectoryManager.Core.Localization;
 using CongregationDirectoryManager.Core.Shared;
@@ -146,6 +147,46 @@ public sealed partial class OutsidersExportWizardViewModel : ObservableObject
 
     [RelayCommand]
     private void Cancel() => _cts?.Cancel();
+
+    /// <summary>Split: a folder for the per-elder files. Single: the PDF file to write.</summary>
+    [RelayCommand]
+    private async Task PickDestination()
+    {
+        var picked = SplitByResponsible
+            ? await _dialogService.PickFolderAsync(Strings.DestinationFolderLabel)
+            : await _dialogService.SaveFileAsync(Strings.DestinationFileLabel, $"{OutsiderPdfColumns.Title} {Year}.pdf");
+        if (!string.IsNullOrEmpty(picked)) Destination = picked;
+    }
+
+    /// <summary>Runs the export (step 2) and shows its result (step 3); a cancel goes back to the options.</summary>
+    [RelayCommand(CanExecute = nameof(CanExecuteNext))]
+    private async Task Next()
+    {
+        Step = 2;
+        _cts = new CancellationTokenSource();
+        try
+        {
+            Result = await _exportService.ExportAsync(
+                new OutsiderExportRequest(Year, Period,
+                    SplitByResponsible ? OutsiderExportLayout.ByResponsible : OutsiderExportLayout.Whole,
+                    Destination, Protect ? Password : null),
+                cancellationToken: _cts.Token);
+            Step = 3;
+        }
+        catch (OperationCanceledException)
+        {
+            Step = 1;
+        }
+        catch (Exception ex)
+        {
+            Step = 1;
+            await _dialogService.ShowErrorAsync(Strings.ExportErrorTitle, ex.Message);
+        }
+    }
+
+    partial void OnProtectChanged(bool value) => NextCommand.NotifyCanExecuteChanged();
+
+    partial void OnPasswordChanged(string value) => NextCommand.NotifyCanExecuteChanged();
 
     [RelayCommand]
     private void Close()

@@ -16,9 +16,11 @@ public static class TextFieldAppearance
     private const double FontSize = 8;
     private const double LineHeight = 9.5;
 
-    /// <summary>Polish letters outside WinAnsi, at their Windows-1250 codes.</summary>
+    /// <summary>Polish letters outside Latin-1 at their Windows-1250 codes, and the WinAnsi dashes and quotes.</summary>
     private static readonly (char Char, byte Code, string Glyph)[] Polish =
     [
+        ('„', 0x84, "/quotedblbase"), ('…', 0x85, "/ellipsis"), ('”', 0x94, "/quotedblright"),
+        ('–', 0x96, "/endash"), ('—', 0x97, "/emdash"),
         ('Ś', 0x8C, "/Sacute"), ('Ź', 0x8F, "/Zacute"), ('ś', 0x9C, "/sacute"), ('ź', 0x9F, "/zacute"),
         ('Ł', 0xA3, "/Lslash"), ('Ą', 0xA5, "/Aogonek"), ('Ż', 0xAF, "/Zdotaccent"), ('ł', 0xB3, "/lslash"),
         ('ą', 0xB9, "/aogonek"), ('ż', 0xBF, "/zdotaccent"), ('Ć', 0xC6, "/Cacute"), ('Ę', 0xCA, "/Eogonek"),
@@ -97,7 +99,7 @@ public static class TextFieldAppearance
         return font;
     }
 
-    /// <summary>Latin-1 characters keep their code; the Polish ones take theirs; anything else is '?'.</summary>
+    /// <summary>Latin-1 characters keep their code, the ones in the table take theirs, anything else is '?'.</summary>
     private static IEnumerable<byte> Encode(string text)
     {
         foreach (var c in text)

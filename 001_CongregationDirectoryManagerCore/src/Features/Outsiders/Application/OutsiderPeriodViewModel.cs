@@ -263,7 +263,7 @@ public sealed partial class OutsiderPeriodViewModel : ObservableObject
 
     internal OutsiderPeriod ToDomain() =>
         new(
-            PersonId: _owner.PersonId,
+            OutsiderId: _owner.PersonId,
             ServiceYear: _owner.ServiceYear,
             Period: Period,
             ResponsibleElderPublisherId: Responsible is { PublisherId: > 0 } r ? r.PublisherId : null,

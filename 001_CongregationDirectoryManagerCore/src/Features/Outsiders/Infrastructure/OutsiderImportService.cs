@@ -168,9 +168,9 @@ public sealed class OutsiderImportService : IOutsiderImportService
 
         return new OutsiderImportSummary(
             TotalRows: session.Rows.Count,
-            WrittenRows: writtenRows,
-            WrittenFields: writtenFields,
-            SkippedUnmatched: skipped,
+            RowsWritten: writtenRows,
+            FieldsChanged: writtenFields,
+            Unmatched: skipped,
             Failures: failures);
     }
 

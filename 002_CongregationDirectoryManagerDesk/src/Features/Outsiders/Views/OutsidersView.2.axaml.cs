@@ -14,11 +14,6 @@ using Avalonia.Threading;
 using CongregationDirectoryManager.Core.Features.Outsiders.Application;
 using CongregationDirectoryManager.Core.Shared;
 using CongregationDirectoryManager.Desktop.Controls;
-using CongregationDirectoryManager.Desktop.DependencyInjection;
-using CongregationDirectoryManager.Desktop.Features.Outsiders.ViewModels;
-using CongregationDirectoryManager.Desktop.Styles;
-using CongregationDirectoryManager.Desktop.Views;
-using CongregationDirectoryManager.Infrastructure.Integration.AdmList;
 using Microsoft.Extensions.DependencyInjection;
 using System;
 using AppStrings = CongregationDirectoryManager.Core.Localization.Strings;
@@ -27,18 +22,13 @@ namespace CongregationDirectoryManager.Desktop.Features.Outsiders.Views;
 
 public partial class OutsidersView : UserControl
 {
-    public OutsidersView()
-    {
-        InitializeLayout();
-    }
-
     private void InitializeLayout()
     {
         // These templates must be added before BuildCardsView and BuildTableView run, because
         // BuildDetail reads "OutsiderPeriodCardTemplate" back from Resources and the grid columns
         // pass these keys to CreatePeriodCellTemplate. Each key can be added only once, so
         // InitializeLayout must run only once per instance.
-        Resources.Add("OutsiderPillTemplate", CreateOutsiderPillTemplate());
+        Resources.Add("OutsiderPillTemplate", CreatePeriodTemplate());
         Resources.Add("OutsiderPeriodCardTemplate", CreateOutsiderPeriodCardTemplate());
         Resources.Add("OutGridResponsibleCell", CreateOutGridResponsibleCell());
         Resources.Add("OutGridResultCell", CreateOutGridResultCell());
@@ -220,7 +210,7 @@ public partial class OutsidersView : UserControl
 
     private static TextBox CreateSearchBox()
     {
-        var search = new TextBox { PlaceholderText = AppStrings.SearchSurnamePlaceholder };
+        var search = new TextBox { Watermark = AppStrings.SearchSurnamePlaceholder };
         search.Classes.Add("search");
         search.Bind(TextBox.TextProperty, new Binding("SearchText") { Mode = BindingMode.TwoWay });
         return search;

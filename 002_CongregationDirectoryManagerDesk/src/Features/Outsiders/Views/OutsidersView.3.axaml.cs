@@ -26,13 +26,13 @@ public partial class OutsidersView : UserControl
         };
         // A null source binds each style class to a property of the DataContext, so the freshness
         // colours change whenever the view model raises change notifications.
-        badge.BindClass("s-good", new Binding(nameof(OutsiderPeriodViewModel.IsFresh)), null);
-        badge.BindClass("s-avg", new Binding(nameof(OutsiderPeriodViewModel.IsStale)), null);
-        badge.BindClass("s-below", new Binding(nameof(OutsiderPeriodViewModel.IsExpired)), null);
-        badge.BindClass("s-limited", new Binding(nameof(OutsiderPeriodViewModel.IsLimited)), null);
-        badge[!ToolTip.TipProperty] = new Binding(nameof(OutsiderPeriodViewModel.StatusLabel));
+        badge.BindClass("s-good", new Binding(nameof(OutsiderPeriodViewModel.IsDone)), null);
+        badge.BindClass("s-avg", new Binding(nameof(OutsiderPeriodViewModel.IsPending)), null);
+        badge.BindClass("s-below", new Binding(nameof(OutsiderPeriodViewModel.IsOverdue)), null);
+        badge.BindClass("s-limited", new Binding(nameof(OutsiderPeriodViewModel.IsFailed)), null);
+        badge[!ToolTip.TipProperty] = new Binding(nameof(OutsiderPeriodViewModel.PillTooltip));
 
-        // The manual marker stays hidden unless IsManualModality is true. It is hit-test visible
+        // The manual marker stays hidden unless DeadlineManual is true. It is hit-test visible
         // so hovering it shows its own fixed tooltip.
         badge.Child = new StackPanel
         {
@@ -40,18 +40,18 @@ public partial class OutsidersView : UserControl
             Spacing = 4,
             Children =
             {
-                new TextBlock { [!TextBlock.TextProperty] = new Binding(nameof(OutsiderPeriodViewModel.CountLabel)) },
+                new TextBlock { [!TextBlock.TextProperty] = new Binding(nameof(OutsiderPeriodViewModel.PillPrefix)) },
                 new FluentIcon
                 {
                     Classes = { "icon-12" },
-                    [!FluentIcon.IconProperty] = new Binding(nameof(OutsiderPeriodViewModel.ModalityIcon))
+                    [!FluentIcon.IconProperty] = new Binding(nameof(OutsiderPeriodViewModel.StatusIcon))
                 },
-                new TextBlock { [!TextBlock.TextProperty] = new Binding(nameof(OutsiderPeriodViewModel.ModalityLabel)) },
+                new TextBlock { [!TextBlock.TextProperty] = new Binding(nameof(OutsiderPeriodViewModel.PillDate)) },
                 new FluentIcon
                 {
                     Classes = { "status-manual", "icon-12" },
                     Icon = AppIcon.Edit,
-                    [!Visual.IsVisibleProperty] = new Binding(nameof(OutsiderPeriodViewModel.IsManualModality)),
+                    [!Visual.IsVisibleProperty] = new Binding(nameof(OutsiderPeriodViewModel.DeadlineManual)),
                     IsHitTestVisible = true,
                     [ToolTip.TipProperty] = Strings.OutsidersManualDeadlineTooltip
                 }

@@ -1,7 +1,9 @@
+using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.Shapes;
 using Avalonia.Controls.Templates;
 using Avalonia.Data;
+using Avalonia.Input;
 using Avalonia.Layout;
 using CongregationDirectoryManager.Core.Features.Outsiders.Domain;
 using CongregationDirectoryManager.Core.Localization;
@@ -13,11 +15,6 @@ namespace CongregationDirectoryManager.Desktop.Features.Outsiders.Views;
 /// <summary>Иновірці — контрольні дзвінки.</summary>
 public partial class OutsidersView : UserControl
 {
-    public OutsidersView()
-    {
-        InitializeComponent();
-    }
-
     /// <summary>
     /// Builds one period card entirely in code; every binding path is resolved against the card's
     /// DataContext, so the view model set there must expose IsDone, IsOverdue, PeriodTitle,
@@ -53,7 +50,7 @@ public partial class OutsidersView : UserControl
 
         var title = new TextBlock();
         title.Classes.Add("out-period-title");
-        title.Bind(TextBlock.TextProperty, new Binding("PeriodTitle"));
+        title.Bind(TextBlock.TextProperty, new Binding("Title"));
         head.Children.Add(title);
 
         var badge = new Border();
@@ -64,7 +61,7 @@ public partial class OutsidersView : UserControl
         badge.BindClass("s-good", new Binding("IsDone"), null);
         badge.BindClass("s-avg", new Binding("IsPending"), null);
         badge.BindClass("s-below", new Binding("IsOverdue"), null);
-        badge.BindClass("s-limited", new Binding("IsUpcoming"), null);
+        badge.BindClass("s-limited", new Binding("IsFailed"), null);
 
         var badgeContent = new StackPanel
         {
@@ -75,7 +72,7 @@ public partial class OutsidersView : UserControl
         // classes.
         badgeContent.Children.Add(new Ellipse());
         var statusText = new TextBlock();
-        statusText.Bind(TextBlock.TextProperty, new Binding("StatusText"));
+        statusText.Bind(TextBlock.TextProperty, new Binding("StatusLabel"));
         badgeContent.Children.Add(statusText);
         badge.Child = badgeContent;
 
@@ -107,8 +104,8 @@ public partial class OutsidersView : UserControl
         sameAsFirst.Classes.Add("out-link");
         // The link is hidden rather than disabled whenever copying the first elder is not
         // possible.
-        sameAsFirst.Bind(Visual.IsVisibleProperty, new Binding("CanCopyFirstElder"));
-        sameAsFirst.Bind(Button.CommandProperty, new Binding("CopyFirstElderCommand"));
+        sameAsFirst.Bind(Visual.IsVisibleProperty, new Binding("IsSecond"));
+        sameAsFirst.Bind(Button.CommandProperty, new Binding("CopyResponsibleFromOtherCommand"));
         ToolTip.SetTip(sameAsFirst, Strings.OutsidersSameAsFirstTooltip);
         labelRow.Children.Add(sameAsFirst);
 
@@ -121,7 +118,7 @@ public partial class OutsidersView : UserControl
         };
         elders.Bind(ItemsControl.ItemsSourceProperty, new Binding("Elders"));
         // TwoWay so that choosing an elder writes the selection back to the view model.
-        elders.Bind(ComboBox.SelectedItemProperty, new Binding("SelectedElder") { Mode = BindingMode.TwoWay });
+        elders.Bind(ComboBox.SelectedItemProperty, new Binding("Responsible") { Mode = BindingMode.TwoWay });
         field.Children.Add(elders);
 
         return field;
@@ -144,9 +141,9 @@ public partial class OutsidersView : UserControl
         };
         // The three radio buttons share one parent and so form a single exclusive group; each
         // binds TwoWay to its own boolean, so the view model sees a true for the chosen result.
-        segments.Children.Add(ResultSegment("result-none", "IsResultNone", AppIcon.Circle, Strings.OutsidersResultNotAttempted));
-        segments.Children.Add(ResultSegment("result-ok", "IsResultSucceeded", AppIcon.CheckmarkCircle, Strings.OutsidersResultSucceeded));
-        segments.Children.Add(ResultSegment("result-fail", "IsResultFailed", AppIcon.DismissCircle, Strings.OutsidersResultFailed));
+        segments.Children.Add(ResultSegment("result-none", "ResultIsNotAttempted", AppIcon.Circle, Strings.OutsidersResultNotAttempted));
+        segments.Children.Add(ResultSegment("result-ok", "ResultIsSucceeded", AppIcon.CheckmarkCircle, Strings.OutsidersResultSucceeded));
+        segments.Children.Add(ResultSegment("result-fail", "ResultIsFailed", AppIcon.DismissCircle, Strings.OutsidersResultFailed));
         segmented.Child = segments;
         resultField.Children.Add(segmented);
 
@@ -163,9 +160,8 @@ public partial class OutsidersView : UserControl
             HorizontalAlignment = HorizontalAlignment.Left
         };
         contactDate.Bind(CalendarDatePicker.SelectedDateProperty, new Binding("ContactDate") { Mode = BindingMode.TwoWay });
-        // The contact date can be disabled, e.g. while no attempt has been recorded, per
-        // IsContactDateEnabled.
-        contactDate.Bind(InputElement.IsEnabledProperty, new Binding("IsContactDateEnabled"));
+        // The contact date is disabled while no attempt has been recorded (HasResult).
+        contactDate.Bind(InputElement.IsEnabledProperty, new Binding("HasResult"));
         dateField.Children.Add(contactDate);
 
         row.Children.Add(dateField);
@@ -204,7 +200,7 @@ public partial class OutsidersView : UserControl
         };
         notes.Classes.Add("cd-input");
         notes.Classes.Add("out-notes");
-        notes.Bind(TextBox.TextProperty, new Binding("Notes")
+        notes.Bind(TextBox.TextProperty, new Binding("AdditionalInfo")
         {
             Mode = BindingMode.TwoWay,
             UpdateSourceTrigger = UpdateSourceTrigger.LostFocus
@@ -238,7 +234,7 @@ public partial class OutsidersView : UserControl
         // The leading ! negates the bound value, so "Change" is hidden while the editor is open,
         // and the editor below uses the same flag unnegated; exactly one of them is visible.
         change.Bind(Visual.IsVisibleProperty, new Binding("!IsEditingDeadline"));
-        change.Bind(Button.CommandProperty, new Binding("EditDeadlineCommand"));
+        change.Bind(Button.CommandProperty, new Binding("BeginEditDeadlineCommand"));
         line.Children.Add(change);
 
         var restore = new Button
@@ -247,8 +243,8 @@ public partial class OutsidersView : UserControl
         };
         restore.Classes.Add("out-link");
         // Restore appears only while this period has its own deadline instead of the shared one.
-        restore.Bind(Visual.IsVisibleProperty, new Binding("HasCustomDeadline"));
-        restore.Bind(Button.CommandProperty, new Binding("RestoreSharedDeadlineCommand"));
+        restore.Bind(Visual.IsVisibleProperty, new Binding("DeadlineManual"));
+        restore.Bind(Button.CommandProperty, new Binding("ResetDeadlineCommand"));
         line.Children.Add(restore);
 
         content.Children.Add(line);
@@ -262,9 +258,9 @@ public partial class OutsidersView : UserControl
             SelectedDateFormat = CalendarDatePickerFormat.Custom,
             CustomDateFormatString = "dd.MM.yyyy"
         };
-        // The picker edits a draft value; the real deadline changes only when
-        // ConfirmDeadlineCommand runs.
-        deadlinePicker.Bind(CalendarDatePicker.SelectedDateProperty, new Binding("DeadlineDraft") { Mode = BindingMode.TwoWay });
+        // A date picked while the editor is open becomes the person's own deadline; OK closes
+        // the editor.
+        deadlinePicker.Bind(CalendarDatePicker.SelectedDateProperty, new Binding("Deadline") { Mode = BindingMode.TwoWay });
         editor.Children.Add(deadlinePicker);
 
         var confirm = new Button
@@ -272,7 +268,7 @@ public partial class OutsidersView : UserControl
             Content = "OK"
         };
         confirm.Classes.Add("sm");
-        confirm.Bind(Button.CommandProperty, new Binding("ConfirmDeadlineCommand"));
+        confirm.Bind(Button.CommandProperty, new Binding("EndEditDeadlineCommand"));
         editor.Children.Add(confirm);
 
         content.Children.Add(editor);

@@ -49,7 +49,7 @@ public partial class OutsidersView : UserControl
             manualIcon.Classes.Add("icon-12");
             manualIcon.Icon = AppIcon.Edit;
             // Shown only for periods marked as manually set.
-            manualIcon.Bind(Visual.IsVisibleProperty, new Binding("IsManual"));
+            manualIcon.Bind(Visual.IsVisibleProperty, new Binding("DeadlineManual"));
 
             return deadline;
         }
@@ -64,7 +64,7 @@ public partial class OutsidersView : UserControl
             var name = new TextBlock();
             item.Children.Add(name);
             name.Classes.Add("out-list-name");
-            name.Bind(TextBlock.TextProperty, new Binding("Name"));
+            name.Bind(TextBlock.TextProperty, new Binding("FullName"));
 
             var pills = new StackPanel();
             item.Children.Add(pills);
@@ -72,7 +72,7 @@ public partial class OutsidersView : UserControl
 
             var firstPill = new ContentControl();
             pills.Children.Add(firstPill);
-            firstPill.Bind(ContentControl.ContentProperty, new Binding("PrimaryPill"));
+            firstPill.Bind(ContentControl.ContentProperty, new Binding("Period1"));
             // The pill template is looked up as a resource observable, so it resolves once this
             // control is attached to a tree holding "OutsiderPillTemplate" and follows later
             // changes to that resource; until then the pill content has no template.
@@ -80,7 +80,7 @@ public partial class OutsidersView : UserControl
 
             var secondPill = new ContentControl();
             pills.Children.Add(secondPill);
-            secondPill.Bind(ContentControl.ContentProperty, new Binding("SecondaryPill"));
+            secondPill.Bind(ContentControl.ContentProperty, new Binding("Period2"));
             secondPill.Bind(ContentControl.ContentTemplateProperty, secondPill.GetResourceObservable("OutsiderPillTemplate"));
 
             return item;
@@ -101,12 +101,12 @@ public partial class OutsidersView : UserControl
             var name = new TextBlock();
             info.Children.Add(name);
             name.Classes.Add("out-grid-name");
-            name.Bind(TextBlock.TextProperty, new Binding("Name"));
+            name.Bind(TextBlock.TextProperty, new Binding("FullName"));
 
             var sub = new TextBlock();
             info.Children.Add(sub);
             sub.Classes.Add("out-grid-sub");
-            sub.Bind(TextBlock.TextProperty, new Binding("Subtitle"));
+            sub.Bind(TextBlock.TextProperty, new Binding("SummaryLine"));
 
             var editButton = new Button();
             person.Children.Add(editButton);

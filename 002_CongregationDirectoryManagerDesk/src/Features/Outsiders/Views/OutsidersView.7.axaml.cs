@@ -7,12 +7,11 @@ namespace CongregationDirectoryManager.Desktop.Features.Outsiders.Views;
 public partial class OutsidersView : UserControl
 {
     /// <summary>
-    /// Each table's rows expose the displayed record under a different property; these paths are
-    /// bound relative to the row's DataContext, so renaming that property breaks every cell of that
-    /// table.
+    /// The table's rows expose their two periods under these properties; the paths are bound
+    /// relative to the row's DataContext, so renaming a property breaks every cell of its period.
     /// </summary>
-    private const string PrimaryRowPath = "Item";
-    private const string SecondaryRowPath = "Entry";
+    private const string PrimaryRowPath = "Period1";
+    private const string SecondaryRowPath = "Period2";
 
     private Control BuildPrimaryResponsibleCell() => BuildCell(PrimaryRowPath, "OutGridResponsibleCell");
 

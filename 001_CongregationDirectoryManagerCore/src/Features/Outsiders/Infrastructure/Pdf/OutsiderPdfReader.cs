@@ -26,7 +26,7 @@ public sealed class OutsiderPdfReader
         var pdfFields = new Dictionary<string, string>(StringComparer.Ordinal);
         foreach (PdfPage page in doc.Pages)
         {
-            PdfArray? annots = ((PdfDictionary)page).Elements.GetArray(PdfPage.Keys.Annots);
+            PdfArray? annots = ((PdfDictionary)page).Elements.GetArray("/Annots");
             if (annots == null)
                 continue;
 
@@ -70,12 +70,12 @@ public sealed class OutsiderPdfReader
         {
             list.Add(new RawOutsiderRow(
                 rowNo,
-                nr: F(fields, "id"),
-                name: F(fields, "nazwa"),
-                contact: F(fields, "kontakt"),
-                info: F(fields, "info"),
-                isConverted: OutsiderPdfColumns.IsChecked(Raw(fields, "skon")),
-                conversionDate: F(fields, "datakont")));
+                Key: F(fields, "id"),
+                DisplayName: F(fields, "nazwa"),
+                ContactInfo: F(fields, "kontakt"),
+                AdditionalInfo: F(fields, "info"),
+                ContactSucceeded: OutsiderPdfColumns.IsChecked(Raw(fields, "skon")),
+                ContactDate: F(fields, "datakont")));
         }
 
         return new OutsiderSheetData(Path.GetFileName(filePath), year, periodNr, list);
@@ -101,9 +101,9 @@ public sealed class OutsiderPdfReader
         }
         catch (PdfReaderException ex) when (IsPasswordError(ex))
         {
-            // An empty password string counts as none given, so hadPassword is false for both null
+            // An empty password string counts as none given, so wrongPassword is false for both null
             // and "".
-            throw new OutsiderPdfPasswordRequiredException(filePath, hadPassword: !string.IsNullOrEmpty(password));
+            throw new OutsiderPdfPasswordRequiredException(filePath, wrongPassword: !string.IsNullOrEmpty(password));
         }
     }
 
