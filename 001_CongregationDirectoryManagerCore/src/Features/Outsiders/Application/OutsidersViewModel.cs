@@ -52,7 +52,6 @@ public sealed partial class OutsidersViewModel : ObservableObject
     public ObservableCollection<ElderOption> Elders { get; } = [];
 
     [ObservableProperty]
-    [NotifyPropertyChangedFor(nameof(OpenDocumentsLabel))]
     public partial OutsiderRowViewModel? SelectedRow { get; set; }
 
     [ObservableProperty]
@@ -172,7 +171,6 @@ public sealed partial class OutsidersViewModel : ObservableObject
         var added = _service.AddPerson(ServiceYear, new NewOutsider(result.FullName, result.RemovalDate, result.Notes,
             result.ContactInfo, result.ResponsibleElderPublisherId,
             DeadlineOf(ContactWindow.Period1), DeadlineOf(ContactWindow.Period2)));
-        SelectedRow = null;
         Reload();
         SelectedRow = Rows.FirstOrDefault(r => r.PersonId == added.Id);
     }

@@ -17,8 +17,8 @@ public partial class OutsidersView : UserControl
 {
     /// <summary>
     /// Builds one period card entirely in code; every binding path is resolved against the card's
-    /// DataContext, so the view model set there must expose IsDone, IsOverdue, PeriodTitle,
-    /// StatusText and the other names used below.
+    /// DataContext, so the view model set there must expose IsDone, IsOverdue, Title,
+    /// StatusLabel and the other names used below.
     /// </summary>
     private static Control BuildPeriodCard()
     {
