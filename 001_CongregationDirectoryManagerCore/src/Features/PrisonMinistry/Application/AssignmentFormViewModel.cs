@@ -180,7 +180,7 @@ public sealed partial class AssignmentFormViewModel : PrisonFormViewModel
         // Id 0 marks a person not yet in the database.
         var newExternal = CreatingNew
             ? new ExternalPublisher(0, NewLastName.Trim(), NewFirstName.Trim(),
-                TrimToNull(NewCongregation), TrimToNull(NewPhone), TrimToNull(NewEmail))
+                TrimToNull(NewCongregation), TrimToNull(NewPhone), TrimToNull(NewEmail), null)
             : null;
         // At most one of the congregation id, external id and new person is set; a new person
         // takes the place of the external id.

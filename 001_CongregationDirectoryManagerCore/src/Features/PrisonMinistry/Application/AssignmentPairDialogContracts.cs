@@ -7,10 +7,10 @@ namespace CongregationDirectoryManager.Core.Features.PrisonMinistry.Application;
 /// publishers, and the name of the current coordinator.</summary>
 public sealed record AssignmentFormContext(
     string FacilityName,
-    FacilityAssignment Initial,
+    FacilityAssignment? Initial,
     IReadOnlyList<CongregationPublisherOption> CongregationPublishers,
     IReadOnlyList<ExternalPublisher> ExternalPublishers,
-    string CurrentCoordinatorName);
+    string? CurrentCoordinatorName);
 
 /// <summary>What the dialog returns: the chosen pair — either a congregation
 /// publisher or an external publisher (the picked one, or a newly typed one to

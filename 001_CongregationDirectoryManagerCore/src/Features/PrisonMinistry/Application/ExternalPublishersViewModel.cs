@@ -136,6 +136,31 @@ public sealed partial class ExternalPublishersViewModel : ObservableObject, IFor
 	[RelayCommand]
 	private Task CancelEditAsync() => ConfirmDiscardAsync();
 
+	/// <summary>
+	/// Closes the form, asking first when it holds unsaved input.
+	/// </summary>
+	private async Task ConfirmDiscardAsync()
+	{
+		if (HasUnsavedChanges && !await PrisonFormViewModel.AskToDiscardAsync(_dialogs))
+		{
+			return;
+		}
+		CloseForm();
+	}
+
+	[RelayCommand]
+	private void DeleteRow(ExternalPublisherRowViewModel? row)
+	{
+		if (row is null)
+		{
+			return;
+		}
+		// The person's facility assignments go with them (cascade).
+		_service.DeleteExternalPublisher(row.Person.Id);
+		Refresh();
+		_status.Report(StatusSeverity.Info, string.Format(Strings.DeletedStatusFormat, row.DisplayName));
+	}
+
 	[RelayCommand(CanExecute = nameof(CanSave))]
 	private void Save()
 	{

@@ -204,6 +204,11 @@ public sealed partial class InmateFormViewModel : PrisonFormViewModel
     /// </summary>
     public override string SaveHint => TrimToNull(LastName) != null ? Strings.PrisonInmateSaveHintDate : Strings.PrisonInmateSaveHint;
 
+    /// <summary>
+    /// A last name is required, and a released or transferred inmate needs the date of it.
+    /// </summary>
+    public override bool CanSave => TrimToNull(LastName) != null && (!ShowStateDate || StateDate is not null);
+
     public override bool HasUnsavedChanges => Draft != _baseline;
 
     /// <summary>

@@ -90,6 +90,8 @@ public sealed partial class PrisonFacilitiesViewModel : ObservableObject, IFormP
     [RelayCommand]
     private void ClearInmateStatusFilter() => InmateStatusFilter = null;
 
+    public bool HasStatusFilter => InmateStatusFilter is not null;
+
     [ObservableProperty,
      NotifyPropertyChangedFor(nameof(IsScopeInFacility), nameof(IsScopeOut), nameof(IsScopeAll))]
     private InmateListScope _inmateScope;
@@ -334,6 +336,27 @@ public sealed partial class PrisonFacilitiesViewModel : ObservableObject, IFormP
     }
 
     [RelayCommand(CanExecute = nameof(HasSelection))]
+    private void DeleteFacility()
+    {
+        if (SelectedRow is not { } row)
+            return;
+        // The facility's assignments, inmates and counts go with it (cascade).
+        _service.DeleteFacility(row.Id);
+        Reload();
+        _status.Report(StatusSeverity.Info, string.Format(Strings.DeletedStatusFormat, row.Name));
+    }
+
+    /// <summary>
+    /// The forms' cancel: closes the open form, asking first when it holds unsaved input.
+    /// </summary>
+    private async Task ConfirmDiscardAsync()
+    {
+        if (HasUnsavedChanges && !await PrisonFormViewModel.AskToDiscardAsync(_dialogs))
+            return;
+        ActiveForm = null;
+    }
+
+    [RelayCommand(CanExecute = nameof(HasSelection))]
     private void AssignPublisher()
     {
         if (SelectedRow is not { } row)
@@ -344,7 +367,7 @@ public sealed partial class PrisonFacilitiesViewModel : ObservableObject, IFormP
         var takenExternal = row.Assignments.Select(a => a.Assignment.ExternalPublisherId).OfType<int>().ToHashSet();
         var context = new AssignmentFormContext(
             row.Name,
-            initial: null,
+            Initial: null,
             _service.ListCongregationPublishers(_activeYear.ActiveYear)
                 .Where(p => !takenPublishers.Contains(p.PublisherId)).ToList(),
             _service.ListExternalPublishers().Where(p => !takenExternal.Contains(p.Id)).ToList(),
@@ -453,6 +476,13 @@ public sealed partial class PrisonFacilitiesViewModel : ObservableObject, IFormP
                     _service.UpdateInmate(inmate with { Id = inmateRow.Inmate.Id, FacilityId = row.Id });
                     ReturnFromInmateForm(Strings.PrisonInmateUpdated);
                 }, ConfirmDiscardAsync, () => DeleteInmateAsync(inmateRow));
+    }
+
+    private Task DeleteInmateAsync(InmateRowViewModel inmateRow)
+    {
+        _service.DeleteInmate(inmateRow.Inmate.Id);
+        ReturnFromInmateForm(string.Format(Strings.DeletedStatusFormat, inmateRow.DisplayName));
+        return Task.CompletedTask;
     }
 
     private static InmateFormContext InmateContext(PrisonFacilityRowViewModel row, Inmate? initial) =>

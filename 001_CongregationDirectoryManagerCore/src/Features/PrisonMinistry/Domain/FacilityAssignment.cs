@@ -12,4 +12,8 @@ public sealed record FacilityAssignment(
     string? HomeCongregation,
     string? Phone,
     DateOnly? PermitValidUntil,
-    bool IsCoordinator);
+    bool IsCoordinator)
+{
+    /// <summary>The holder is a publisher from outside the congregation.</summary>
+    public bool IsExternal => ExternalPublisherId is not null;
+}

@@ -1,4 +1,5 @@
 using Avalonia.Controls;
+using Avalonia.Controls.Templates;
 using Avalonia.Data;
 using Avalonia.Interactivity;
 using Avalonia.Layout;
@@ -15,6 +16,10 @@ public partial class PrisonFacilitiesView : UserControl
     public PrisonFacilitiesView()
     {
         InitializeComponent();
+        // The rows of the facility list, the publishers tab and the month table are built in code.
+        FacilityList.ItemTemplate = new FuncDataTemplate<object>((_, _) => BuildFacilityRow());
+        AssignmentList.ItemTemplate = new FuncDataTemplate<object>((_, _) => BuildAssignmentRow());
+        MonthList.ItemTemplate = new FuncDataTemplate<object>((_, _) => BuildMonthRow());
     }
 
     // Row template for a facility in the list.
@@ -36,14 +41,14 @@ public partial class PrisonFacilitiesView : UserControl
 
         var subtitle = new TextBlock();
         subtitle.Classes.Add("pr-list-sub");
-        subtitle.Bind(TextBlock.TextProperty, new Binding("Subtitle"));
+        subtitle.Bind(TextBlock.TextProperty, new Binding("ListSubLine"));
         row.Children.Add(subtitle);
 
         var pills = new StackPanel();
         pills.Classes.Add("out-list-pills");
-        pills.Children.Add(CreateStatusPill("pr-st-interested", "InterestedTooltip", "InterestedCount"));
-        pills.Children.Add(CreateStatusPill("pr-st-publisher", "PublisherTooltip", "PublisherCount"));
-        pills.Children.Add(CreateStatusPill("pr-st-baptized", "BaptizedTooltip", "BaptizedCount"));
+        pills.Children.Add(CreateStatusPill("pr-st-interested", "InterestedTooltip", "InterestedChip"));
+        pills.Children.Add(CreateStatusPill("pr-st-publisher", "PublishersTooltip", "PublishersChip"));
+        pills.Children.Add(CreateStatusPill("pr-st-baptized", "BaptizedTooltip", "BaptizedChip"));
 
         var permitAlert = new Border();
         permitAlert.Classes.Add("status-badge");
@@ -51,7 +56,7 @@ public partial class PrisonFacilitiesView : UserControl
         permitAlert.Classes.Add("s-avg");
         // Hidden unless the row's HasPermitAlert is true; the pill still sits in the panel, so no
         // layout slot is reserved for it when hidden.
-        permitAlert.Bind(Avalonia.Visual.IsVisibleProperty, new Binding("HasPermitAlert"));
+        permitAlert.Bind(Avalonia.Visual.IsVisibleProperty, new Binding("HasPermitAlerts"));
         ToolTip.SetTip(permitAlert, Strings.PrisonPermitAlertTooltip);
 
         var alertContent = new StackPanel

@@ -14,13 +14,11 @@ namespace CongregationDirectoryManager.Desktop.Features.PrisonMinistry.Views;
 /// </summary>
 public partial class PrisonFacilitiesView : UserControl
 {
-    public PrisonFacilitiesView() => InitializeComponent();
-
     /// <summary>
-    /// Builds one facility row entirely in code. Every cell binds against the row's DataContext
+    /// Builds one assignment row entirely in code. Every cell binds against the row's DataContext
     /// item, so the returned control only shows data once that context is set.
     /// </summary>
-    internal static Control BuildFacilityRow()
+    internal static Control BuildAssignmentRow()
     {
         var row = new Border();
         row.Classes.Add("pr-row-divider");
@@ -51,7 +49,7 @@ public partial class PrisonFacilitiesView : UserControl
 
         var nameText = new TextBlock();
         nameText.Classes.Add("pr-cell-name");
-        nameText.Bind(TextBlock.TextProperty, new Binding("PublisherName"));
+        nameText.Bind(TextBlock.TextProperty, new Binding("DisplayName"));
         nameLine.Children.Add(nameText);
 
         var coordinatorBadge = new StackPanel();
@@ -71,13 +69,13 @@ public partial class PrisonFacilitiesView : UserControl
         // The detail line gains the "is-external" class while IsExternal is true and drops it when
         // false. This is the external marker.
         detailText.BindClass("is-external", new Binding("IsExternal"), null);
-        detailText.Bind(TextBlock.TextProperty, new Binding("PublisherDetail"));
+        detailText.Bind(TextBlock.TextProperty, new Binding("SubLine"));
         nameCell.Children.Add(detailText);
 
-        // Facility cell.
+        // Phone cell.
         var facilityText = new TextBlock { VerticalAlignment = VerticalAlignment.Center };
         Grid.SetColumn(facilityText, 1);
-        facilityText.Bind(TextBlock.TextProperty, new Binding("FacilityName"));
+        facilityText.Bind(TextBlock.TextProperty, new Binding("PhoneText"));
         grid.Children.Add(facilityText);
 
         // Status pill.
@@ -87,11 +85,11 @@ public partial class PrisonFacilitiesView : UserControl
         statusPill.Classes.Add("out-pill");
         // Each status class toggles independently from its own boolean. If several are true at
         // once, the style rules decide which colour wins, so the item should raise at most one.
-        statusPill.BindClass("s-good", new Binding("IsStatusGood"), null);
-        statusPill.BindClass("s-avg", new Binding("IsStatusAverage"), null);
-        statusPill.BindClass("s-below", new Binding("IsStatusBelow"), null);
-        statusPill.BindClass("s-limited", new Binding("IsStatusLimited"), null);
-        statusPill.Bind(ToolTip.TipProperty, new Binding("StatusTooltip"));
+        statusPill.BindClass("s-good", new Binding("IsPermitValid"), null);
+        statusPill.BindClass("s-avg", new Binding("IsPermitExpiring"), null);
+        statusPill.BindClass("s-below", new Binding("IsPermitExpired"), null);
+        statusPill.BindClass("s-limited", new Binding("IsPermitNone"), null);
+        statusPill.Bind(ToolTip.TipProperty, new Binding("PermitTooltip"));
         grid.Children.Add(statusPill);
 
         var statusContent = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 4 };
@@ -99,17 +97,17 @@ public partial class PrisonFacilitiesView : UserControl
 
         var statusIcon = new FluentIcon();
         statusIcon.Classes.Add("icon-12");
-        statusIcon.Bind(FluentIcon.IconProperty, new Binding("StatusIcon"));
+        statusIcon.Bind(FluentIcon.IconProperty, new Binding("PermitIcon"));
         statusContent.Children.Add(statusIcon);
 
         var statusText = new TextBlock();
-        statusText.Bind(TextBlock.TextProperty, new Binding("StatusLabel"));
+        statusText.Bind(TextBlock.TextProperty, new Binding("PermitLabel"));
         statusContent.Children.Add(statusText);
 
         // Fixed-width value cell.
         var valueText = new TextBlock { VerticalAlignment = VerticalAlignment.Center };
         Grid.SetColumn(valueText, 3);
-        valueText.Bind(TextBlock.TextProperty, new Binding("LastVisitText"));
+        valueText.Bind(TextBlock.TextProperty, new Binding("StudyCountText"));
         grid.Children.Add(valueText);
 
         // Row actions.

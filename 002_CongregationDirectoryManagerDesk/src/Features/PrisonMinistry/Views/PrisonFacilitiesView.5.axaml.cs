@@ -64,7 +64,7 @@ public partial class PrisonFacilitiesView : UserControl
         // Notes and counts share IsEditable, so a month that cannot be edited shows its values
         // read-only rather than hiding them.
         notes.Bind(IsEnabledProperty, new Binding("IsEditable"));
-        notes.Bind(TextBox.TextProperty, new Binding("Notes")
+        notes.Bind(TextBox.TextProperty, new Binding("Note")
         {
             Mode = BindingMode.TwoWay,
             UpdateSourceTrigger = UpdateSourceTrigger.LostFocus,
@@ -80,7 +80,7 @@ public partial class PrisonFacilitiesView : UserControl
         fromList.Bind(IsVisibleProperty, new Binding("IsEditable"));
         // The row's DataContext is the month item, so the command is looked up on the enclosing
         // UserControl's DataContext; the month item itself is passed as the parameter below.
-        fromList.Bind(Button.CommandProperty, new Binding("DataContext.FillFromListCommand")
+        fromList.Bind(Button.CommandProperty, new Binding("DataContext.FillMonthFromListCommand")
         {
             RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor)
             {
@@ -102,9 +102,9 @@ public partial class PrisonFacilitiesView : UserControl
         var box = new TextBox();
         Grid.SetColumn(box, column);
         box.Classes.Add("pr-num");
-        // HasError is read from the same month item, so one flag marks all three count boxes of a
+        // IsInvalid is read from the same month item, so one flag marks all three count boxes of a
         // row at once.
-        box.BindClass("is-invalid", new Binding("HasError"), null);
+        box.BindClass("is-invalid", new Binding("IsInvalid"), null);
         box.Bind(IsEnabledProperty, new Binding("IsEditable"));
         // LostFocus pushes the text to the item only when the box is left, so partial input is not
         // validated on every keystroke.
@@ -113,7 +113,7 @@ public partial class PrisonFacilitiesView : UserControl
             Mode = BindingMode.TwoWay,
             UpdateSourceTrigger = UpdateSourceTrigger.LostFocus,
         });
-        box.PlaceholderText = "—";
+        box.Watermark = "—";
         AutomationProperties.SetName(box, automationName);
         return box;
     }
