@@ -92,7 +92,8 @@ public static class S88ExportWizardOverlayHelper
             }
         };
 
-        OverlayLayer.GetOverlayLayer(window)?.Children.Add(scrim);
+        var layer = OverlayLayer.GetOverlayLayer(window);
+        layer?.Children.Add(scrim);
 
         // Keeps the left/top aligned scrim as large as the window after each resize.
         window.GetObservable(Visual.BoundsProperty).Subscribe(new AnonymousObserver<Rect>(bounds =>
@@ -103,6 +104,7 @@ public static class S88ExportWizardOverlayHelper
         // Gives the scrim keyboard focus so the Escape handler fires.
         _ = scrim.Focus();
 
-        return tcs.Task;
+        // The overlay comes down once the wizard is dismissed or cancelled.
+        return tcs.Task.ContinueWith(_ => layer?.Children.Remove(scrim), TaskScheduler.FromCurrentSynchronizationContext());
     }
 }

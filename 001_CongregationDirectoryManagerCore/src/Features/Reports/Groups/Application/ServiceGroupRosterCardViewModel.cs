@@ -14,7 +14,7 @@ namespace CongregationDirectoryManager.Core.Features.Reports.Groups.Application;
 public sealed partial class ServiceGroupRosterCardViewModel : ObservableObject
 {
     private readonly IKartotekaNavigator _navigator;
-    private readonly ListSortState _sort = new(column: NameColumn);
+    private readonly ListSortState _sort = new(NameColumn);
     private readonly IReadOnlyList<GroupMemberItemViewModel> _members;
     private string _searchText = "";
 
