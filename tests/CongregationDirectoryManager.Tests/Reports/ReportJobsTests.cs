@@ -129,8 +129,8 @@ public sealed class ReportJobsTests : IDisposable
     {
         var analysis = new PioneerAnalysisViewModel(new DbPioneerAnalysisService(_host.Factory, _host.Settings),
             _host.Years, Navigator, _host.Reporter, _host.Settings);
-        analysis.SelectedMonthOrdinal = 11;
 
+        Assert.Equal(11, analysis.SelectedMonthOrdinal); // the last month reported
         var row = Assert.Single(analysis.Rows);
         Assert.Equal(("Bogdan Lis", "480", "Poniżej progu rocznego"), (row.DisplayName, row.ServiceHoursDisplay, row.StatusLabel));
         Assert.Equal("I półrocze: Listopad (5d)", row.IllnessLabel);
@@ -139,6 +139,7 @@ public sealed class ReportJobsTests : IDisposable
         row.SaveHelpCommand.Execute(null);
         Assert.Equal("Rozmowa o grafiku", Assert.Single(analysis.Rows).EditHelpNotes);
         Assert.True(analysis.Rows[0].HasHelpNote);
+        Assert.Empty(_host.Status);
     }
 
     [Fact]

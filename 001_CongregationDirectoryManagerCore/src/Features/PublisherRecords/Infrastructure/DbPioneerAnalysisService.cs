@@ -207,6 +207,10 @@ public sealed class DbPioneerAnalysisService : IPioneerAnalysisService
         // to the materialised rows.
         var ordinals = db.ServiceYearCards.AsNoTracking()
             .Where(c => c.ServiceYearId == yearEntity.Id)
+            // SQLite cannot translate the nested month projection (it needs APPLY), so the cards
+            // and their months are loaded first.
+            .Include(c => c.Months)
+            .AsEnumerable()
             .SelectMany(c => c.Months
                 .Where(m => m.Hours != null || m.OtherActivityHours != null)
                 .Select(m => new { c.Appointments, m.ServiceMonth }))
