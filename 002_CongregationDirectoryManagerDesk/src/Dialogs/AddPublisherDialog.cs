@@ -21,7 +21,7 @@ internal static class AddPublisherDialog
             var form = new FormState
             {
                 Gender = Gender.Male,
-                Hope = HopeDesignation.None,
+                Hope = HopeDesignation.OtherSheep,
                 AssignMode = AssignmentMode.Group,
             };
 
@@ -190,7 +190,7 @@ internal static class AddPublisherDialog
             var hopeRadio = MakeRadios(
                 "apd-hope",
                 [
-                    (Strings.HopeOtherSheep, HopeDesignation.None),
+                    (Strings.HopeOtherSheep, HopeDesignation.OtherSheep),
                     (Strings.HopeAnointed, HopeDesignation.Anointed),
                 ],
                 form.Hope, v => form.Hope = v);
@@ -273,8 +273,8 @@ internal static class AddPublisherDialog
                     DateOfBaptism: form.DateOfBaptism,
                     Gender: form.Gender,
                     Hope: form.Hope,
-                    Appointment: form.Office | form.Pioneer,
-                    Group: assignment,
+                    Appointments: form.Office | form.Pioneer,
+                    GroupPath: assignment,
                     Address: DialogFormParts.TrimToNull(addressInput.Text),
                     Phone: DialogFormParts.TrimToNull(phoneInput.Text));
                 tcs.TrySetResult(new AddPublisherDialogResult.Submitted(data));

@@ -26,7 +26,7 @@ internal static class DialogFormParts
         var tb = new TextBox
         {
             Classes = { "cd-input" },
-            PlaceholderText = placeholder,
+            Watermark = placeholder,
             HorizontalAlignment = HorizontalAlignment.Stretch
         };
         if (multiline) tb.Classes.Add("multiline");
@@ -42,7 +42,7 @@ internal static class DialogFormParts
         var input = new TextBox
         {
             Classes = { "cd-input" },
-            PlaceholderText = Strings.IsoDatePlaceholder,
+            Watermark = Strings.IsoDatePlaceholder,
             MaxLength = 10,
             HorizontalAlignment = HorizontalAlignment.Stretch
         };

@@ -16,7 +16,7 @@ namespace CongregationDirectoryManager.Desktop.Dialogs
         private const string IsoFormat = "yyyy-MM-dd";
 
         public static Task<RemovalDialogResult?> ShowAsync(Window owner, RemovalDialogContext context) =>
-            WindowDialogService.ShowOverlayAsync(owner, null, tcs =>
+            WindowDialogService.ShowOverlayAsync<RemovalDialogResult?>(owner, null, tcs =>
             {
                 // The first option carries a null month, meaning no removal month; the combo's
                 // initial selection is matched against it when InitialMonth is null.
@@ -139,7 +139,7 @@ namespace CongregationDirectoryManager.Desktop.Dialogs
                 Refresh();
                 // Initial focus goes to the month picker when shown, otherwise to Cancel rather
                 // than the destructive Confirm.
-                return new WindowDialogService.DialogParts(card, context.HasMonth ? monthCombo : cancel);
+                return new WindowDialogService.DialogParts(card, context.HasMonth ? monthCombo : cancel, null);
             });
 
         private static void ShowLinks(IReadOnlyList<TransferLink> links, StackPanel list, Border banner)

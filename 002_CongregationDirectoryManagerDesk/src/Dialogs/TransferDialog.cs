@@ -92,6 +92,7 @@ internal static class TransferDialog
     {
         return WindowDialogService.ShowOverlayAsync<TransferDialogResult?>(
             owner,
+            null,
             tcs => BuildTransferDialog(context, tcs));
     }
 
@@ -149,6 +150,7 @@ internal static class TransferDialog
     {
         return WindowDialogService.ShowOverlayAsync<TransferReturnDialogResult?>(
             owner,
+            null,
             tcs => BuildReturnDialog(context, tcs));
     }
 
@@ -380,7 +382,7 @@ internal static class TransferDialog
         // match the prefilled date.
         Refresh(); // paint the initial month list and button state
 
-        return new WindowDialogService.DialogParts(surface, destinationInput);
+        return new WindowDialogService.DialogParts(surface, destinationInput, null);
     }
 
     /// <summary>
@@ -530,7 +532,7 @@ internal static class TransferDialog
 
         // The date box takes the initial focus here, while Transfer Out focuses the destination
         // box.
-        return new WindowDialogService.DialogParts(surface, dateField.Input);
+        return new WindowDialogService.DialogParts(surface, dateField.Input, null);
     }
 
 }

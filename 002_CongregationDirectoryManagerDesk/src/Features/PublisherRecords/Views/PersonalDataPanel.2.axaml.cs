@@ -113,7 +113,7 @@ public partial class PersonalDataPanel : Avalonia.Controls.UserControl
         input.Margin = new Thickness(0, 0, 8, 0);
         // TwoWay writes each edit back to the entry's Value property.
         input.Bind(TextBox.TextProperty, new Binding("Value") { Mode = BindingMode.TwoWay });
-        input.PlaceholderText = placeholder;
+        input.Watermark = placeholder;
         row.Children.Add(input);
 
         var removeButton = new Button();

@@ -32,7 +32,7 @@ public partial class PersonalDataPanel : UserControl
 
         var nameBox = new TextBox
         {
-            PlaceholderText = Strings.ColumnFullName
+            Watermark = Strings.ColumnFullName
         };
         Grid.SetColumn(nameBox, 0);
         nameBox.Classes.Add("cd-input");
@@ -41,7 +41,7 @@ public partial class PersonalDataPanel : UserControl
 
         var phoneBox = new TextBox
         {
-            PlaceholderText = Strings.PhoneNumberPlaceholder
+            Watermark = Strings.PhoneNumberPlaceholder
         };
         Grid.SetColumn(phoneBox, 2);
         phoneBox.Classes.Add("cd-input");

@@ -378,7 +378,7 @@ public partial class PersonalDataPanel : UserControl
                             TextWrapping = TextWrapping.Wrap,
                             MinHeight = 56,
                             [!TextBox.TextProperty] = new Binding("AddressDraft", BindingMode.TwoWay),
-                            PlaceholderText = Strings.AddressPlaceholder,
+                            Watermark = Strings.AddressPlaceholder,
                         },
                         CreateText("cd-section-label", Strings.FieldPhoneNumbers),
                         new ItemsControl
@@ -691,6 +691,33 @@ public partial class PersonalDataPanel : UserControl
         {
             Converter = EnumToBoolConverter.Instance,
             ConverterParameter = value,
+        },
+    };
+
+    // The item builders the sections call, over the templates the other parts of this panel hold.
+    private static Panel? CreatePrivilegeChipsPanel() => ChipsPanelTemplate.Build();
+
+    private static Control CreatePrivilegeChip(string chip) => ChipTemplate.Build(chip)!;
+
+    private static Control CreatePhoneNumberText(string phone) => FieldValueTemplate.Build(phone)!;
+
+    private static Control CreateEmailAddressText(string email) => SecondFieldValueTemplate.Build(email)!;
+
+    private static Control CreatePhoneNumberEditor(EditableTextItem item) => PhoneRowTemplate.Build(item)!;
+
+    private static Control CreateEmailAddressEditor(EditableTextItem item) => EmailRowTemplate.Build(item)!;
+
+    private static Control CreateEmergencyContactEditor(EditableEmergencyContact contact) => ContactRowTemplate.Build(contact)!;
+
+    /// <summary>An emergency contact read-only: the name, and the phone beside it.</summary>
+    private static Control CreateEmergencyContactView(EmergencyContact contact) => new Grid
+    {
+        ColumnDefinitions = new ColumnDefinitions("*,Auto"),
+        Margin = new Thickness(0, 3, 0, 3),
+        Children =
+        {
+            new TextBlock { Classes = { "kv-label" }, Text = contact?.Name },
+            new TextBlock { Classes = { "kv-value-plain" }, Text = contact?.Phone, [Grid.ColumnProperty] = 1 },
         },
     };
 }

@@ -74,7 +74,7 @@ public partial class ServiceReportPanel : UserControl
         // A null placeholder leaves the text box's default placeholder unchanged.
         if (placeholder != null)
         {
-            textBox.PlaceholderText = placeholder;
+            textBox.Watermark = placeholder;
         }
         ToolTip.SetTip(textBox, tooltip);
 

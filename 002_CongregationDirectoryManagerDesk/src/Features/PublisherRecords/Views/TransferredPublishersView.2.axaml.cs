@@ -5,6 +5,7 @@ using Avalonia.Controls.Primitives;
 using Avalonia.Controls.Templates;
 using Avalonia.Data;
 using Avalonia.Data.Converters;
+using Avalonia.Input;
 using Avalonia.Layout;
 using CongregationDirectoryManager.Core.Features.PublisherRecords.Application;
 using CongregationDirectoryManager.Core.Localization;
@@ -28,12 +29,12 @@ public partial class TransferredPublishersView : UserControl
     {
         // This must run before any InfoCard call. InfoCard reads this key back from Resources, and
         // if the entry is added later the lookup fails and the cards get no item template.
-        Resources.Add(InfoRowTemplateKey, BuildInfoRowTemplate());
+        Resources.Add(InfoRowTemplateKey, CreateInfoRowTemplate());
 
         var header = DockedTop(new PageHeader
         {
             Title = Strings.TransferredPageTitle,
-            [!PageHeader.DescriptionProperty] = new Binding("Subtitle")
+            [!PageHeader.DescriptionProperty] = new Binding("PageSubtitle")
         });
 
         // This shares a Panel with the content grid below. IsEmpty and !IsEmpty make exactly one
@@ -78,16 +79,16 @@ public partial class TransferredPublishersView : UserControl
         var searchBox = new TextBox
         {
             Classes = { "search" },
-            PlaceholderText = Strings.TransferredSearchPlaceholder,
+            Watermark = Strings.TransferredSearchPlaceholder,
             [!TextBox.TextProperty] = new Binding("SearchText") { Mode = BindingMode.TwoWay }
         };
 
         var list = new ListBox
         {
             Classes = { "out-list" },
-            [!ItemsControl.ItemsSourceProperty] = new Binding("Publishers"),
-            [!SelectingItemsControl.SelectedItemProperty] = new Binding("SelectedPublisher") { Mode = BindingMode.TwoWay },
-            ItemTemplate = new FuncDataTemplate<TransferredPublisherRowViewModel>((_, _) => BuildPublisherRowItem())
+            [!ItemsControl.ItemsSourceProperty] = new Binding("Rows"),
+            [!SelectingItemsControl.SelectedItemProperty] = new Binding("SelectedRow") { Mode = BindingMode.TwoWay },
+            ItemTemplate = new FuncDataTemplate<TransferredPublisherRowViewModel>((_, _) => BuildListRow())
         };
 
         // The search box is docked top and the list, as the last child, fills what is left.
@@ -145,7 +146,7 @@ public partial class TransferredPublishersView : UserControl
         var editButton = new Button
         {
             Classes = { "icon-edit" },
-            [!Button.CommandProperty] = new Binding("EditCommand"),
+            [!Button.CommandProperty] = new Binding("EditDetailsCommand"),
             Content = new FluentIcon { Icon = AppIcon.Edit }
         };
         // The button shows only an icon. The tooltip and the automation name give it a readable
@@ -162,7 +163,7 @@ public partial class TransferredPublishersView : UserControl
                 InColumn(new TextBlock
                 {
                     Classes = { "out-summary-name" },
-                    [!TextBlock.TextProperty] = new Binding("SelectedPublisher.FullName")
+                    [!TextBlock.TextProperty] = new Binding("SelectedRow.DisplayName")
                 }, 1),
                 InColumn(editButton, 2)
             }
@@ -187,7 +188,7 @@ public partial class TransferredPublishersView : UserControl
                             // The two pills are bound to separate flags, so a record can show
                             // both, one, or neither.
                             Classes = { "status-badge", "out-pill", "s-avg" },
-                            [!Visual.IsVisibleProperty] = new Binding("SelectedPublisher.HasPendingDocuments"),
+                            [!Visual.IsVisibleProperty] = new Binding("SelectedRow.IsToSend"),
                             Child = new StackPanel
                             {
                                 Classes = { "tr-pill" },
@@ -201,14 +202,14 @@ public partial class TransferredPublishersView : UserControl
                         new Border
                         {
                             Classes = { "status-badge", "out-pill", "s-good" },
-                            [!Visual.IsVisibleProperty] = new Binding("SelectedPublisher.HasSentDocuments"),
+                            [!Visual.IsVisibleProperty] = new Binding("SelectedRow.IsSent"),
                             Child = new StackPanel
                             {
                                 Classes = { "tr-pill" },
                                 Children =
                                 {
                                     new FluentIcon { Classes = { "icon-12" }, Icon = AppIcon.Send },
-                                    new TextBlock { [!TextBlock.TextProperty] = new Binding("SelectedPublisher.SentDocumentsText") }
+                                    new TextBlock { [!TextBlock.TextProperty] = new Binding("SelectedRow.SentText") }
                                 }
                             }
                         }
@@ -249,7 +250,7 @@ public partial class TransferredPublishersView : UserControl
                 Content = new ItemsControl
                 {
                     [!ItemsControl.ItemsSourceProperty] = new Binding("ExportYears"),
-                    ItemTemplate = new FuncDataTemplate<TransferredExportYear>((_, _) => BuildExportYearItem())
+                    ItemTemplate = new FuncDataTemplate<TransferredExportYear>((_, _) => BuildMenuItem())
                 }
             },
             Content = new StackPanel
@@ -291,13 +292,13 @@ public partial class TransferredPublishersView : UserControl
             {
                 new Button
                 {
-                    [!Button.CommandProperty] = new Binding("UndoTransferCommand"),
+                    [!Button.CommandProperty] = new Binding("UndoCommand"),
                     Content = IconLabel(AppIcon.ArrowUndo, Strings.TransferredUndo)
                 },
                 new Button
                 {
                     Classes = { "danger" },
-                    [!Button.CommandProperty] = new Binding("DeleteCommand"),
+                    [!Button.CommandProperty] = new Binding("DeletePermanentlyCommand"),
                     Content = IconLabel(AppIcon.Delete, Strings.TransferredDelete)
                 }
             }
@@ -330,7 +331,7 @@ public partial class TransferredPublishersView : UserControl
         // can change with the document count.
         tabs.Items.Add(new TabItem
         {
-            [!HeaderedContentControl.HeaderProperty] = new Binding("Documents.Header"),
+            [!HeaderedContentControl.HeaderProperty] = new Binding("Documents.TabHeader"),
             Content = BuildDocumentsTab()
         });
 
@@ -364,7 +365,7 @@ public partial class TransferredPublishersView : UserControl
                 InColumn(new TextBlock
                 {
                     Classes = { "tr-year-hint" },
-                    [!TextBlock.TextProperty] = new Binding("YearHint")
+                    [!TextBlock.TextProperty] = new Binding("ReadOnlyHint")
                 }, 2)
             }
         });
@@ -401,8 +402,8 @@ public partial class TransferredPublishersView : UserControl
                     {
                         Content = new ItemsControl
                         {
-                            [!ItemsControl.ItemsSourceProperty] = new Binding("Months"),
-                            ItemTemplate = new FuncDataTemplate<TransferredMonthRow>((_, _) => BuildMonthRowItem())
+                            [!ItemsControl.ItemsSourceProperty] = new Binding("MonthRows"),
+                            ItemTemplate = new FuncDataTemplate<TransferredMonthRow>((_, _) => BuildMonthRow())
                         }
                     }
                 }
@@ -442,7 +443,7 @@ public partial class TransferredPublishersView : UserControl
         var openButton = new Button
         {
             Classes = { "link" },
-            [!Button.CommandProperty] = new Binding("OpenFolderCommand"),
+            [!Button.CommandProperty] = new Binding("OpenInDocumentsCommand"),
             Content = new StackPanel
             {
                 Classes = { "icon-label" },
@@ -512,11 +513,11 @@ public partial class TransferredPublishersView : UserControl
                 {
                     Classes = { "doc-detail-hint" },
                     Text = Strings.PrisonFacilityDocumentsSelectHint,
-                    [!Visual.IsVisibleProperty] = new Binding("SelectedDocument") { Converter = ObjectConverters.IsNull }
+                    [!Visual.IsVisibleProperty] = new Binding("Detail") { Converter = ObjectConverters.IsNull }
                 },
                 new DocumentDetailPane
                 {
-                    [!StyledElement.DataContextProperty] = new Binding("SelectedDocument"),
+                    [!StyledElement.DataContextProperty] = new Binding("Detail"),
                     [!Visual.IsVisibleProperty] = new Binding { Converter = ObjectConverters.IsNotNull }
                 }
             }

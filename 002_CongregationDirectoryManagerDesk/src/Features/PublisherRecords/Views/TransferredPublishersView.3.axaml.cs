@@ -43,7 +43,7 @@ public partial class TransferredPublishersView : UserControl
         var row = new StackPanel();
         row.Classes.Add("tr-list-row");
 
-        row.Children.Add(CreateBoundText("out-list-name", "Name"));
+        row.Children.Add(CreateBoundText("out-list-name", "DisplayName"));
         row.Children.Add(CreateBoundText("tr-list-sub", "Subtitle"));
 
         var pills = new StackPanel();
@@ -51,7 +51,7 @@ public partial class TransferredPublishersView : UserControl
 
         var toSendIcon = new FluentIcon { Icon = AppIcon.Send };
         toSendIcon.Classes.Add("icon-12");
-        pills.Children.Add(CreatePill("s-avg", "NeedsSending",
+        pills.Children.Add(CreatePill("s-avg", "IsToSend",
             toSendIcon, new TextBlock { Text = Strings.TransferredPillToSend }));
 
         var sentIcon = new FluentIcon { Icon = AppIcon.CheckmarkCircle };
@@ -59,10 +59,10 @@ public partial class TransferredPublishersView : UserControl
         // The sent text is bound per item through SentLabel, unlike the other pills, whose text is
         // a fixed localized string.
         var sentText = new TextBlock();
-        sentText.Bind(TextBlock.TextProperty, new Binding("SentLabel"));
+        sentText.Bind(TextBlock.TextProperty, new Binding("SentText"));
         pills.Children.Add(CreatePill("s-good", "IsSent", sentIcon, sentText));
 
-        pills.Children.Add(CreatePill("s-limited", "IsInactive",
+        pills.Children.Add(CreatePill("s-limited", "WasInactive",
             new TextBlock { Text = Strings.TransferredPillInactive }));
 
         row.Children.Add(pills);
@@ -77,7 +77,7 @@ public partial class TransferredPublishersView : UserControl
         // The command lives on the view's view model, not on the item, so the binding climbs to
         // the enclosing UserControl and reads its DataContext; the item's own DataContext has no
         // such command.
-        button.Bind(Button.CommandProperty, new Binding("DataContext.SelectMenuItemCommand")
+        button.Bind(Button.CommandProperty, new Binding("DataContext.ExportS21Command")
         {
             RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor)
             {

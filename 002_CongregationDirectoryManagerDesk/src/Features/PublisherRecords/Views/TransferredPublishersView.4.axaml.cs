@@ -23,13 +23,13 @@ public partial class TransferredPublishersView : UserControl
         // The "is-locked" class follows IsLocked, so locked months can be styled apart without a
         // converter.
         row.BindClass("is-locked", new Binding("IsLocked"), null);
-        row.Bind(ToolTip.TipProperty, new Binding("LockedTooltip"));
+        row.Bind(ToolTip.TipProperty, new Binding("LockTooltip"));
 
         var monthName = new StackPanel();
         Grid.SetColumn(monthName, 0);
         monthName.Classes.Add("tr-month-name");
         var monthText = new TextBlock();
-        monthText.Bind(TextBlock.TextProperty, new Binding("MonthName"));
+        monthText.Bind(TextBlock.TextProperty, new Binding("MonthLabel"));
         monthName.Children.Add(monthText);
         var lockIcon = new FluentIcon { Icon = AppIcon.Lock };
         lockIcon.Classes.Add("icon-12");
@@ -44,33 +44,33 @@ public partial class TransferredPublishersView : UserControl
         var sharedCheck = new FluentIcon { Icon = AppIcon.Checkmark };
         sharedCheck.Classes.Add("icon-14");
         sharedCheck.Classes.Add("tr-check");
-        sharedCheck.Bind(Visual.IsVisibleProperty, new Binding("SharedInMinistry"));
+        sharedCheck.Bind(Visual.IsVisibleProperty, new Binding("Participated"));
         shared.Children.Add(sharedCheck);
         var sharedText = new TextBlock();
         sharedText.Classes.Add("tr-center");
-        sharedText.Bind(TextBlock.TextProperty, new Binding("SharedInMinistryText"));
+        sharedText.Bind(TextBlock.TextProperty, new Binding("ServiceText"));
         // The leading "!" negates the bound value in Avalonia bindings.
-        sharedText.Bind(Visual.IsVisibleProperty, new Binding("!SharedInMinistry"));
+        sharedText.Bind(Visual.IsVisibleProperty, new Binding("!Participated"));
         shared.Children.Add(sharedText);
         row.Children.Add(shared);
 
         var bibleStudies = new TextBlock();
         Grid.SetColumn(bibleStudies, 2);
         bibleStudies.Classes.Add("tr-center");
-        bibleStudies.Bind(TextBlock.TextProperty, new Binding("BibleStudiesText"));
+        bibleStudies.Bind(TextBlock.TextProperty, new Binding("BibleStudies"));
         row.Children.Add(bibleStudies);
 
         var pioneerCheck = new FluentIcon { Icon = AppIcon.Checkmark };
         Grid.SetColumn(pioneerCheck, 3);
         pioneerCheck.Classes.Add("icon-14");
         pioneerCheck.Classes.Add("tr-check");
-        pioneerCheck.Bind(Visual.IsVisibleProperty, new Binding("IsAuxiliaryPioneer"));
+        pioneerCheck.Bind(Visual.IsVisibleProperty, new Binding("AuxiliaryPioneer"));
         row.Children.Add(pioneerCheck);
 
         var hours = new TextBlock();
         Grid.SetColumn(hours, 4);
         hours.Classes.Add("tr-center");
-        hours.Bind(TextBlock.TextProperty, new Binding("HoursText"));
+        hours.Bind(TextBlock.TextProperty, new Binding("Hours"));
         row.Children.Add(hours);
 
         var remarks = new StackPanel();
@@ -80,7 +80,7 @@ public partial class TransferredPublishersView : UserControl
         // remarks.
         var kept = new TextBlock { Text = TransferredKeptEntry };
         kept.Classes.Add("tr-kept");
-        kept.Bind(Visual.IsVisibleProperty, new Binding("IsKept"));
+        kept.Bind(Visual.IsVisibleProperty, new Binding("HasKeptEntry"));
         remarks.Children.Add(kept);
         var remarksText = new TextBlock();
         remarksText.Bind(TextBlock.TextProperty, new Binding("Remarks"));
