@@ -345,6 +345,8 @@ public sealed partial class PublisherListViewModel : ObservableObject
         // state. The flag is stored with the task, so a consumer can check whether the load
         // matches the current option. `??=` keeps the first task if it is called again.
         _initialLoad ??= (includeDeleted, Task.Run(() => _repository.LoadAll(includeDeleted)));
+        // The list takes the result as soon as it arrives, back on the caller's (UI) thread.
+        ReloadAfterFilterChange();
     }
 
     /// <summary>Reloads from disk, keeping the selected publisher when it still exists.</summary>

@@ -16,5 +16,12 @@ namespace CongregationDirectoryManager.Desktop.Features.PublisherRecords.Views
             // Loads the XAML layout; named controls are unset until this runs.
             InitializeComponent();
         }
+
+        /// <summary>The page shows the transfers as stored now, each time it is opened.</summary>
+        protected override void OnAttachedToVisualTree(VisualTreeAttachmentEventArgs e)
+        {
+            base.OnAttachedToVisualTree(e);
+            (DataContext as Core.Features.PublisherRecords.Application.TransferredPublishersViewModel)?.Reload();
+        }
     }
 }
