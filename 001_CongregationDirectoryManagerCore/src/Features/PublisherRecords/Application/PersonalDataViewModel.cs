@@ -567,7 +567,7 @@ public sealed partial class PersonalDataViewModel : ObservableObject
             publisher.DisplayName,
             today,
             (date, lastMonth) => _transferService.Preview(publisher.Key, date, lastMonth),
-            new TransferDialogResult(today, defaultMonth, new TransferDetails(null, null, null, null))));
+            new TransferDialogResult(today, defaultMonth, new TransferDetails("", "", "", null))));
         if (result is null)
         {
             return;
