@@ -285,7 +285,7 @@ public sealed partial class PrisonFacilitiesViewModel : ObservableObject, IFormP
         // Averages cover only months that hold values, not every month of the service year. For
         // example, three recorded months with 4, 6 and 5 interested show 5.0, and no recorded
         // month shows a dash.
-        var recorded = MonthlyRows.Where(m => m.Values is not null)
+        var recorded = MonthlyRows.Where(m => !m.IsBlank && m.Values is not null)
             .Select(m => m.Values!.Value).ToList();
         AverageInterested = Mean(recorded, v => v.Interested);
         AveragePublishers = Mean(recorded, v => v.Publishers);
