@@ -1,11 +1,13 @@
 using System.Reflection;
 using CongregationDirectoryManager.Core.Features.Documents.Application;
 using CongregationDirectoryManager.Core.Features.Documents.Domain;
+using CongregationDirectoryManager.Core.Features.Documents.Infrastructure;
 using CongregationDirectoryManager.Core.Features.PrisonMinistry.Application;
 using CongregationDirectoryManager.Core.Features.PrisonMinistry.Domain;
 using CongregationDirectoryManager.Core.Features.PrisonMinistry.Infrastructure;
 using CongregationDirectoryManager.Core.Features.PublisherRecords.Domain;
 using CongregationDirectoryManager.Core.Features.PublisherRecords.Infrastructure.Persistence;
+using CongregationDirectoryManager.Core.Features.Settings.Infrastructure.Persistence;
 using CongregationDirectoryManager.Core.Shared;
 using CongregationDirectoryManager.Core.Shared.Persistence;
 using Xunit;
@@ -208,6 +210,22 @@ public sealed class PrisonMinistryTests : IDisposable
         form.Name = "zaklad karny lodz";
         Assert.True(form.ShowDuplicateWarning);
         Assert.Throws<PrisonMinistryException>(() => _service.AddFacility(Facility(" ")));
+    }
+
+    [Fact]
+    public void SwitchingTheMinistryOnStoresItAndSeedsItsTagsOnce()
+    {
+        var tags = new EfTagService(_factory);
+        tags.SetColor(tags.GetOrCreate(PrisonMinistryTags.FacilityTagName).Id, "#000000");
+        var settings = new PrisonMinistrySettingsViewModel(new EfSettingsStore(_factory), tags);
+        settings.IsEnabled = true;
+        settings.IsEnabled = false;
+        settings.IsEnabled = true;
+
+        Assert.True(new PrisonMinistrySettingsViewModel(new EfSettingsStore(_factory), tags).IsEnabled);
+        var seeded = tags.List().Where(t => PrisonMinistryTags.Predefined.Any(p => p.Name == t.Tag.Name)).ToList();
+        Assert.Equal(5, seeded.Count);
+        Assert.Equal("#000000", seeded.Single(t => t.Tag.Name == PrisonMinistryTags.FacilityTagName).Tag.Color);
     }
 
     private PrisonFacilitiesViewModel Page()
