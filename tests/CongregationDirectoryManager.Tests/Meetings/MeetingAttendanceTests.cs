@@ -2,6 +2,9 @@ using CongregationDirectoryManager.Core.Features.MeetingAttendance.Application;
 using CongregationDirectoryManager.Core.Features.MeetingAttendance.Domain;
 using CongregationDirectoryManager.Core.Features.MeetingAttendance.Infrastructure;
 using CongregationDirectoryManager.Core.Features.MeetingAttendance.Infrastructure.Persistence;
+using System.Reflection;
+using CongregationDirectoryManager.Core.Shared;
+using CongregationDirectoryManager.Desktop.Shell.ViewModels;
 using JwPdfManagement.Documents.S21;
 using JwPdfManagement.Documents.S88;
 using Xunit;
@@ -100,7 +103,7 @@ public sealed class MeetingAttendanceTests
     }
 
     [Fact]
-    public async Task S88_export_writes_the_year_and_the_previous_one_and_reads_back()
+    public async Task S88_export_wizard_writes_the_year_and_the_previous_one_and_reads_back()
     {
         using var db = new TempDatabase(2024, 2025);
         var (service, _) = Services(db);
@@ -111,9 +114,14 @@ public sealed class MeetingAttendanceTests
 
         try
         {
-            var result = await new MeetingAttendanceS88ExportService(service).ExportAsync(2025, path);
+            var wizard = new S88ExportWizardViewModel(new MeetingAttendanceS88ExportService(service), db.ActiveYear,
+                DispatchProxy.Create<IDialogService, Publishers.PublisherHost.Proxy>());
+            wizard.Reset();
+            wizard.Destination = path;
+            await wizard.NextCommand.ExecuteAsync(null);
 
-            Assert.Equal(2024, result.PreviousYear);
+            Assert.True(wizard.IsStepResult);
+            Assert.Equal((2025, 2024), (wizard.Result!.CurrentYear, wizard.Result.PreviousYear));
             using var form = S88Document.Open(path);
             Assert.Equal("2025", form.Midweek[2].ServiceYear);
             Assert.Equal(2, form.Midweek[2][ServiceMonth.September].NumberOfMeetings);
