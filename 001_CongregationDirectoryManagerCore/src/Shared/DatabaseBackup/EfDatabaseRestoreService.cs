@@ -295,7 +295,16 @@ public sealed class EfDatabaseRestoreService : IDatabaseRestoreService
         progress?.Report(70);
 
         foreach (var id in removedDocuments)
-            _files.DeleteAll(id);
+        {
+            try
+            {
+                _files.DeleteAll(id);
+            }
+            catch (IOException)
+            {
+                // The rows are gone already; a file left behind is pruned as an orphan later.
+            }
+        }
         await using (var archive = await BackupFileArchive.OpenAsync(session.BackupPath, session.Password, cancellationToken).ConfigureAwait(false))
         {
             foreach (var (entity, dto) in restoredDocuments.Where(d => d.Dto.HasFileEntry))
