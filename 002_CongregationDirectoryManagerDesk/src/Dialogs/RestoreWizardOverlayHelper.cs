@@ -1,6 +1,8 @@
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.Primitives;
+using Avalonia.Controls.Templates;
+using Avalonia.Data;
 using Avalonia.Input;
 using Avalonia.Layout;
 using Avalonia.Media;
@@ -61,7 +63,7 @@ public static class RestoreWizardOverlayHelper
         {
             Classes = { "dialog-surface", "sheet-dialog" },
             DataContext = vm,
-            Child = BackupWizardLayout.BuildHostSheetContent(header, wizard)
+            Child = BackupWizardLayout.BuildHostSheetContent(header, new StackPanel { Spacing = 12, Children = { wizard, BuildOptions() } })
         };
 
         var scrim = new Border
@@ -99,7 +101,8 @@ public static class RestoreWizardOverlayHelper
 
         // If the window has no overlay layer the scrim is never shown, yet the task still waits
         // for the view model to dismiss.
-        OverlayLayer.GetOverlayLayer(window)?.Children.Add(scrim);
+        var layer = OverlayLayer.GetOverlayLayer(window);
+        layer?.Children.Add(scrim);
 
         // The scrim is left/top aligned inside the overlay layer, so it is sized explicitly to
         // follow every window resize and keep covering the whole window.
@@ -111,6 +114,68 @@ public static class RestoreWizardOverlayHelper
         // Focus is needed so Escape reaches the scrim's KeyDown handler.
         _ = scrim.Focus();
 
-        return tcs.Task;
+        // The overlay goes once the wizard has been dismissed.
+        return tcs.Task.ContinueWith(_ => layer?.Children.Remove(scrim), TaskScheduler.FromCurrentSynchronizationContext());
+    }
+
+    /// <summary>The options step's own fields: the backup's password, the restore mode and the preview.</summary>
+    private static Control BuildOptions()
+    {
+        var password = new StackPanel
+        {
+            Orientation = Orientation.Horizontal,
+            Spacing = 8,
+            [!Visual.IsVisibleProperty] = new Binding(nameof(RestoreWizardViewModel.IsPasswordNeeded)),
+            Children =
+            {
+                new TextBox
+                {
+                    Width = 240,
+                    PasswordChar = '•',
+                    Watermark = Core.Localization.Strings.EnterPasswordPlaceholder,
+                    [!TextBox.TextProperty] = new Binding(nameof(RestoreWizardViewModel.Password), BindingMode.TwoWay),
+                },
+                new Button { Content = "Otwórz", [!Button.CommandProperty] = new Binding(nameof(RestoreWizardViewModel.OpenCommand)) },
+            },
+        };
+
+        return new StackPanel
+        {
+            Spacing = 8,
+            [!Visual.IsVisibleProperty] = new Binding(nameof(RestoreWizardViewModel.IsStepOptions)),
+            Children =
+            {
+                password,
+                new StackPanel
+                {
+                    Orientation = Orientation.Horizontal,
+                    Spacing = 12,
+                    Children =
+                    {
+                        new RadioButton
+                        {
+                            GroupName = "restore-mode",
+                            Content = "Dołącz brakujące dane",
+                            [!ToggleButton.IsCheckedProperty] = new Binding(nameof(RestoreWizardViewModel.IsMerge), BindingMode.TwoWay),
+                        },
+                        new RadioButton
+                        {
+                            GroupName = "restore-mode",
+                            Content = "Zastąp wszystkie dane",
+                            [!ToggleButton.IsCheckedProperty] = new Binding(nameof(RestoreWizardViewModel.IsReplace), BindingMode.TwoWay),
+                        },
+                    },
+                },
+                new TextBlock { TextWrapping = TextWrapping.Wrap, [!TextBlock.TextProperty] = new Binding(nameof(RestoreWizardViewModel.Message)) },
+                new ItemsControl
+                {
+                    [!ItemsControl.ItemsSourceProperty] = new Binding(nameof(RestoreWizardViewModel.Rows)),
+                    ItemTemplate = new FuncDataTemplate<RestoreProjectionRow>((row, _) => new TextBlock
+                    {
+                        Text = row is null ? "" : $"{row.Label}: {row.Count}",
+                    }),
+                },
+            },
+        };
     }
 }

@@ -219,6 +219,17 @@ public sealed partial class AutoBackupSettingsViewModel : ObservableObject
         RefreshFolder();
     }
 
+    /// <summary>Picks a folder of the user's own for the copies.</summary>
+    [RelayCommand]
+    private async Task ChooseFolderAsync()
+    {
+        if (await _dialogService.PickFolderAsync(Strings.AutoBackupFolderCustomHint) is { } folder)
+        {
+            _settings.Set<string?>(AppSettingKeys.AutoBackupFolder, folder);
+            RefreshFolder();
+        }
+    }
+
     /// <summary>
     /// Opens the backup folder in the operating system's own file manager —
     /// the shortest route to "where did those copies go".

@@ -75,6 +75,7 @@ public sealed partial class BackupWizardViewModel : ObservableObject
     [NotifyPropertyChangedFor(nameof(ResultRows))]
     [NotifyPropertyChangedFor(nameof(ResultPath))]
     [NotifyPropertyChangedFor(nameof(ResultDocumentFilesText))]
+    [NotifyPropertyChangedFor(nameof(ResultText))]
     private BackupResult? _result;
 
     [ObservableProperty]
@@ -122,6 +123,11 @@ public sealed partial class BackupWizardViewModel : ObservableObject
         }
     }
 
+    /// <summary>The result step's text: where the backup went, its rows, its protection and its files.</summary>
+    public string ResultText => Result is null
+        ? string.Empty
+        : $"{ResultPath}\n{ResultRows} wierszy · {Strings.EncryptionLabel}: {ResultEncryptionText}\n{ResultDocumentFilesText}";
+
     public bool IsStepOptions => Step == 1;
 
     public bool IsStepProgress => Step == 2;
@@ -163,7 +169,7 @@ public sealed partial class BackupWizardViewModel : ObservableObject
 
         // Counts only non-deleted documents that have an original file, across all people.
         var docRows = _documentService
-            .List(new DocumentListQuery(AllPeople: true, IncludeDeleted: false))
+            .List(new DocumentListQuery(IncludeDeleted: false))
             .Count(d => d.HasOriginal);
         _documentStoreBytes = _documentService.StoreSizeBytes();
         DocumentFilesSummary = string.Format(
@@ -181,6 +187,50 @@ public sealed partial class BackupWizardViewModel : ObservableObject
         Step == 1
         && !string.IsNullOrWhiteSpace(Destination)
         && (!ProtectWithPassword || !string.IsNullOrEmpty(Password));
+
+    [RelayCommand]
+    private async Task BrowseAsync()
+    {
+        var path = await _dialogService.SaveFileAsync(
+            Strings.BackupStepOptionsTitle,
+            $"kopia-{DateTime.Now:yyyy-MM-dd}.cdmbak",
+            "cdmbak",
+            Strings.BackupFileFilterName);
+        if (path is not null)
+        {
+            Destination = path;
+        }
+    }
+
+    /// <summary>Writes the backup with the chosen options, then shows the result step.</summary>
+    [RelayCommand(CanExecute = nameof(CanExecuteNext))]
+    private async Task NextAsync()
+    {
+        _backupCts = new CancellationTokenSource();
+        Step = 2;
+        try
+        {
+            var result = await _backupService.CreateBackupAsync(
+                Destination,
+                ProtectWithPassword ? Password : null,
+                progress: null,
+                new BackupOptions(IncludeDocumentFiles),
+                _backupCts.Token);
+            ResultEncrypted = ProtectWithPassword;
+            ResultIncludedFiles = IncludeDocumentFiles;
+            Result = result;
+            Step = 3;
+        }
+        catch (OperationCanceledException)
+        {
+            Step = 1;
+        }
+        catch (Exception ex)
+        {
+            Step = 1;
+            await _dialogService.ShowErrorAsync(Strings.CreatingBackupTitle, ex.Message);
+        }
+    }
 
     [RelayCommand]
     private void Cancel()

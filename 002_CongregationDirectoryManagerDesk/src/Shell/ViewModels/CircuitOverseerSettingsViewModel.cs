@@ -45,17 +45,10 @@ public sealed partial class CircuitOverseerSettingsViewModel : ObservableObject
     }
 
     [RelayCommand]
-    private Task SaveAsync()
+    private async Task SaveAsync()
     {
-        _service.Save(new CircuitOverseerContact
-        {
-            Name = Name,
-            Phone = Phone,
-            Email = Email,
-            Address = Address
-        });
+        await _service.SetAsync(new CircuitOverseerContact(Name, Phone, Email, Address));
         // Raised only after Save returns, so a throwing Save never signals a saved contact.
         ContactSaved?.Invoke(this, EventArgs.Empty);
-        return Task.CompletedTask;
     }
 }
