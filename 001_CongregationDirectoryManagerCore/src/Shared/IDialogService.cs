@@ -69,4 +69,15 @@ public interface IDialogService
 
     /// <summary>Runs <paramref name="work"/> behind a progress dialog (percent) and returns its result.</summary>
     Task<T> ShowWithProgressAsync<T>(string title, Func<IProgress<int>, Task<T>> work);
+
+    /// <summary>
+    /// Runs <paramref name="work"/> behind the progress dialog, as the exit backup does; the plain progress
+    /// dialog shows the title, a dialog of its own may show <paramref name="message"/> too.
+    /// </summary>
+    Task RunWithProgressAsync(string title, string message, Func<IProgress<int>, Task> work) =>
+        ShowWithProgressAsync(title, async progress =>
+        {
+            await work(progress);
+            return true;
+        });
 }
