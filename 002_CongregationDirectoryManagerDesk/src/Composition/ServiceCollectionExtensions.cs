@@ -125,7 +125,7 @@ public static class ServiceCollectionExtensions
         // Cross-feature navigation.
         services.AddSingleton<IKartotekaNavigator, Shell.Navigation.KartotekaNavigator>();
         services.AddSingleton<IGroupManagementNavigator, Shell.Navigation.GroupManagementNavigator>();
-        services.AddSingleton<IPioneerAnalysisNavigator, Shell.Navigation.PioneerAnalysisNavigator>();
+        services.AddSingleton<Core.Features.PublisherRecords.Application.IPioneerAnalysisNavigator, Shell.Navigation.PioneerAnalysisNavigator>();
         services.AddSingleton<IDocumentsNavigator, Shell.Navigation.DocumentsNavigator>();
         // Lazy<ShellViewModel> lets components that the shell depends on
         // call back into the shell without a resolution cycle.

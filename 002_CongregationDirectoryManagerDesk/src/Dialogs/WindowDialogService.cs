@@ -278,7 +278,7 @@ public sealed class WindowDialogService : IDialogService
             var input = new TextBox
             {
                 PasswordChar = '•',
-                PlaceholderText = Strings.PasswordFieldLabel,
+                Watermark = Strings.PasswordFieldLabel,
                 HorizontalAlignment = HorizontalAlignment.Stretch,
             };
             var reveal = new CheckBox { Content = Strings.RevealPasswordLabel };
@@ -368,7 +368,7 @@ public sealed class WindowDialogService : IDialogService
             var combo = new ComboBox
             {
                 ItemsSource = options,
-                PlaceholderText = Strings.SelectGroupPlaceholder,
+                Watermark = Strings.SelectGroupPlaceholder,
                 ItemTemplate = new Avalonia.Controls.Templates.FuncDataTemplate<GroupOption?>(
                     (option, _) => new TextBlock { Text = option?.Display ?? string.Empty }),
                 HorizontalAlignment = HorizontalAlignment.Stretch,
@@ -801,7 +801,7 @@ public sealed class WindowDialogService : IDialogService
         {
             var input = new TextBox
             {
-                PlaceholderText = Strings.ServiceYearPlaceholderExample,
+                Watermark = Strings.ServiceYearPlaceholderExample,
                 HorizontalAlignment = HorizontalAlignment.Stretch,
             };
 
@@ -905,7 +905,7 @@ public sealed class WindowDialogService : IDialogService
         {
             var input = new TextBox
             {
-                PlaceholderText = expectedConfirmText,
+                Watermark = expectedConfirmText,
                 HorizontalAlignment = HorizontalAlignment.Stretch,
             };
             // Starts disabled. The observer below enables it only while the typed text matches
