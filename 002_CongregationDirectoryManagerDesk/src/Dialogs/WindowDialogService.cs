@@ -368,7 +368,7 @@ public sealed class WindowDialogService : IDialogService
             var combo = new ComboBox
             {
                 ItemsSource = options,
-                Watermark = Strings.SelectGroupPlaceholder,
+                PlaceholderText = Strings.SelectGroupPlaceholder,
                 ItemTemplate = new Avalonia.Controls.Templates.FuncDataTemplate<GroupOption?>(
                     (option, _) => new TextBlock { Text = option?.Display ?? string.Empty }),
                 HorizontalAlignment = HorizontalAlignment.Stretch,
