@@ -57,6 +57,9 @@ public class AutomaticBackupRuleTests
 
         var written = await runner.RunAsync();
         var otherUser = await new AutomaticBackupRunner(site.Backup, site.Factory, settings, new UserKeySecretProtector(site.At("other.key"))).RunAsync();
+        settings.Set(AppSettingKeys.AutoBackupFrequency, AutoBackupFrequency.Daily);
+        // The exit backup holds the window only when one is due; one was written a moment ago.
+        Assert.False(await runner.IsDueAsync());
         settings.Set(AppSettingKeys.AutoBackupEnabled, false);
 
         Assert.Equal(AutomaticBackupStatus.Written, written.Status);
