@@ -21,7 +21,7 @@ internal static class DialogFormParts
     /// The "multiline" class is only added on request; the caller still sets AcceptsReturn or
     /// wrapping itself if needed.
     /// </summary>
-    internal static TextBox MakeInput(string placeholder, bool multiline = false)
+    internal static TextBox MakeInput(string placeholder, bool multiline = false, bool mono = false)
     {
         var tb = new TextBox
         {
@@ -30,6 +30,7 @@ internal static class DialogFormParts
             HorizontalAlignment = HorizontalAlignment.Stretch
         };
         if (multiline) tb.Classes.Add("multiline");
+        if (mono) tb.Classes.Add("mono");
         return tb;
     }
 

@@ -648,7 +648,7 @@ public sealed class WindowDialogService : IDialogService
     /// Surface is what the overlay shows, and FocusTarget is where Escape and Enter are caught. A
     /// null OnEnter leaves Enter to the controls themselves.
     /// </summary>
-    internal sealed record DialogParts(Control Surface, Control FocusTarget, Action? OnEnter);
+    internal sealed record DialogParts(Control Surface, Control? FocusTarget = null, Action? OnEnter = null);
 
     private sealed record GroupOption(string Display, string Value);
 
