@@ -31,10 +31,5 @@ public sealed class CdmDbContextFactory : IDbContextFactory<CdmDbContext>
     /// Brings the SQLite database up to the latest migration, creating the file when it is
     /// missing. No-op if the schema is already current.
     /// </summary>
-    public void EnsureMigrated()
-    {
-        using var db = CreateDbContext();
-        if (db.Database.GetPendingMigrations().Any())
-            db.Database.Migrate();
-    }
+    public void EnsureMigrated() => PersistenceServiceCollectionExtensions.EnsureMigrated(this);
 }
