@@ -227,7 +227,7 @@ public static class ServiceCollectionExtensions
                 summary => lazyShell.Value.OnMonthlyReportImportCompleteAsync(summary));
         });
         services.AddSingleton<MeetingScheduleSettingsViewModel>();
-        services.AddSingleton<ISecretProtector, DpapiSecretProtector>();
+        services.AddSingleton<ISecretProtector>(_ => OperatingSystem.IsWindows() ? new DpapiSecretProtector() : new UserKeySecretProtector());
         services.AddSingleton<AutomaticBackupRunner>();
         services.AddSingleton<AutoBackupSettingsViewModel>();
         services.AddSingleton<CongregationSettingsViewModel>();
