@@ -35,6 +35,7 @@ public sealed partial class ShellViewModel : ObservableObject
         activeYear.ActiveYearChanged += (_, _) => _activeYearChip.Value = YearText(activeYear.ActiveYear);
         Chips = [_activeYearChip, new ShellChip("Wersja", AppVersion.DisplayText)];
         Show(services.GetRequiredService<KartotekaViewModel>());
+        services.GetRequiredService<PublisherListViewModel>().ImportFromS21Requested += (_, _) => ImportPublisherS21Command.Execute(null);
     }
 
     /// <summary>Raised by the menu's "check for updates"; App runs the check.</summary>
