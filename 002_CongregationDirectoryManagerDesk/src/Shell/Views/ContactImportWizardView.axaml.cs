@@ -371,7 +371,7 @@ namespace CongregationDirectoryManager.Desktop.Shell.Views
         {
             var section = new StackPanel { Spacing = 0 };
 
-            var row = new Grid { ColumnDefinitions = new ColumnDefinitions("Auto,*") };
+            var row = new Grid { ColumnDefinitions = new ColumnDefinitions("Auto,*,Auto") };
             row.Classes.Add("contact-row");
             section.Children.Add(row);
 
@@ -395,6 +395,13 @@ namespace CongregationDirectoryManager.Desktop.Shell.Views
             scope.Register("RowTitle", rowTitle);
             rowTitle.Bind(TextBlock.TextProperty, new Binding(nameof(ContactReviewSectionViewModel.Title)));
             row.Children.Add(rowTitle);
+
+            // The row's action: update one of the matched publishers, add a new one, or skip.
+            var action = new ComboBox { DisplayMemberBinding = new Binding(nameof(ContactActionOption.Label)) };
+            Grid.SetColumn(action, 2);
+            action.Bind(ItemsControl.ItemsSourceProperty, new Binding(nameof(ContactReviewSectionViewModel.Actions)));
+            action.Bind(SelectingItemsControl.SelectedItemProperty, new Binding(nameof(ContactReviewSectionViewModel.SelectedAction)) { Mode = BindingMode.TwoWay });
+            row.Children.Add(action);
 
             // The left margin of 38 lines the separator up past the tag column. It assumes the tag
             // button is about that wide, so change both together.
@@ -530,7 +537,7 @@ namespace CongregationDirectoryManager.Desktop.Shell.Views
             page.Children.Add(group);
 
             AddKeyValueRow(group, Strings.UpdatedPublishersLabel, "RunResult.UpdatedPublishers");
-            AddKeyValueRow(group, Strings.SavedContactFieldsLabel, "RunResult.SavedContactFields");
+            AddKeyValueRow(group, Strings.SavedContactFieldsLabel, "RunResult.FieldsWritten");
             AddKeyValueRow(group, Strings.CreatedActiveLabel, "RunResult.CreatedActive");
             AddKeyValueRow(group, Strings.CreatedInactiveLabel, "RunResult.CreatedInactive");
             AddKeyValueRow(group, Strings.SkippedLabel, "RunResult.Skipped");
