@@ -16,7 +16,7 @@ public static class ConfigPaths
 
     private static string ResolveConfigDirectory()
     {
-        var root = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+        var root = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create);
         return Path.Combine(root, CompanyFolderName);
     }
 

@@ -5,6 +5,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CongregationDirectoryManager.Core.Features.Documents.Application;
 using CongregationDirectoryManager.Core.Features.MeetingAttendance.Application;
+using CongregationDirectoryManager.Core.Features.PrisonMinistry.Application;
 using CongregationDirectoryManager.Core.Features.Settings.Application;
 using CongregationDirectoryManager.Core.Features.Settings.Domain;
 using CongregationDirectoryManager.Desktop.Dialogs;
@@ -26,6 +27,7 @@ public sealed partial class SettingsViewModel : ObservableObject
         PioneerThresholdSettingsViewModel pioneerThresholds,
         MeetingScheduleSettingsViewModel meetingSchedule,
         DocumentsSettingsViewModel documents,
+        PrisonMinistrySettingsViewModel prisonMinistry,
         AutoBackupSettingsViewModel autoBackup,
         BackupWizardViewModel backupWizard,
         RestoreWizardViewModel restoreWizard)
@@ -36,6 +38,7 @@ public sealed partial class SettingsViewModel : ObservableObject
         PioneerThresholds = pioneerThresholds;
         MeetingSchedule = meetingSchedule;
         Documents = documents;
+        PrisonMinistry = prisonMinistry;
         AutoBackup = autoBackup;
         BackupWizard = backupWizard;
         RestoreWizard = restoreWizard;
@@ -52,6 +55,8 @@ public sealed partial class SettingsViewModel : ObservableObject
     public MeetingScheduleSettingsViewModel MeetingSchedule { get; }
 
     public DocumentsSettingsViewModel Documents { get; }
+
+    public PrisonMinistrySettingsViewModel PrisonMinistry { get; }
 
     public AutoBackupSettingsViewModel AutoBackup { get; }
 
