@@ -85,8 +85,7 @@ public static class BackupWizardOverlayHelper
             }
         };
 
-        var layer = OverlayLayer.GetOverlayLayer(window);
-        layer?.Children.Add(scrim);
+        var remove = RestoreWizardOverlayHelper.Host(window, scrim);
         var bounds = window.GetObservable(Visual.BoundsProperty).Subscribe(new AnonymousObserver<Rect>(b =>
         {
             scrim.Width = b.Width;
@@ -99,7 +98,7 @@ public static class BackupWizardOverlayHelper
             {
                 vm.WizardCloseRequested -= closeRequested;
                 bounds.Dispose();
-                layer?.Children.Remove(scrim);
+                remove();
             },
             TaskScheduler.FromCurrentSynchronizationContext());
     }

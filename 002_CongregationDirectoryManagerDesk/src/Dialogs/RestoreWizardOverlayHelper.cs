@@ -99,12 +99,9 @@ public static class RestoreWizardOverlayHelper
             }
         };
 
-        // If the window has no overlay layer the scrim is never shown, yet the task still waits
-        // for the view model to dismiss.
-        var layer = OverlayLayer.GetOverlayLayer(window);
-        layer?.Children.Add(scrim);
+        var remove = Host(window, scrim);
 
-        // The scrim is left/top aligned inside the overlay layer, so it is sized explicitly to
+        // The scrim is left/top aligned over the window's content, so it is sized explicitly to
         // follow every window resize and keep covering the whole window.
         window.GetObservable(Visual.BoundsProperty).Subscribe(new AnonymousObserver<Rect>(bounds =>
         {
@@ -115,7 +112,26 @@ public static class RestoreWizardOverlayHelper
         _ = scrim.Focus();
 
         // The overlay goes once the wizard has been dismissed.
-        return tcs.Task.ContinueWith(_ => layer?.Children.Remove(scrim), TaskScheduler.FromCurrentSynchronizationContext());
+        return tcs.Task.ContinueWith(_ => remove(), TaskScheduler.FromCurrentSynchronizationContext());
+    }
+
+    /// <summary>
+    /// Lays the overlay over the window's content, as the dialog service lays its dialogs, so the
+    /// confirmations and errors the wizard opens draw above it. Returns what takes it away.
+    /// </summary>
+    internal static Action Host(Window window, Control overlay)
+    {
+        if (window.Content is not Control content)
+            return () => { };
+        var host = new Grid();
+        window.Content = host;
+        host.Children.Add(content);
+        host.Children.Add(overlay);
+        return () =>
+        {
+            host.Children.Clear();
+            window.Content = content;
+        };
     }
 
     /// <summary>The options step's own fields: the backup's password, the restore mode and the preview.</summary>
