@@ -42,6 +42,9 @@ public sealed partial class ShellViewModel : ObservableObject
 
     public ShellStatusReporter Status { get; }
 
+    /// <summary>The service-year selector beside the menu (choose the active year, create a new one).</summary>
+    public YearSelectorViewModel YearSelector => Get<YearSelectorViewModel>();
+
     /// <summary>The status bar's label/value chips: the active service year and the version.</summary>
     public IReadOnlyList<ShellChip> Chips { get; }
 
