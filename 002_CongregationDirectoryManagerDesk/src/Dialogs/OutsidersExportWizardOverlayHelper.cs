@@ -92,6 +92,9 @@ public static class OutsidersExportWizardOverlayHelper
 
         owner.KeyDown += OnKeyDown;
         var boundsSubscription = owner.GetObservable(Visual.BoundsProperty).Subscribe(new AnonymousObserver<Rect>(OnBoundsChanged));
+        // Over every cell of a window grid, not only its first one.
+        Grid.SetRowSpan(shell, Math.Max(1, (host as Grid)?.RowDefinitions.Count ?? 1));
+        Grid.SetColumnSpan(shell, Math.Max(1, (host as Grid)?.ColumnDefinitions.Count ?? 1));
         host.Children.Add(shell);
         surface.Focus();
         // Sizes the scrim once at once, before any bounds change is observed.

@@ -77,6 +77,9 @@ public static class OutsidersImportWizardOverlayHelper
 
         owner.KeyDown += OnKeyDown;
         var boundsSubscription = owner.GetObservable(Visual.BoundsProperty).Subscribe(new AnonymousObserver<Rect>(OnBoundsChanged));
+        // Over every cell of a window grid, not only its first one.
+        Grid.SetRowSpan(overlay, Math.Max(1, (host as Grid)?.RowDefinitions.Count ?? 1));
+        Grid.SetColumnSpan(overlay, Math.Max(1, (host as Grid)?.ColumnDefinitions.Count ?? 1));
         host.Children.Add(overlay);
         surface.Focus();
         OnBoundsChanged(owner.Bounds);

@@ -91,6 +91,12 @@ public sealed partial class ShellViewModel : ObservableObject
     private Task ExportMonthlyReportsAsync() => MonthlyReportExportWizardOverlayHelper.ShowInWindowAsync(Get<MonthlyReportExportWizardViewModel>(), Window);
 
     [RelayCommand]
+    private Task ImportOutsidersAsync() => Window is { } window ? OutsidersImportWizardOverlayHelper.ShowOverlayAsync(window, Get<OutsidersImportWizardViewModel>()) : Task.CompletedTask;
+
+    [RelayCommand]
+    private Task ExportOutsidersAsync() => Window is { } window ? OutsidersExportWizardOverlayHelper.ShowOverlayAsync(window, Get<OutsidersExportWizardViewModel>()) : Task.CompletedTask;
+
+    [RelayCommand]
     private async Task ExportS88Async()
     {
         var wizard = Get<S88ExportWizardViewModel>();
