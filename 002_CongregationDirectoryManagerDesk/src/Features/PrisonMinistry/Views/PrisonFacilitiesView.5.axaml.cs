@@ -31,7 +31,7 @@ public partial class PrisonFacilitiesView : UserControl
             new ColumnDefinition(new GridLength(110, GridUnitType.Pixel)),
             new ColumnDefinition(new GridLength(110, GridUnitType.Pixel)),
             new ColumnDefinition(new GridLength(2, GridUnitType.Star)),
-            new ColumnDefinition(new GridLength(90, GridUnitType.Pixel)),
+            new ColumnDefinition(GridLength.Auto),
         };
         row.Child = grid;
 
