@@ -69,6 +69,8 @@ namespace TesseractOCR
                         "-c", "tessedit_create_txt=1", "-c", "tessedit_create_tsv=1" },
                     RedirectStandardError = true,
                     RedirectStandardOutput = true,
+                    // One OpenMP thread: tesseract's threads spin and crawl on a busy machine.
+                    Environment = { ["OMP_THREAD_LIMIT"] = "1" },
                 };
                 using var process = System.Diagnostics.Process.Start(start) ?? throw new InvalidOperationException("Could not start tesseract.");
                 var errors = process.StandardError.ReadToEndAsync();

@@ -48,7 +48,7 @@ public sealed partial class ShellViewModel : ObservableObject
     [ObservableProperty]
     public partial object? CurrentPage { get; private set; }
 
-    /// <summary>Shows a page; the prison pages read their data each time they are opened.</summary>
+    /// <summary>Shows a page; the prison and document pages read their data each time they are opened.</summary>
     public void Show(object page)
     {
         CurrentPage = page;
@@ -59,6 +59,12 @@ public sealed partial class ShellViewModel : ObservableObject
                 break;
             case ExternalPublishersViewModel externalPublishers:
                 externalPublishers.Load();
+                break;
+            case Core.Features.Documents.Application.DocumentsViewModel documents:
+                documents.Reload();
+                break;
+            case KartotekaViewModel kartoteka:
+                kartoteka.PersonalData.RefreshDocumentCount();
                 break;
         }
     }

@@ -545,7 +545,7 @@ public sealed partial class DocumentDetailViewModel : ObservableObject
         {
             return;
         }
-        string? destination = await _services.Dialogs.SaveFileAsync(Strings.Save, FileName);
+        string? destination = await _services.Dialogs.SaveFileAsync(Strings.Save, FileName, _document.Extension, _document.Extension.TrimStart('.').ToUpperInvariant());
         if (destination is null)
         {
             return;

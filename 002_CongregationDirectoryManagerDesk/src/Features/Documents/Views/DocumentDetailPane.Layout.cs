@@ -51,6 +51,7 @@ public partial class DocumentDetailPane
                 new WrapPanel
                 {
                     Orientation = Orientation.Horizontal,
+                    ItemSpacing = 12,
                     Children =
                     {
                         Action("Otwórz", "OpenCommand", "ShowOpen"),

@@ -245,6 +245,7 @@ public partial class DocumentsView : UserControl
                     Child = new Border
                     {
                         Classes = { "doc-help" },
+                        Background = Brushes.White, BorderBrush = Brushes.Gray, BorderThickness = new Avalonia.Thickness(1), Padding = new Avalonia.Thickness(10),
                         Child = new StackPanel
                         {
                             Spacing = 6d,
