@@ -43,13 +43,16 @@ public sealed partial class ShellViewModel : ObservableObject
 
     public ShellStatusReporter Status { get; }
 
+    /// <summary>The service-year selector beside the menu (choose the active year, create a new one).</summary>
+    public YearSelectorViewModel YearSelector => Get<YearSelectorViewModel>();
+
     /// <summary>The status bar's label/value chips: the active service year and the version.</summary>
     public IReadOnlyList<ShellChip> Chips { get; }
 
     [ObservableProperty]
     public partial object? CurrentPage { get; private set; }
 
-    /// <summary>Shows a page; the prison pages read their data each time they are opened.</summary>
+    /// <summary>Shows a page; the prison and document pages read their data each time they are opened.</summary>
     public void Show(object page)
     {
         CurrentPage = page;
@@ -60,6 +63,12 @@ public sealed partial class ShellViewModel : ObservableObject
                 break;
             case ExternalPublishersViewModel externalPublishers:
                 externalPublishers.Load();
+                break;
+            case Core.Features.Documents.Application.DocumentsViewModel documents:
+                documents.Reload();
+                break;
+            case KartotekaViewModel kartoteka:
+                kartoteka.PersonalData.RefreshDocumentCount();
                 break;
         }
     }
@@ -90,6 +99,12 @@ public sealed partial class ShellViewModel : ObservableObject
 
     [RelayCommand]
     private Task ExportMonthlyReportsAsync() => MonthlyReportExportWizardOverlayHelper.ShowInWindowAsync(Get<MonthlyReportExportWizardViewModel>(), Window);
+
+    [RelayCommand]
+    private Task ImportOutsidersAsync() => Window is { } window ? OutsidersImportWizardOverlayHelper.ShowOverlayAsync(window, Get<OutsidersImportWizardViewModel>()) : Task.CompletedTask;
+
+    [RelayCommand]
+    private Task ExportOutsidersAsync() => Window is { } window ? OutsidersExportWizardOverlayHelper.ShowOverlayAsync(window, Get<OutsidersExportWizardViewModel>()) : Task.CompletedTask;
 
     [RelayCommand]
     private async Task ExportS88Async()
