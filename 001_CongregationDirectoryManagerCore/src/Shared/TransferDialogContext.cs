@@ -13,4 +13,4 @@ public sealed record TransferDialogContext(
     string DisplayName,
     DateOnly Today,
     Func<DateOnly, ServiceMonthPosition, TransferPreview> Preview,
-    TransferDialogResult Initial);
+    TransferDialogResult? Initial);

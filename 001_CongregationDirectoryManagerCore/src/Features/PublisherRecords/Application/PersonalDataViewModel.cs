@@ -560,14 +560,12 @@ public sealed partial class PersonalDataViewModel : ObservableObject
         Publisher publisher = row.Publisher;
 
         DateOnly today = DateOnly.FromDateTime(_timeProvider.GetLocalNow().DateTime);
-        // Default month is one service month forward from today's.
-        ServiceMonthPosition defaultMonth = ServiceMonthPosition.Of(today).Next;
 
         TransferDialogResult? result = await _dialogService.ShowTransferDialogAsync(new TransferDialogContext(
             publisher.DisplayName,
             today,
             (date, lastMonth) => _transferService.Preview(publisher.Key, date, lastMonth),
-            new TransferDialogResult(today, defaultMonth, new TransferDetails("", "", "", null))));
+            null));
         if (result is null)
         {
             return;
