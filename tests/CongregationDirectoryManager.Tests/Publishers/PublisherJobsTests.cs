@@ -140,9 +140,11 @@ public sealed class PublisherJobsTests : IDisposable
         string key = _host.Add("Marek Wolny", group: 1);
         await _host.SelectAsync(key);
         var last = new ServiceMonthPosition(2025, 5);
-        _host.Answer<TransferDialogResult?>("ShowTransferDialogAsync",
-            new TransferDialogResult(new DateOnly(2025, 3, 10), last, new TransferDetails("Zbór Wschód", "", "", null)));
+        TransferDialogContext? asked = null;
+        _host.Answers["ShowTransferDialogAsync"] = a => Task.FromResult<TransferDialogResult?>((asked = (TransferDialogContext)a[0]!) is null ? null
+            : new TransferDialogResult(new DateOnly(2025, 3, 10), last, new TransferDetails("Zbór Wschód", "", "", null)));
         await _host.PersonalData().TransferCommand.ExecuteAsync(null);
+        Assert.Null(asked!.Initial); // a new transfer: the dialog lets the date and the month be chosen
         Assert.DoesNotContain(_host.List.Items, i => i.Display == "Marek Wolny");
 
         var transferred = new TransferredPublishersViewModel(_host.Transfers, _host.List, _host.Contacts,

@@ -68,5 +68,26 @@ public sealed class PublisherRulesTests : IDisposable
         Assert.Null(ElapsedYears.Since("2030-01-01", new DateOnly(2024, 9, 10)));
     }
 
+    [Fact]
+    public async Task APublisherBackFromTheInactiveIsDeletedAsAnActiveOneAndLeavesNoRecord()
+    {
+        _host.Groups.CreateGroup(2025);
+        string key = _host.Add("Adam Lis");
+        await _host.SelectAsync(key);
+        _host.Answer("ShowConfirmAsync", true);
+        await _host.List.MoveSelectedToInactiveCommand.ExecuteAsync(null);
+        _host.Answer<string?>("ShowGroupPickerAsync", "Grupa 1");
+        await _host.List.AddSelectedToGroupCommand.ExecuteAsync(null);
+
+        var data = _host.PersonalData();
+        _host.Answer<RemovalDialogResult?>("ShowRemovalDialogAsync", new RemovalDialogResult(3, null));
+        await data.SoftDeleteCommand.ExecuteAsync(null);
+        _host.List.SetShowDeletedSilently(true);
+        Assert.False((await _host.SelectAsync(key)).Publisher.IsInactive);
+        _host.Answer("ShowTypeToConfirmDeleteAsync", true);
+        await data.HardDeleteCommand.ExecuteAsync(null);
+        Assert.Empty(_host.Repository.LoadAll(includeDeleted: true).Publishers);
+    }
+
     public void Dispose() => _host.Dispose();
 }

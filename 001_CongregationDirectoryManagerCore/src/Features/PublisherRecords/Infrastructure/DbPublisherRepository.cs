@@ -547,7 +547,7 @@ public sealed class DbPublisherRepository : IPublisherRepository
 
             // The publisher row goes as well only when this card was its last card and there is no
             // inactive card. Otherwise the other records keep it alive.
-            if (!publisher.Cards.Any(c => !ReferenceEquals(c, card)) && publisher.InactiveCard is null)
+            if (!publisher.Cards.Any(c => !ReferenceEquals(c, card)) && !IsInactive(publisher))
             {
                 _ = db.Publishers.Remove(publisher);
             }

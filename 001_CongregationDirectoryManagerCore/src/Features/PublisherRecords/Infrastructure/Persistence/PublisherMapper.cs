@@ -48,7 +48,7 @@ internal static class PublisherMapper
             entity.IdentityHash,
             BuildDisplayName(entity),
             activeEntityCard?.ServiceGroup?.Number,
-            IsInactive: entity.InactiveCard is not null, // inactive card exists ⇒ row-level mark
+            IsInactive: entity.InactiveCard is { IsDeleted: false }, // a live inactive card ⇒ row-level mark (a soft-deleted one is read when filters are ignored)
             InactiveOriginalYear: entity.InactiveCard?.OriginalYear,
             PersonName: entity.PersonName,
             DateOfBirth: entity.DateOfBirth,
