@@ -35,6 +35,7 @@ public sealed partial class ShellViewModel : ObservableObject
         activeYear.ActiveYearChanged += (_, _) => _activeYearChip.Value = YearText(activeYear.ActiveYear);
         Chips = [_activeYearChip, new ShellChip("Wersja", AppVersion.DisplayText)];
         Show(services.GetRequiredService<KartotekaViewModel>());
+        services.GetRequiredService<PublisherListViewModel>().ImportFromS21Requested += (_, _) => ImportPublisherS21Command.Execute(null);
     }
 
     /// <summary>Raised by the menu's "check for updates"; App runs the check.</summary>
@@ -51,7 +52,7 @@ public sealed partial class ShellViewModel : ObservableObject
     [ObservableProperty]
     public partial object? CurrentPage { get; private set; }
 
-    /// <summary>Shows a page; the prison pages read their data each time they are opened.</summary>
+    /// <summary>Shows a page; the prison and document pages read their data each time they are opened.</summary>
     public void Show(object page)
     {
         CurrentPage = page;
@@ -62,6 +63,12 @@ public sealed partial class ShellViewModel : ObservableObject
                 break;
             case ExternalPublishersViewModel externalPublishers:
                 externalPublishers.Load();
+                break;
+            case Core.Features.Documents.Application.DocumentsViewModel documents:
+                documents.Reload();
+                break;
+            case KartotekaViewModel kartoteka:
+                kartoteka.PersonalData.RefreshDocumentCount();
                 break;
         }
     }
@@ -92,6 +99,12 @@ public sealed partial class ShellViewModel : ObservableObject
 
     [RelayCommand]
     private Task ExportMonthlyReportsAsync() => MonthlyReportExportWizardOverlayHelper.ShowInWindowAsync(Get<MonthlyReportExportWizardViewModel>(), Window);
+
+    [RelayCommand]
+    private Task ImportOutsidersAsync() => Window is { } window ? OutsidersImportWizardOverlayHelper.ShowOverlayAsync(window, Get<OutsidersImportWizardViewModel>()) : Task.CompletedTask;
+
+    [RelayCommand]
+    private Task ExportOutsidersAsync() => Window is { } window ? OutsidersExportWizardOverlayHelper.ShowOverlayAsync(window, Get<OutsidersExportWizardViewModel>()) : Task.CompletedTask;
 
     [RelayCommand]
     private async Task ExportS88Async()
