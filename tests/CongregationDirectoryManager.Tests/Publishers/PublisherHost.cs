@@ -68,6 +68,8 @@ internal sealed class PublisherHost : IDisposable
     /// <summary>Reloads the list and selects the publisher.</summary>
     public async Task<PublisherListRow> SelectAsync(string key)
     {
+        // A year change starts its own load; without the UI thread's context the two would run at once.
+        while (List.LoadCommand.IsRunning) await Task.Delay(10);
         await List.LoadCommand.ExecuteAsync(null);
         Assert.True(List.TrySelectByKey(key));
         return List.SelectedRow!;
