@@ -1,6 +1,7 @@
 using CongregationDirectoryManager.Core.Features.PublisherRecords.Application;
 using CongregationDirectoryManager.Core.Features.PublisherRecords.Domain;
 using CongregationDirectoryManager.Core.Shared;
+using CongregationDirectoryManager.Desktop.Features.PublisherRecords.Views;
 using JwPdfManagement.Documents.S21;
 using Xunit;
 
@@ -87,6 +88,22 @@ public sealed class PublisherRulesTests : IDisposable
         _host.Answer("ShowTypeToConfirmDeleteAsync", true);
         await data.HardDeleteCommand.ExecuteAsync(null);
         Assert.Empty(_host.Repository.LoadAll(includeDeleted: true).Publishers);
+    }
+
+    [Fact]
+    public void SwitchingTheGroupingEndsWhileBothPagesFilterBarsAreOffScreen()
+    {
+        // Kartoteka and the service reports each hold a filter bar over the one list; off screen, both answer IsGrouped.
+        var switched = new Thread(() =>
+        {
+            var bars = new[] { new PublisherListFilterBar { DataContext = _host.List }, new PublisherListFilterBar { DataContext = _host.List } };
+            _host.List.IsGrouped = false;
+            GC.KeepAlive(bars);
+        }) { IsBackground = true };
+        switched.Start();
+
+        Assert.True(switched.Join(10_000));
+        Assert.False(_host.List.IsGrouped);
     }
 
     public void Dispose() => _host.Dispose();
