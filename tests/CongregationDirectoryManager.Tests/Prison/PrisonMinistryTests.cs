@@ -151,6 +151,25 @@ public sealed class PrisonMinistryTests : IDisposable
     }
 
     [Fact]
+    public void MonthTableFollowsTheActiveYearAndStoresWhatIsTypedUnderTheYearShown()
+    {
+        var facility = _service.AddFacility(Facility("ZK Wronki"));
+        _service.SetMonthlyCount(new FacilityMonthlyCount(facility.Id, 2026, 0, 4, 1, 0, null));
+        new EfServiceYearService(_factory).CreateYear(2025);
+        new EfServiceYearService(_factory).CreateYear(2026);
+        var years = new EfActiveServiceYearProvider(_factory, new EfSettingsStore(_factory));
+        years.SetActiveYear(2026);
+        var page = Page(years);
+        Assert.Equal("4", page.MonthlyRows[0].InterestedText);
+
+        years.SetActiveYear(2025);
+        Assert.Equal("", page.MonthlyRows[0].InterestedText);
+        page.MonthlyRows[0].InterestedText = "7";
+        Assert.Equal([(0, 7, 0, 0)], Counts(facility.Id, 2025));
+        Assert.Equal([(0, 4, 1, 0)], Counts(facility.Id));
+    }
+
+    [Fact]
     public void AssignmentsRejectDuplicatesAndKeepOneCongregationCoordinator()
     {
         var first = SeedPublisher("Nowak Jan");
@@ -228,18 +247,18 @@ public sealed class PrisonMinistryTests : IDisposable
         Assert.Equal("#000000", seeded.Single(t => t.Tag.Name == PrisonMinistryTags.FacilityTagName).Tag.Color);
     }
 
-    private PrisonFacilitiesViewModel Page()
+    private PrisonFacilitiesViewModel Page(IActiveServiceYearProvider? years = null)
     {
         var documents = new LinkedDocumentsViewModel(Fake<IDocumentService>(), Fake<IDocumentsNavigator>(),
             new DocumentDetailServices(null!, null!, null!, null!, null!, null!, null!, null!));
-        var page = new PrisonFacilitiesViewModel(_service, Fake<IDialogService>(), new ServiceYear2026(), documents,
+        var page = new PrisonFacilitiesViewModel(_service, Fake<IDialogService>(), years ?? new ServiceYear2026(), documents,
             Fake<IStatusReporter>(), new FixedTime());
         page.Load();
         return page;
     }
 
-    private IEnumerable<(int, int, int, int)> Counts(int facilityId) =>
-        _service.ListMonthlyCounts(facilityId, 2026).Select(c => (c.MonthOrdinal, c.Interested, c.Publishers, c.Baptized));
+    private IEnumerable<(int, int, int, int)> Counts(int facilityId, int year = 2026) =>
+        _service.ListMonthlyCounts(facilityId, year).Select(c => (c.MonthOrdinal, c.Interested, c.Publishers, c.Baptized));
 
     private int SeedPublisher(string name, bool withCard = false)
     {

@@ -7,6 +7,12 @@ using CongregationDirectoryManager.Core.Features.PublisherRecords.Domain;
 using CongregationDirectoryManager.Core.Features.PublisherRecords.Infrastructure.GroupList;
 using CongregationDirectoryManager.Core.Shared;
 using JwPdfManagement.Documents.S21;
+using CongregationDirectoryManager.Core.Features.Settings.Domain;
+using CongregationDirectoryManager.Core.Shared.Persistence;
+using CongregationDirectoryManager.Desktop.Composition;
+using CongregationDirectoryManager.Desktop.Shell.ViewModels;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace CongregationDirectoryManager.Tests.Publishers;
@@ -161,6 +167,28 @@ public sealed class PublisherJobsTests : IDisposable
         await transferred.ReturnCommand.ExecuteAsync(null);
         Assert.True(transferred.IsEmpty);
         Assert.Contains(_host.List.Items, i => i.Display == "Marek Wolny");
+    }
+
+    [Fact]
+    public async Task KartotekaListShowsTheGroupsSetInGroupManagement()
+    {
+        _host.Groups.CreateGroup(2025);
+        string key = _host.Add("Ola Bąk");
+        // Joined as App.BuildContainerAndShell joins them.
+        var services = new ServiceCollection().AddCdmDesktopServices(_host.Directory);
+        services.AddSingleton(_host.Dialogs);
+        services.AddSingleton<ISettingsStore>(_host.Settings);
+        services.AddSingleton<IDbContextFactory<CdmDbContext>>(_host.Factory);
+        using var container = services.BuildServiceProvider();
+        container.GetRequiredService<ShellViewModel>();
+        var list = container.GetRequiredService<PublisherListViewModel>();
+        await list.LoadCommand.ExecuteAsync(null);
+        Assert.False(list.CanGroup);
+
+        container.GetRequiredService<GroupManagementViewModel>().MoveMember(key, 1);
+        while (list.LoadCommand.IsRunning) await Task.Delay(10);
+        Assert.True(list.CanGroup);
+        Assert.Equal(1, Assert.Single(list.Items.OfType<PublisherListRow>()).Publisher.ActiveGroupNumber);
     }
 
     [Fact]

@@ -36,6 +36,7 @@ public sealed partial class ShellViewModel : ObservableObject
         Chips = [_activeYearChip, new ShellChip("Wersja", AppVersion.DisplayText)];
         Show(services.GetRequiredService<KartotekaViewModel>());
         services.GetRequiredService<PublisherListViewModel>().ImportFromS21Requested += (_, _) => ImportPublisherS21Command.Execute(null);
+        services.GetRequiredService<Core.Features.PublisherRecords.Application.GroupManagement.GroupManagementViewModel>().GroupStructureChanged += (_, _) => _ = ReloadPublishersAsync();
     }
 
     /// <summary>Raised by the menu's "check for updates"; App runs the check.</summary>
@@ -52,7 +53,7 @@ public sealed partial class ShellViewModel : ObservableObject
     [ObservableProperty]
     public partial object? CurrentPage { get; private set; }
 
-    /// <summary>Shows a page; the prison and document pages read their data each time they are opened.</summary>
+    /// <summary>Shows a page; the pages that show stored data read it again each time they are opened.</summary>
     public void Show(object page)
     {
         CurrentPage = page;
@@ -69,6 +70,22 @@ public sealed partial class ShellViewModel : ObservableObject
                 break;
             case KartotekaViewModel kartoteka:
                 kartoteka.PersonalData.RefreshDocumentCount();
+                kartoteka.RefreshDocuments();
+                break;
+            case Core.Features.Reports.Groups.Application.ServiceGroupsReportViewModel serviceGroups:
+                serviceGroups.Recompute();
+                break;
+            case Core.Features.Reports.Inactive.Application.InactivePublisherListViewModel inactive:
+                inactive.Reload();
+                break;
+            case Core.Features.Reports.PioneerAnalysis.Application.PioneerAnalysisViewModel pioneerAnalysis:
+                pioneerAnalysis.Recompute();
+                break;
+            case Core.Features.Reports.CongregationAnalysis.Application.CongregationAnalysisReportViewModel congregationAnalysis:
+                congregationAnalysis.Recompute();
+                break;
+            case Core.Features.Outsiders.Application.OutsidersViewModel outsiders:
+                outsiders.Reload();
                 break;
         }
     }

@@ -43,6 +43,8 @@ public sealed partial class PrisonFacilitiesViewModel : ObservableObject, IFormP
         Documents = documents;
         _status = status;
         _time = timeProvider ?? TimeProvider.System;
+        // The month table shows the active year, so a year switch rebuilds it for the new year.
+        _activeYear.ActiveYearChanged += (_, _) => BuildMonthlyRows();
     }
 
     public LinkedDocumentsViewModel Documents { get; }
