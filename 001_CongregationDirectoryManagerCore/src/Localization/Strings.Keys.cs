@@ -448,6 +448,9 @@ namespace CongregationDirectoryManager.Core.Localization
         /// <summary>Tytuł pytania o usunięcie grupy.</summary>
         public static string DeleteGroupConfirmTitle => Get(nameof(DeleteGroupConfirmTitle));
 
+        /// <summary>Podpowiedź przycisku usuwania wybranej grupy.</summary>
+        public static string DeleteGroupTooltip => Get(nameof(DeleteGroupTooltip));
+
         /// <summary>Etykieta przycisku trwałego usunięcia.</summary>
         public static string DeletePermanentlyAction => Get(nameof(DeletePermanentlyAction));
 

@@ -1,3 +1,6 @@
+using Avalonia.Controls;
+using Avalonia.LogicalTree;
+using CommunityToolkit.Mvvm.Input;
 using CongregationDirectoryManager.Core.Features.Documents.Application;
 using CongregationDirectoryManager.Core.Features.Documents.Domain;
 using CongregationDirectoryManager.Core.Features.PublisherRecords.Application;
@@ -6,6 +9,7 @@ using CongregationDirectoryManager.Core.Features.PublisherRecords.Application.Gr
 using CongregationDirectoryManager.Core.Features.PublisherRecords.Domain;
 using CongregationDirectoryManager.Core.Features.PublisherRecords.Infrastructure.GroupList;
 using CongregationDirectoryManager.Core.Shared;
+using CongregationDirectoryManager.Desktop.Features.PublisherRecords.Views;
 using JwPdfManagement.Documents.S21;
 using Xunit;
 
@@ -168,9 +172,7 @@ public sealed class PublisherJobsTests : IDisposable
     {
         string member = _host.Add("Ola Bąk");
         _host.Add("Olaf Cis");
-        var groups = new GroupManagementViewModel(_host.Groups, _host.Years, _host.Reporter, _host.Dialogs, _host.Settings,
-            _host.Fake<IKartotekaNavigator>(), _host.Fake<Core.Features.PublisherRecords.Infrastructure.CircuitOverseerVisit.ICircuitOverseerVisitExportService>(),
-            new GroupListExportFlow(_host.Dialogs, _host.Settings, _host.Reporter, _host.Fake<IGroupListExportService>()));
+        var groups = Groups();
         groups.AddGroupCommand.Execute(null);
         groups.AddGroupCommand.Execute(null);
         groups.AddToSelectedGroup(member);
@@ -194,6 +196,24 @@ public sealed class PublisherJobsTests : IDisposable
         Assert.Equal(2, groups.Groups.Count);
         Assert.Equal(["Ola Bąk"], groups.Groups[0].Members.Select(m => m.DisplayName));
     }
+
+    [Fact]
+    public async Task TheSelectedGroupsDeleteButtonRemovesItAfterTheConfirmation()
+    {
+        var groups = Groups();
+        groups.AddGroupCommand.Execute(null);
+        Avalonia.Skia.SkiaPlatform.Initialize(); // the icons' geometry
+        var view = new GroupManagementView { DataContext = groups };
+        var delete = view.GetLogicalDescendants().OfType<Button>().Single(b => b.Command == groups.SelectedGroup!.DeleteCommand);
+        _host.Answer("ShowConfirmAsync", true);
+        await ((IAsyncRelayCommand)delete.Command!).ExecuteAsync(null);
+        Assert.Empty(groups.Groups);
+    }
+
+    private GroupManagementViewModel Groups() =>
+        new(_host.Groups, _host.Years, _host.Reporter, _host.Dialogs, _host.Settings,
+            _host.Fake<IKartotekaNavigator>(), _host.Fake<Core.Features.PublisherRecords.Infrastructure.CircuitOverseerVisit.ICircuitOverseerVisitExportService>(),
+            new GroupListExportFlow(_host.Dialogs, _host.Settings, _host.Reporter, _host.Fake<IGroupListExportService>()));
 
     public void Dispose() => _host.Dispose();
 }
