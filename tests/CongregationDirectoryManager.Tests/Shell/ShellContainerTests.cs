@@ -18,15 +18,7 @@ public sealed class ShellContainerTests : IDisposable
     [Fact]
     public void ContainerBuiltAsAppDoesResolvesTheShellAndEveryViewModel()
     {
-        var factory = new CdmDbContextFactory($"Data Source={Path.Combine(_directory, "cdm.db")};Pooling=False");
-        factory.EnsureMigrated();
-
-        // As App.BuildContainerAndShell: the desktop services, then App's dialog service and settings store.
-        var services = new ServiceCollection();
-        services.AddCdmDesktopServices(_directory);
-        services.AddSingleton<IDialogService>(new WindowDialogService());
-        services.AddSingleton<ISettingsStore>(new EfSettingsStore(factory));
-        services.AddSingleton<IDbContextFactory<CdmDbContext>>(factory);
+        var services = Services();
         using var container = services.BuildServiceProvider();
 
         Assert.NotNull(container.GetRequiredService<ShellViewModel>().CurrentPage);
@@ -34,6 +26,34 @@ public sealed class ShellContainerTests : IDisposable
         {
             Assert.NotNull(container.GetRequiredService(viewModel));
         }
+    }
+
+    [Fact]
+    public void ThePrisonEntriesFollowTheMinistrySwitchAtOnceAndAtTheNextStart()
+    {
+        using (var container = Services().BuildServiceProvider())
+        {
+            var shell = container.GetRequiredService<ShellViewModel>();
+            Assert.False(shell.IsPrisonMinistryEnabled);
+            container.GetRequiredService<SettingsViewModel>().PrisonMinistry.IsEnabled = true;
+            Assert.True(shell.IsPrisonMinistryEnabled);
+        }
+
+        using var next = Services().BuildServiceProvider();
+        Assert.True(next.GetRequiredService<ShellViewModel>().IsPrisonMinistryEnabled);
+    }
+
+    /// <summary>As App.BuildContainerAndShell: the desktop services, then App's dialog service and settings store.</summary>
+    private ServiceCollection Services()
+    {
+        var factory = new CdmDbContextFactory($"Data Source={Path.Combine(_directory, "cdm.db")};Pooling=False");
+        factory.EnsureMigrated();
+        var services = new ServiceCollection();
+        services.AddCdmDesktopServices(_directory);
+        services.AddSingleton<IDialogService>(new WindowDialogService());
+        services.AddSingleton<ISettingsStore>(new EfSettingsStore(factory));
+        services.AddSingleton<IDbContextFactory<CdmDbContext>>(factory);
+        return services;
     }
 
     public void Dispose() => Directory.Delete(_directory, recursive: true);

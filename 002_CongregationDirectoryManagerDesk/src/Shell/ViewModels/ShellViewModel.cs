@@ -36,6 +36,9 @@ public sealed partial class ShellViewModel : ObservableObject
         Chips = [_activeYearChip, new ShellChip("Wersja", AppVersion.DisplayText)];
         Show(services.GetRequiredService<KartotekaViewModel>());
         services.GetRequiredService<PublisherListViewModel>().ImportFromS21Requested += (_, _) => ImportPublisherS21Command.Execute(null);
+        var prisonMinistry = services.GetRequiredService<PrisonMinistrySettingsViewModel>();
+        IsPrisonMinistryEnabled = prisonMinistry.IsEnabled;
+        prisonMinistry.EnabledChanged += (_, _) => IsPrisonMinistryEnabled = prisonMinistry.IsEnabled;
     }
 
     /// <summary>Raised by the menu's "check for updates"; App runs the check.</summary>
@@ -51,6 +54,10 @@ public sealed partial class ShellViewModel : ObservableObject
 
     [ObservableProperty]
     public partial object? CurrentPage { get; private set; }
+
+    /// <summary>The prison ministry switch in Ustawienia; the sidebar's prison entries show while it is on.</summary>
+    [ObservableProperty]
+    public partial bool IsPrisonMinistryEnabled { get; private set; }
 
     /// <summary>Shows a page; the prison and document pages read their data each time they are opened.</summary>
     public void Show(object page)
