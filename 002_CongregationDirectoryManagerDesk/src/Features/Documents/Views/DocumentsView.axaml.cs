@@ -700,7 +700,7 @@ public partial class DocumentsView : UserControl
 
         var detail = new Panel
         {
-            [Grid.ColumnProperty] = 2,
+            [Grid.ColumnProperty] = 1,
             Children =
             {
                 new TextBlock
@@ -737,12 +737,16 @@ public partial class DocumentsView : UserControl
                         queueStrip,
                         new Grid
                         {
-                            ColumnDefinitions = new ColumnDefinitions("Auto,Auto,*"),
+                            ColumnDefinitions = new ColumnDefinitions("Auto,*"),
                             Children =
                             {
-                                rail,
-                                master,
-                                splitter,
+                                // In the detail's full screen the list and its filters step aside.
+                                new Grid
+                                {
+                                    ColumnDefinitions = new ColumnDefinitions("Auto,Auto"),
+                                    [!IsVisibleProperty] = new Binding("SelectedDocument.IsFullScreen") { Converter = BoolConverters.Not, FallbackValue = true },
+                                    Children = { rail, master, splitter },
+                                },
                                 detail,
                             },
                         },
