@@ -83,7 +83,7 @@ public sealed partial class EditableMeetingViewModel : ObservableObject
     {
         if (value < 0)
         {
-            throw new ArgumentOutOfRangeException(name, value, "Liczba obecnych nie może być ujemna.");
+            throw new ArgumentOutOfRangeException(null, "Liczba obecnych nie może być ujemna.");
         }
 
         return SetProperty(ref field, value, name);
