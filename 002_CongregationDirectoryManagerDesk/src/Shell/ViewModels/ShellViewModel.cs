@@ -37,6 +37,9 @@ public sealed partial class ShellViewModel : ObservableObject
         Show(services.GetRequiredService<KartotekaViewModel>());
         services.GetRequiredService<PublisherListViewModel>().ImportFromS21Requested += (_, _) => ImportPublisherS21Command.Execute(null);
         services.GetRequiredService<Core.Features.PublisherRecords.Application.GroupManagement.GroupManagementViewModel>().GroupStructureChanged += (_, _) => _ = ReloadPublishersAsync();
+        var prisonMinistry = services.GetRequiredService<PrisonMinistrySettingsViewModel>();
+        IsPrisonMinistryEnabled = prisonMinistry.IsEnabled;
+        prisonMinistry.EnabledChanged += (_, _) => IsPrisonMinistryEnabled = prisonMinistry.IsEnabled;
     }
 
     /// <summary>Raised by the menu's "check for updates"; App runs the check.</summary>
@@ -52,6 +55,10 @@ public sealed partial class ShellViewModel : ObservableObject
 
     [ObservableProperty]
     public partial object? CurrentPage { get; private set; }
+
+    /// <summary>The prison ministry switch in Ustawienia; the sidebar's prison entries show while it is on.</summary>
+    [ObservableProperty]
+    public partial bool IsPrisonMinistryEnabled { get; private set; }
 
     /// <summary>Shows a page; the pages that show stored data read it again each time they are opened.</summary>
     public void Show(object page)
