@@ -1,5 +1,7 @@
 using System.IO.Compression;
 using System.Text.Json;
+using CongregationDirectoryManager.Core.Features.CircuitOverseer.Domain;
+using CongregationDirectoryManager.Core.Features.CircuitOverseer.Infrastructure;
 using CongregationDirectoryManager.Core.Features.Documents.Domain;
 using CongregationDirectoryManager.Core.Features.Documents.Infrastructure;
 using CongregationDirectoryManager.Core.Features.Documents.Infrastructure.Persistence;
@@ -96,6 +98,8 @@ public class BackupJobTests
         using var source = new BackupSite();
         using var target = new BackupSite();
         await source.SeedAsync();
+        var overseer = new CircuitOverseerContact("Zieliński Piotr", "600 300 400", null, null);
+        await new EfCircuitOverseerService(source.Factory).SetAsync(overseer);
         var path = source.At("kopia.cdmbak");
 
         var written = await source.Backup.CreateBackupAsync(path, password: null, new BackupOptions());
@@ -106,6 +110,7 @@ public class BackupJobTests
         Assert.Equal(1, written.DocumentFileCount);
         Assert.Equal(written.TotalRows, preview.TotalToInsert);
         Assert.Equal(await source.DataAsync(), await target.DataAsync());
+        Assert.Equal(overseer, new EfCircuitOverseerService(target.Factory).Get());
         await using var db = target.Factory.CreateDbContext();
         Assert.Equal("treść listu", await File.ReadAllTextAsync(target.Files.OriginalPath(db.Documents.Single().Id, "txt")));
         // Merged once more, everything is already there.

@@ -104,7 +104,7 @@ public sealed class EfDatabaseRestoreService : IDatabaseRestoreService
         foreach (var c in data.CircuitOverseer.Where(IsNew))
             db.CircuitOverseers.Add(new CircuitOverseerEntity
             {
-                Name = c.Name, Phone = c.Phone, Email = c.Email, Address = c.Address,
+                Id = CircuitOverseerEntity.SingletonId, Name = c.Name, Phone = c.Phone, Email = c.Email, Address = c.Address,
                 CreatedAtUtc = c.CreatedAtUtc, UpdatedAtUtc = c.UpdatedAtUtc,
             });
         foreach (var o in data.Outsiders.Where(IsNew))
