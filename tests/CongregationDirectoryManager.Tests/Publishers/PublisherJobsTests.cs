@@ -1,3 +1,5 @@
+using Avalonia.Controls;
+using Avalonia.Data;
 using CongregationDirectoryManager.Core.Features.Documents.Application;
 using CongregationDirectoryManager.Core.Features.Documents.Domain;
 using CongregationDirectoryManager.Core.Features.PublisherRecords.Application;
@@ -6,6 +8,7 @@ using CongregationDirectoryManager.Core.Features.PublisherRecords.Application.Gr
 using CongregationDirectoryManager.Core.Features.PublisherRecords.Domain;
 using CongregationDirectoryManager.Core.Features.PublisherRecords.Infrastructure.GroupList;
 using CongregationDirectoryManager.Core.Shared;
+using CongregationDirectoryManager.Desktop.Converters;
 using JwPdfManagement.Documents.S21;
 using Xunit;
 
@@ -116,6 +119,24 @@ public sealed class PublisherJobsTests : IDisposable
         _host.Answer("ShowTypeToConfirmDeleteAsync", true);
         await data.HardDeleteCommand.ExecuteAsync(null);
         Assert.Empty(_host.Repository.LoadAll(includeDeleted: true).Publishers);
+    }
+
+    [Fact]
+    public async Task AnEditedPublisherKeepsTheAddDialogsDateFormAndIsStillFoundWhenAddedAgain()
+    {
+        await _host.SelectAsync(_host.Add("Jan Nowak"));
+        var data = _host.PersonalData();
+        data.BeginS21EditCommand.Execute(null);
+        // The date picker as PersonalDataPanel binds it.
+        var picker = new CalendarDatePicker { DataContext = data };
+        picker.Bind(CalendarDatePicker.SelectedDateProperty,
+            new Binding(nameof(data.DateOfBirthDraft), BindingMode.TwoWay) { Converter = DateOfBirthStringConverter.Instance });
+        picker.SelectedDate = new DateTime(1980, 1, 2);
+        await data.SaveS21Command.ExecuteAsync(null);
+
+        Assert.Equal("1980-01-02", _host.List.SelectedRow!.Publisher.Details.DateOfBirth);
+        Assert.Equal(AddPublisherOutcome.ExistingActive, _host.Edit.AddPublisher(new AddPublisherRequest(_host.Years.ActiveYear,
+            "Jan Nowak", "1980-01-02", "2000-01-01", Gender.Male, null, AppointmentType.None, null, false, null, null)).Outcome);
     }
 
     [Fact]
