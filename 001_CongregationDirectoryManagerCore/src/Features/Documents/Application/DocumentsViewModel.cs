@@ -178,7 +178,8 @@ public sealed partial class DocumentsViewModel : ObservableObject, IDocumentList
 
     public bool HasTags => TagFilters.Count > 0;
 
-    public IReadOnlyList<LinkTargetOption> People => [.. _linkOptions.Where(o => o.Target is { IsFacility: false })];
+    /// <summary>Replaced (and raised) only when the people differ: the picker box is still closing when its pick reloads.</summary>
+    public IReadOnlyList<LinkTargetOption> People { get; private set; } = [];
 
     [ObservableProperty]
     public partial LinkTargetOption? SelectedPerson { get; set; }
@@ -413,6 +414,13 @@ public sealed partial class DocumentsViewModel : ObservableObject, IDocumentList
     private void ReloadCore()
     {
         _linkOptions = [.. _documents.ListLinkTargets(_serviceYear.ActiveYear).Select(t => new LinkTargetOption(t))];
+        List<LinkTargetOption> people = [.. _linkOptions.Where(o => o.Target is { IsFacility: false })];
+        if (!people.SequenceEqual(People))
+        {
+            People = people;
+            OnPropertyChanged(nameof(People));
+        }
+
         RefreshTagFilters();
 
         var selectedTags = TagFilters.Where(t => t.IsOn).Select(t => t.Name).ToList();
@@ -467,7 +475,7 @@ public sealed partial class DocumentsViewModel : ObservableObject, IDocumentList
         foreach (var name in new[]
                  {
                      nameof(HeaderDescription), nameof(ResultCountText), nameof(ShowNoDocuments), nameof(ShowNoMatches),
-                     nameof(People), nameof(FacilityOptions), nameof(HasFacilities), nameof(HasTags), nameof(HasPersonFilter),
+                     nameof(FacilityOptions), nameof(HasFacilities), nameof(HasTags), nameof(HasPersonFilter),
                      nameof(ActiveFilterCount), nameof(HasActiveFilters), nameof(IsFilterBadgeVisible), nameof(ActiveFiltersTooltip),
                      nameof(ShowDeletedLabel), nameof(CollapsedPaneLabel), nameof(ShowInactiveBanner), nameof(IsScannerAvailable),
                  })
