@@ -2630,7 +2630,7 @@ namespace CongregationDirectoryManager.Core.Localization
         /// <summary>Format powiązania pomocnika (grupa, rok).</summary>
         public static string TransferLinkAssistantFormat => Get(nameof(TransferLinkAssistantFormat));
 
-        /// <summary>Format powiązania opieki (osoba, rok).</summary>
+        /// <summary>Format powiązania opieki grupy nad osobą nieaktywną (grupa, rok).</summary>
         public static string TransferLinkCareFormat => Get(nameof(TransferLinkCareFormat));
 
         /// <summary>Format powiązania wykazu usuniętych (osoba, rok).</summary>
