@@ -114,6 +114,9 @@ public sealed class ReportJobsTests : IDisposable
     public async Task Inactive_list_holds_the_detected_and_the_moved_and_puts_them_in_a_groups_care()
     {
         _host.Edit.MoveToInactive(_celina);
+        var moved = _host.Add("Ewa Kos");
+        _host.Edit.MoveToInactive(moved);
+        _host.Transfers.Transfer(new TransferRequest(moved, new DateOnly(2025, 3, 1), new ServiceMonthPosition(2025, 5), new TransferDetails("", "", "", null)));
         var list = new InactivePublisherListViewModel(_host.Repository, new InactivePublisherListService(), _host.Groups,
             _host.Years, _host.Settings, Navigator, _host.Dialogs, _host.Reporter);
 
@@ -145,12 +148,21 @@ public sealed class ReportJobsTests : IDisposable
     [Fact]
     public void Congregation_analysis_shows_each_group_with_its_auxiliary_months_and_keeps_its_options()
     {
+        var december = _host.Add("Ewa Kos", group: 2);
+        _host.Repository.SaveServiceStartMonth(december, 2025, 3);
+        foreach (var month in ServiceMonthNames.All.Skip(3))
+        {
+            Month(december, month, P.Participated);
+        }
+
         var analysis = new CongregationAnalysisReportViewModel(new CoVisitProjectionService(_host.Factory), _host.Years,
             Navigator, _host.Reporter, _host.Settings, _host.Fake<ICircuitOverseerVisitExportService>(), _host.Dialogs);
 
         Assert.Equal(2, analysis.Groups.Count);
         Assert.Equal("Bogdan Lis", Assert.Single(analysis.SelectedGroup!.Pioneers).DisplayName);
+        Assert.Equal("Anna Nowak", Assert.Single(analysis.SelectedGroup!.Irregular).DisplayName);
         analysis.NextGroupCommand.Execute(null);
+        Assert.Equal(["Celina Wrona", "Dawid Sowa"], analysis.SelectedGroup!.Irregular.Select(m => m.DisplayName));
         var march = Assert.Single(analysis.SelectedGroup!.AuxByMonth);
         Assert.Equal(["Celina Wrona"], march.Members.Select(m => m.DisplayName));
 

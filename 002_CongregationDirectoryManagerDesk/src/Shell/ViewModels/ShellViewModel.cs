@@ -94,6 +94,12 @@ public sealed partial class ShellViewModel : ObservableObject
             case Core.Features.Outsiders.Application.OutsidersViewModel outsiders:
                 outsiders.Reload();
                 break;
+            case Features.MinistryReporting.ViewModels.MinistryReportBrowserViewModel ministryReport:
+                ministryReport.Inner.Reload();
+                break;
+            case Features.Reports.Pioneers.ViewModels.PioneerListBrowserViewModel pioneers:
+                pioneers.Inner.Reload();
+                break;
         }
     }
 

@@ -99,8 +99,9 @@ public sealed class CoVisitProjectionService : ICoVisitProjectionService
     {
         var isPioneer = card.Appointments.HasFlag(AppointmentType.RegularPioneer);
         var counted = card.Months.Where(m => m.ServiceMonth <= windowLast).ToList();
+        var bounds = card.Bounds();
         var irregular = Enumerable.Range(0, windowLast + 1)
-            .Any(o => counted.FirstOrDefault(m => m.ServiceMonth == o)?.Participation != ServiceParticipation.Participated);
+            .Any(o => !ServiceMonthGating.IsOutsideService(bounds, o) && counted.FirstOrDefault(m => m.ServiceMonth == o)?.Participation != ServiceParticipation.Participated);
         return new CoVisitMember(card.Publisher.IdentityHash, card.Publisher.DisplayName, isPioneer, irregular,
             isPioneer ? Goal(card, windowLast) : null);
     }

@@ -15,7 +15,7 @@ public sealed class InactivePublisherListService : IInactivePublisherListService
     {
         ArgumentNullException.ThrowIfNull(publishers);
         return publishers
-            .Where(p => !p.IsDeleted
+            .Where(p => !p.IsDeleted && !p.IsTransferred
                 && (p.IsInactive || InactivePublisherDetector.Detect(p, today, threshold).IsInactiveCandidate))
             .Select(p => new InactivePublisherListItem(
                 p.DisplayName,
