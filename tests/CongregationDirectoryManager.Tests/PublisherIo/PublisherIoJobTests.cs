@@ -4,7 +4,11 @@ using CongregationDirectoryManager.Core.Features.PublisherRecords.Infrastructure
 using CongregationDirectoryManager.Core.Features.PublisherRecords.Infrastructure.Contacts;
 using CongregationDirectoryManager.Core.Features.PublisherRecords.Infrastructure.GroupList;
 using CongregationDirectoryManager.Core.Features.PublisherRecords.Infrastructure.MonthlyReports;
+using CongregationDirectoryManager.Core.Features.PublisherRecords.Infrastructure.Persistence;
 using CongregationDirectoryManager.Core.Features.Settings.Domain;
+using CongregationDirectoryManager.Core.Features.Settings.Infrastructure.Persistence;
+using CongregationDirectoryManager.Core.Shared;
+using CongregationDirectoryManager.Desktop.Shell.ViewModels;
 using JwPdfManagement.Documents.S21;
 using Microsoft.EntityFrameworkCore;
 using OfficeOpenXml;
@@ -107,6 +111,41 @@ public sealed class PublisherIoJobTests : IDisposable
             using var db = _f.Factory.CreateDbContext();
             Assert.Equal(hours, db.MonthlyRecords.Single(m => m.ServiceMonth == 1).Hours);
         }
+    }
+
+    [Fact]
+    public async Task Monthly_report_import_marks_the_values_that_are_no_number_and_writes_the_rest()
+    {
+        _f.Card("kartoteka/Grupa 1", "Kowalski Jan", 0);
+        _f.Card("kartoteka/Grupa 1", "Nowak Adam", 0, birth: "02.02.1982");
+        await _f.ImportKartotekaAsync();
+        await new MonthlyReportExportService(_f.Factory).ExportAsync(
+            new MonthlyReportExportRequest(PublisherIoFixture.Year, 2, MonthlyReportFormat.Xlsx, _f.At("r"), null));
+        var file = Directory.GetFiles(_f.At("r")).Single();
+        using (var package = new ExcelPackage(new FileInfo(file)))
+        {
+            var ws = package.Workbook.Worksheets[0];
+            (ws.Cells[5, 3].Value, ws.Cells[5, 5].Value, ws.Cells[5, 6].Value) = ("abc", "-5", "zdrowie");
+            (ws.Cells[6, 3].Value, ws.Cells[6, 5].Value) = ("2", "12");
+            package.Save();
+        }
+
+        using var host = new Publishers.PublisherHost();
+        var page = new MonthlyReportImportViewModel(
+            new MonthlyReportImportService(_f.Factory, new MonthlyReportSheetReader(new ExcelMonthlyReportReader(), new PdfMonthlyReportReader())),
+            host.Fake<IDialogService>(), new EfActiveServiceYearProvider(_f.Factory, new EfSettingsStore(_f.Factory)), _ => Task.CompletedTask);
+        await page.AddPathsAsync([file]);
+
+        var rows = page.Sections.Single().AllRows;
+        Assert.Equal(["Adam Nowak", "Jan Kowalski"], rows.Select(r => r.Row.Raw.DisplayName));
+        Assert.Equal((true, true, true), (rows[0].HasWarnings, rows[0].StudiesWarn, rows[0].HoursWarn));
+        Assert.Equal($"Studia biblijne: „abc” nie jest liczbą.{Environment.NewLine}Godziny: „-5” nie jest liczbą.", rows[0].IssueSummary);
+        Assert.False(rows[1].HasWarnings);
+        await page.ImportCommand.ExecuteAsync(null);
+        Assert.Equal((2, 3), (page.Result!.SavedReports, page.Result.SavedFields));
+        using var db = _f.Factory.CreateDbContext();
+        Assert.Equal([("zdrowie", null, null), (null, 12, "2")], db.MonthlyRecords.Where(m => m.ServiceMonth == 2)
+            .OrderBy(m => m.Hours).AsEnumerable().Select(m => (m.Remarks, m.Hours, m.BibleStudies)));
     }
 
     [Fact]

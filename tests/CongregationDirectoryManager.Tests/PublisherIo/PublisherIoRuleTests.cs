@@ -71,26 +71,4 @@ public sealed class PublisherIoRuleTests : IDisposable
         Assert.Equal(new[] { ContactMatchStatus.Matched, ContactMatchStatus.Ambiguous, ContactMatchStatus.Unmatched },
             scan.Preview.Rows.Select(r => r.Status));
     }
-
-    [Fact]
-    public async Task A_report_value_that_is_no_number_is_dropped_and_counted()
-    {
-        _f.Card("kartoteka/Grupa 1", "Kowalski Jan", 0);
-        await _f.ImportKartotekaAsync();
-        await new MonthlyReportExportService(_f.Factory).ExportAsync(
-            new MonthlyReportExportRequest(PublisherIoFixture.Year, 2, MonthlyReportFormat.Xlsx, _f.At("r"), null));
-        var file = Directory.GetFiles(_f.At("r")).Single();
-        using (var package = new ExcelPackage(new FileInfo(file)))
-        {
-            package.Workbook.Worksheets[0].Cells[5, 5].Value = "dużo";
-            package.Workbook.Worksheets[0].Cells[5, 6].Value = "zdrowie";
-            package.Save();
-        }
-
-        var service = new MonthlyReportImportService(_f.Factory, new MonthlyReportSheetReader(new ExcelMonthlyReportReader(), new PdfMonthlyReportReader()));
-        var scan = service.Scan([file]);
-        var summary = service.Commit(scan.Session, new MonthlyReportDecisions([], []));
-
-        Assert.Equal((1, 1, 1), (summary.RowsWritten, summary.FieldsWritten, summary.DroppedValues));
-    }
 }

@@ -166,6 +166,13 @@ public sealed partial class MonthlyReportImportViewModel : ObservableObject
 
     private void RaiseCounts()
     {
+        if (_scan is not null)
+        {
+            var projected = _importService.Project(_scan.Session, BuildDecisions()).Rows.ToDictionary(r => r.RowId);
+            foreach (var row in Rows)
+                row.Projected = projected.GetValueOrDefault(row.Row.RowId);
+        }
+
         foreach (var section in Sections)
             section.IssueCount = section.AllRows.Count(r => r.IsBlocked) + (section.IsYearMonthResolved ? 0 : 1);
         foreach (var name in new[] { nameof(HasRows), nameof(IsEmpty), nameof(RowCount), nameof(ToWriteCount), nameof(SkippedCount),

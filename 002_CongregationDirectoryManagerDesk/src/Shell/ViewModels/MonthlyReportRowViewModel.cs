@@ -41,6 +41,18 @@ public sealed partial class MonthlyReportRowViewModel : ObservableObject
     [NotifyPropertyChangedFor(nameof(IsSkipped), nameof(IsReady), nameof(IsBlocked), nameof(NeedsPublisherSelection))]
     private MonthlyReportActionOption? _selectedAction;
 
+    /// <summary>The row as the import's preview projects it: the values it refuses and why.</summary>
+    [ObservableProperty]
+    [NotifyPropertyChangedFor(nameof(HasWarnings), nameof(IssueSummary), nameof(StudiesWarn), nameof(HoursWarn))]
+    private MonthlyReportProjectedRow? _projected;
+
+    public bool HasWarnings => Projected is { Warnings.Count: > 0 };
+    public string IssueSummary => string.Join(Environment.NewLine, Projected?.Warnings ?? []);
+    public bool StudiesWarn => IsDropped(MonthlyReportImportService.StudiesLabel);
+    public bool HoursWarn => IsDropped(MonthlyReportImportService.HoursLabel);
+
+    private bool IsDropped(string label) => Projected?.Fields.Any(f => f.Dropped && f.Label == label) == true;
+
     public bool IsSkipped => SelectedAction?.Action == MonthlyReportRowAction.Skip;
     public bool IsReady => SelectedAction is not null;
     public bool IsBlocked => SelectedAction is null;

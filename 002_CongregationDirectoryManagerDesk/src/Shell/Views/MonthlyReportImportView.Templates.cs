@@ -5,6 +5,8 @@ using Avalonia.Controls.Shapes;
 using Avalonia.Controls.Templates;
 using Avalonia.Data;
 using CongregationDirectoryManager.Core.Localization;
+using CongregationDirectoryManager.Core.Shared;
+using CongregationDirectoryManager.Desktop.Controls;
 using CongregationDirectoryManager.Desktop.Shell.ViewModels;
 
 namespace CongregationDirectoryManager.Desktop.Shell.Views;
@@ -54,19 +56,29 @@ public partial class MonthlyReportImportView
         publisher.Bind(SelectingItemsControl.SelectedItemProperty, new Binding("SelectedAction") { Mode = BindingMode.TwoWay });
         row.Children.Add(publisher);
 
-        void Cell(int column, string path)
+        void Cell(int column, string path, string? warnPath = null)
         {
             var text = new TextBlock { HorizontalAlignment = Avalonia.Layout.HorizontalAlignment.Center };
             Grid.SetColumn(text, column);
             text.Bind(TextBlock.TextProperty, new Binding(path));
+            if (warnPath is not null)
+                text.BindClass("cell-warn", new Binding(warnPath), null);
             row.Children.Add(text);
         }
 
         Cell(2, "Participated");
-        Cell(3, "BibleStudies");
+        Cell(3, "BibleStudies", "StudiesWarn");
         Cell(4, "AuxiliaryPioneer");
-        Cell(5, "Hours");
+        Cell(5, "Hours", "HoursWarn");
         Cell(10, "Remarks");
+
+        // The values the import refuses: the row still imports its other values.
+        var issueButton = new Button { Content = new FluentIcon { Icon = AppIcon.WarningTriangle } };
+        Grid.SetColumn(issueButton, 11);
+        issueButton.Classes.Add("mri-issue-btn");
+        issueButton.Bind(Visual.IsVisibleProperty, new Binding("HasWarnings"));
+        issueButton.Bind(ToolTip.TipProperty, new Binding("IssueSummary"));
+        row.Children.Add(issueButton);
         return row;
     }
 }

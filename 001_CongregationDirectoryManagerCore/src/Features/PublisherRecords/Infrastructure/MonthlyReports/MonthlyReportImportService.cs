@@ -16,9 +16,9 @@ namespace CongregationDirectoryManager.Core.Features.PublisherRecords.Infrastruc
 public sealed class MonthlyReportImportService : IMonthlyReportImportService
 {
     private const string ParticipatedLabel = "Uczestniczył";
-    private const string StudiesLabel = "Studia biblijne";
+    public const string StudiesLabel = "Studia biblijne";
     private const string AuxLabel = "P.P.";
-    private const string HoursLabel = "Godziny";
+    public const string HoursLabel = "Godziny";
     private const string RemarksLabel = "Uwagi";
 
     private readonly IDbContextFactory<CdmDbContext> _factory;
