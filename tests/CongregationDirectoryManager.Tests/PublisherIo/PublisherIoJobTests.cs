@@ -114,7 +114,7 @@ public sealed class PublisherIoJobTests : IDisposable
     }
 
     [Fact]
-    public async Task Monthly_report_import_marks_the_values_that_are_no_number_and_writes_the_rest()
+    public async Task Monthly_report_import_refuses_a_file_that_is_no_workbook_then_marks_the_values_that_are_no_number_and_writes_the_rest()
     {
         _f.Card("kartoteka/Grupa 1", "Kowalski Jan", 0);
         _f.Card("kartoteka/Grupa 1", "Nowak Adam", 0, birth: "02.02.1982");
@@ -134,6 +134,12 @@ public sealed class PublisherIoJobTests : IDisposable
         var page = new MonthlyReportImportViewModel(
             new MonthlyReportImportService(_f.Factory, new MonthlyReportSheetReader(new ExcelMonthlyReportReader(), new PdfMonthlyReportReader())),
             host.Fake<IDialogService>(), new EfActiveServiceYearProvider(_f.Factory, new EfSettingsStore(_f.Factory)), _ => Task.CompletedTask);
+        var errors = new List<string>();
+        host.Answers["ShowErrorAsync"] = a => { errors.Add((string)a[1]!); return Task.CompletedTask; };
+        File.WriteAllText(_f.At("notatka.xlsx"), "to nie jest arkusz");
+        await page.AddPathsAsync([_f.At("notatka.xlsx")]);
+        Assert.StartsWith("Nie udało się zaimportować sprawozdań", Assert.Single(errors));
+        Assert.Empty(page.Sections);
         await page.AddPathsAsync([file]);
 
         var rows = page.Sections.Single().AllRows;

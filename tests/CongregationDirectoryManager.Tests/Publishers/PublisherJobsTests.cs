@@ -101,6 +101,22 @@ public sealed class PublisherJobsTests : IDisposable
     }
 
     [Fact]
+    public async Task TheSavedServiceStartLocksAndUnlocksTheMonthGridAtOnce()
+    {
+        var row = await _host.SelectAsync(_host.Add("Ewa Nowak"));
+        var september = row.EditableMonths[0];
+        var raised = new List<string?>();
+        september.PropertyChanged += (_, e) => raised.Add(e.PropertyName);
+        foreach (var (option, locked) in new[] { (4, true), (0, false) })
+        {
+            _host.List.BeginRemarksEditCommand.Execute(null);
+            _host.List.ServiceStartDraft = _host.List.PeriodStartOptions[option];
+            await _host.List.SaveRemarksCommand.ExecuteAsync(null);
+            Assert.Equal((locked, true), (september.IsOutsideService, raised.Remove(nameof(september.IsEditable))));
+        }
+    }
+
+    [Fact]
     public async Task PublisherIsAddedSoftDeletedRestoredAndDeletedPermanently()
     {
         _host.Answer<AddPublisherDialogResult?>("ShowAddPublisherAsync", new AddPublisherDialogResult.Submitted(

@@ -4,6 +4,7 @@ using CommunityToolkit.Mvvm.Input;
 using CongregationDirectoryManager.Core.Features.PublisherRecords.Infrastructure.Contacts;
 using CongregationDirectoryManager.Core.Localization;
 using CongregationDirectoryManager.Core.Shared;
+using ExcelDataReader.Exceptions;
 
 namespace CongregationDirectoryManager.Desktop.Shell.ViewModels;
 
@@ -223,7 +224,7 @@ public sealed partial class ContactImportWizardViewModel : ObservableObject
                     return;
                 _passwords[ex.FilePath] = password;
             }
-            catch (Exception ex) when (ex is ContactSheetFormatException or IOException or InvalidOperationException)
+            catch (Exception ex) when (ex is ContactSheetFormatException or IOException or InvalidOperationException or ExcelReaderException)
             {
                 await _dialogService.ShowErrorAsync(Strings.ImportErrorTitle, string.Format(Strings.ImportContactsErrorMessageFormat, ex.Message));
                 return;

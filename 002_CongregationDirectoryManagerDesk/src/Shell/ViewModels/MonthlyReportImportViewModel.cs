@@ -5,6 +5,7 @@ using CongregationDirectoryManager.Core.Features.PublisherRecords.Domain;
 using CongregationDirectoryManager.Core.Features.PublisherRecords.Infrastructure.MonthlyReports;
 using CongregationDirectoryManager.Core.Localization;
 using CongregationDirectoryManager.Core.Shared;
+using ExcelDataReader.Exceptions;
 
 namespace CongregationDirectoryManager.Desktop.Shell.ViewModels;
 
@@ -107,7 +108,7 @@ public sealed partial class MonthlyReportImportViewModel : ObservableObject
 
                 _passwords[ex.FilePath] = password;
             }
-            catch (Exception ex) when (ex is MonthlyReportFormatException or IOException or InvalidOperationException)
+            catch (Exception ex) when (ex is MonthlyReportFormatException or IOException or InvalidOperationException or ExcelReaderException)
             {
                 await _dialogService.ShowErrorAsync(Strings.ImportErrorTitle, string.Format(Strings.ImportReportsErrorMessageFormat, ex.Message));
                 _paths.Clear();

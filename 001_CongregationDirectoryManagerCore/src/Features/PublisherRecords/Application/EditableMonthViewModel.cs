@@ -658,6 +658,23 @@ public sealed partial class EditableMonthViewModel : ObservableObject, INotifyDa
     }
 
     /// <summary>
+    /// Re-announces what this month reads from the row's publisher (service bounds, pioneer
+    /// period, appointments) after the row takes a reloaded publisher with the same months.
+    /// </summary>
+    internal void RaisePublisherChanged()
+    {
+        foreach (var name in new[]
+                 {
+                     nameof(IsBeforeServiceStart), nameof(IsAfterTransfer), nameof(IsOutsideService), nameof(IsEditable),
+                     nameof(RowReadOnlyTooltip), nameof(IsPioneerMonth), nameof(HoursEditable), nameof(InnaSluzbaEditable),
+                     nameof(ChorobaApplicable), nameof(UrlopApplicable), nameof(PpVisible), nameof(AutoComment),
+                 })
+        {
+            OnPropertyChanged(name);
+        }
+    }
+
+    /// <summary>
     /// Pushes the supplied baseline's values into the per-field observable state, captures
     /// the corresponding "for-compare" snapshots, clears all field errors and forces the
     /// dirty flag to false.

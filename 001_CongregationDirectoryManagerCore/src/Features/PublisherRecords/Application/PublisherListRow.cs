@@ -134,6 +134,9 @@ public sealed partial class PublisherListRow : PublisherListItem, IDisposable
             return;
         }
 
+        // Every row reads its service bounds and pioneer period from the new publisher.
+        foreach (var month in EditableMonths) month.RaisePublisherChanged();
+
         // With aligned months the same index refers to the same month in both lists, so only the
         // just-saved row takes the refreshed values as its baseline.
         for (var i = 0; i < EditableMonths.Count; i++)
