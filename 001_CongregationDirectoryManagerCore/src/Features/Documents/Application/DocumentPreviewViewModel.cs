@@ -474,9 +474,9 @@ public sealed partial class DocumentPreviewViewModel : ObservableObject, IDispos
     /// re-rendered.
     /// </summary>
     private static bool NeedsRender(DocumentPreviewPageViewModel page, int neededWidth) =>
-        page.ImageBytes is null
-            ? page.FailedPixelWidth != neededWidth // a failure at this width is not retried
-            : Math.Abs(page.RenderedPixelWidth - neededWidth) > neededWidth * RenderTolerance;
+        page.FailedPixelWidth != neededWidth // a failure at this width is not retried
+        && (page.ImageBytes is null
+            || Math.Abs(page.RenderedPixelWidth - neededWidth) > neededWidth * RenderTolerance);
 
     private void ScheduleRender(TimeSpan delay)
     {
