@@ -141,6 +141,7 @@ public sealed class DocumentsTests
     [InlineData("data:[* DO 31.12.2023]", "date:[* TO 20231231]")]
     [InlineData("tag:\"Świadectwo Ł\"", "tag:\"swiadectwo l\"")]
     [InlineData("zakład:Wronki", "(person_text:Wronki OR person_text_folded:Wronki)")]
+    [InlineData("(osoba:Nowak)", "((person_text:Nowak OR person_text_folded:Nowak))")]
     [InlineData("[a DO b]", "[a TO b]")]
     public void Polish_aliases_translate_to_index_fields(string raw, string expected) =>
         Assert.Equal(expected, SearchQueryBuilder.TranslateAliases(raw));

@@ -189,7 +189,7 @@ public static partial class SearchQueryBuilder
     [GeneratedRegex(@"osoba:""([^""]*)""", AliasOptions)]
     private static partial Regex PersonQuotedRegex();
 
-    [GeneratedRegex(@"osoba:([^\s""]+)", AliasOptions)]
+    [GeneratedRegex(@"osoba:([^\s"")]+)", AliasOptions)]
     private static partial Regex PersonBareRegex();
 
     /// <summary>
