@@ -138,9 +138,10 @@ public sealed class LuceneDocumentSearchIndex : IDocumentIndexer, IDocumentSearc
             var writer = new IndexWriter(directory, config);
             _directory = directory;
             _writer = writer;
-            // Opening from the writer lets searchers see committed changes after MaybeRefresh
-            // without reopening the directory.
-            _searcherManager = new SearcherManager(writer, true, null);
+            // Searchers open from the directory so they only see committed changes after
+            // MaybeRefresh; the commit makes sure a fresh index has a first commit to open.
+            writer.Commit();
+            _searcherManager = new SearcherManager(directory, null);
             _isOpen = true;
             _isReadOnly = false;
         }
@@ -204,33 +205,56 @@ public sealed class LuceneDocumentSearchIndex : IDocumentIndexer, IDocumentSearc
 
         // DeleteAll is not committed until the final Commit, so a cancelled rebuild leaves the
         // last committed index visible to readers.
-        writer.DeleteAll();
-        IReadOnlyList<int> ids = _documents.ListAllIndexableIds();
-        if (ids.Count == 0)
+        try
         {
-            Commit(writer);
-            percent?.Report(100);
-            return;
-        }
-
-        var done = 0;
-        for (var start = 0; start < ids.Count; start += RebuildBatchSize)
-        {
-            cancellationToken.ThrowIfCancellationRequested();
-            List<int> batch = Slice(ids, start, RebuildBatchSize);
-            foreach (IndexableDocument document in _documents.LoadForIndexing(batch))
+            writer.DeleteAll();
+            IReadOnlyList<int> ids = _documents.ListAllIndexableIds();
+            if (ids.Count == 0)
             {
-                AddUnits(writer, document);
+                Commit(writer);
+                percent?.Report(100);
+                return;
             }
 
-            done += batch.Count;
-            // Widened to long so done * 100 cannot overflow on large id lists; for example 75 of
-            // 200 ids reports 37.
-            percent?.Report((int)((long)done * 100 / ids.Count));
+            var done = 0;
+            for (var start = 0; start < ids.Count; start += RebuildBatchSize)
+            {
+                cancellationToken.ThrowIfCancellationRequested();
+                List<int> batch = Slice(ids, start, RebuildBatchSize);
+                foreach (IndexableDocument document in _documents.LoadForIndexing(batch))
+                {
+                    AddUnits(writer, document);
+                }
+
+                done += batch.Count;
+                // Widened to long so done * 100 cannot overflow on large id lists; for example 75 of
+                // 200 ids reports 37.
+                percent?.Report((int)((long)done * 100 / ids.Count));
+            }
+
+            Commit(writer);
+            percent?.Report(100);
+        }
+        catch
+        {
+            DiscardUncommitted(writer);
+            throw;
+        }
+    }
+
+    private void DiscardUncommitted(IndexWriter writer)
+    {
+        try
+        {
+            writer.Rollback();
+        }
+        catch (IOException)
+        {
+            // The writer is closed either way; reopening below starts from the last commit.
         }
 
-        Commit(writer);
-        percent?.Report(100);
+        CloseResources();
+        OpenWritable();
     }
 
     private void IndexCore(int documentId)
