@@ -319,10 +319,13 @@ public sealed class EfMeetingAttendanceService : IMeetingAttendanceService
             year,
             serviceMonthOrdinal);
 
-        // ToDictionary throws if two stored rows share a calendar date and meeting type, even when
-        // their times of day differ, so the month must hold at most one row per (date, type).
-        Dictionary<(DateTime Date, MeetingType Type), MeetingAttendanceEntity> storedByKey = stored.ToDictionary(
-            m => (m.MeetingDate.Date, m.MeetingType));
+        // When two stored rows share a calendar date and meeting type (their times of day differ),
+        // the most recently updated row represents that (date, type).
+        Dictionary<(DateTime Date, MeetingType Type), MeetingAttendanceEntity> storedByKey = stored
+            .GroupBy(m => (Date: m.MeetingDate.Date, Type: m.MeetingType))
+            .ToDictionary(
+                g => g.Key,
+                g => g.OrderByDescending(m => m.UpdatedAtUtc).First());
 
         // Expected meetings that have a stored row on exactly their (date, type).
         HashSet<(DateTime Date, MeetingType Type)> claimed = new();
