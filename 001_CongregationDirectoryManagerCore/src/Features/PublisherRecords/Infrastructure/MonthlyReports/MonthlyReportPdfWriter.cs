@@ -33,6 +33,13 @@ public static class MonthlyReportPdfWriter
         var page = document.AddPage();
         page.Size = PageSize.A4;
         page.Orientation = PageOrientation.Portrait;
+        // A long row list makes the page taller than A4, so every row, its fields and the legend
+        // stay on the page. The sum follows the layout below, plus the 28pt side margin.
+        var contentBottom = 38 + 24 + 20 + file.Rows.Count * 18 + 16 + 11 + 3 * 10;
+        if (contentBottom + 28 > page.Height.Point)
+        {
+            page.Height = XUnit.FromPoint(contentBottom + 28);
+        }
 
         var titleFont = new XFont("Arial", 12, XFontStyleEx.Bold);
         var labelFont = new XFont("Arial", 8.5, XFontStyleEx.Bold);
@@ -133,8 +140,8 @@ public static class MonthlyReportPdfWriter
                     ToPdf(gfx, new XRect(30, rowY, 2, 2)), row.DisplayName));
             }
 
-            // Everything sits on one A4 page with no page break, so a long Rows list runs the
-            // table and legend past the bottom edge.
+            // Everything sits on one page with no page break; a long Rows list makes that page
+            // taller than A4 so the table and legend still fit.
             var footerY = tableTop + 20 + file.Rows.Count * 18 + 16;
             gfx.DrawString("Legenda:", headerFont, XBrushes.Black, new XPoint(28, footerY));
             var legend = new[]
