@@ -53,9 +53,9 @@ public sealed class EfPublisherEditService : IPublisherEditService
         if (existing is not null)
         {
             var hasActiveCardForYear = request.ActiveYear > 0
-                && existing.Cards.Any(c => c.IsDeleted && c.ServiceYear?.Year == request.ActiveYear);
+                && existing.Cards.Any(c => !c.IsDeleted && c.ServiceYear?.Year == request.ActiveYear);
             return new AddPublisherResult(
-                existing.IsDeleted || hasActiveCardForYear
+                existing.IsDeleted || (request.ActiveYear > 0 && !hasActiveCardForYear)
                     ? AddPublisherOutcome.ExistingInactive
                     : AddPublisherOutcome.ExistingActive,
                 existing.IdentityHash,
