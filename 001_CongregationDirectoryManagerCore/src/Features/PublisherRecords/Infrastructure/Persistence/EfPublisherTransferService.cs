@@ -153,12 +153,22 @@ public sealed class EfPublisherTransferService : IPublisherTransferService
 
             // The transfer clears the active row (story 004:3) — undoing it puts a blank row back for the
             // current year.
-            if (!IsInactive(publisher) && activeYear > 0 && !publisher.Cards.Any(c => c.ServiceYear.Year == activeYear))
+            if (!IsInactive(publisher) && activeYear > 0 && !LiveCards(publisher).Any(c => c.ServiceYear.Year == activeYear))
             {
-                var registryYear = EfPublisherEditService.RequireRegistryYear(db, activeYear);
-                var seed = ServiceYearCardSeeder.SelectSeedCard(publisher.Cards, activeYear);
+                var removedCard = publisher.Cards.FirstOrDefault(c => c.ServiceYear.Year == activeYear);
 
-                publisher.Cards.Add(ServiceYearCardSeeder.BuildEmptyCard(registryYear, seed));
+                if (removedCard is not null)
+                {
+                    removedCard.IsDeleted = false;
+                    removedCard.DeletedAtUtc = null;
+                }
+                else
+                {
+                    var registryYear = EfPublisherEditService.RequireRegistryYear(db, activeYear);
+                    var seed = ServiceYearCardSeeder.SelectSeedCard(publisher.Cards, activeYear);
+
+                    publisher.Cards.Add(ServiceYearCardSeeder.BuildEmptyCard(registryYear, seed));
+                }
             }
 
             // Removing the transfer row makes the publisher no longer counted as moved. It is
