@@ -46,9 +46,10 @@ public sealed partial class S21PublisherRepository : IPublisherRepository
             throw new DirectoryNotFoundException($"Katalog nie istnieje: {_rootDirectory}");
         }
 
-        // This is the canonical form of the root. Cache keys and the containment check are both
-        // computed against it.
+        // This is the canonical form of the root. Cache keys are computed against it; the
+        // containment check uses its resolved physical form.
         var canonicalRoot = Path.GetFullPath(_rootDirectory);
+        var physicalRoot = ResolvePhysicalDirectory(canonicalRoot) ?? canonicalRoot;
 
         var files = new DirectoryInfo(_rootDirectory)
             .EnumerateFiles(FilePattern, SearchOption.AllDirectories)
@@ -75,7 +76,7 @@ public sealed partial class S21PublisherRepository : IPublisherRepository
                 // The check runs per file because enumeration can follow links out of the root.
                 // Rejected files are not added to seenKeys, so any cache entry they had becomes
                 // stale and is removed.
-                if (!IsInsideRoot(pdfPath, canonicalRoot))
+                if (!IsInsideRoot(pdfPath, physicalRoot))
                 {
                     failures.Add(new PublisherLoadFailure(pdfPath, "Plik poza katalogiem głównym — pominięto."));
                     return;
@@ -385,9 +386,35 @@ public sealed partial class S21PublisherRepository : IPublisherRepository
         var path = new string(buffer, 0, (int)written);
 
         // Usuwa prefiks "\\?\", aby ścieżka dała się porównać z kanonicznym katalogiem głównym.
+        const string verbatimUncPrefix = @"\\?\UNC\";
+        if (path.StartsWith(verbatimUncPrefix, StringComparison.OrdinalIgnoreCase))
+        {
+            return @"\\" + path[verbatimUncPrefix.Length..];
+        }
+
         const string verbatimPrefix = @"\\?\";
         return path.StartsWith(verbatimPrefix, StringComparison.Ordinal) ? path[verbatimPrefix.Length..] : path;
     }
+
+    private static string? ResolvePhysicalDirectory(string path)
+    {
+        const uint fileReadAttributes = 0x80;
+        const uint shareAll = 0x7;
+        const uint openExisting = 3;
+        const uint backupSemantics = 0x02000000;
+        try
+        {
+            using var handle = CreateFileW(path, fileReadAttributes, shareAll, IntPtr.Zero, openExisting, backupSemantics, IntPtr.Zero);
+            return handle.IsInvalid ? null : GetFinalPath(handle);
+        }
+        catch (IOException)
+        {
+            return null;
+        }
+    }
+
+    [System.Runtime.InteropServices.LibraryImport("kernel32.dll", EntryPoint = "CreateFileW", SetLastError = true, StringMarshalling = System.Runtime.InteropServices.StringMarshalling.Utf16)]
+    private static partial SafeFileHandle CreateFileW(string lpFileName, uint dwDesiredAccess, uint dwShareMode, IntPtr lpSecurityAttributes, uint dwCreationDisposition, uint dwFlagsAndAttributes, IntPtr hTemplateFile);
 
     [System.Runtime.InteropServices.LibraryImport("kernel32.dll", SetLastError = true, StringMarshalling = System.Runtime.InteropServices.StringMarshalling.Utf16)]
     private static partial uint GetFinalPathNameByHandleW(SafeFileHandle hFile, Span<char> lpszFilePath, uint cchFilePath, uint dwFlags);
