@@ -37,15 +37,15 @@ public sealed class CellEditCommitBehavior
     {
         // Detach before any attach so a reassigned command never subscribes twice; a null command
         // leaves the grid unsubscribed.
-        grid.CellEditEnding -= OnCellEditEnding;
+        grid.CellEditEnded -= OnCellEditEnded;
         if (e.NewValue is ICommand)
-            grid.CellEditEnding += OnCellEditEnding;
+            grid.CellEditEnded += OnCellEditEnded;
     }
 
     /////////////////////////////////////////////////////////////////////////////////////////
-    private static void OnCellEditEnding(object? sender, DataGridCellEditEndingEventArgs e)
+    private static void OnCellEditEnded(object? sender, DataGridCellEditEndedEventArgs e)
     {
-        // Cancelled edits (Escape) also raise CellEditEnding and must not run the command.
+        // Cancelled edits (Escape) also raise CellEditEnded and must not run the command.
         if (e.EditAction != DataGridEditAction.Commit)
             return;
         if (sender is not DataGrid grid)
