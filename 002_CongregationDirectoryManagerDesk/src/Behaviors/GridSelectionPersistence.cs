@@ -57,13 +57,16 @@ public sealed class GridSelectionPersistence
 
         SubscriptionState state = new();
 
-        state.SelectionChangedHandler = (_, args) =>
+        state.SelectionChangedHandler = (sender, args) =>
         {
             // Only the first added item is kept, so with multi-select just one row is restored. A
-            // pure removal clears the record, so deselecting explicitly is not undone by a reload.
+            // pure removal of a row still in the current source clears the record, so deselecting
+            // explicitly is not undone by a reload.
             if (args.AddedItems is { Count: > 0 })
                 state.LastSelectedItem = args.AddedItems[0];
-            else if (args.RemovedItems is { Count: > 0 })
+            else if (args.RemovedItems is { Count: > 0 }
+                     && sender is DataGrid owner
+                     && SourceContains(owner.ItemsSource, args.RemovedItems[0]))
                 state.LastSelectedItem = null;
         };
 
@@ -132,6 +135,18 @@ public sealed class GridSelectionPersistence
             grid.ScrollIntoView(item, null);
             return;
         }
+    }
+
+    private static bool SourceContains(IEnumerable? source, object? item)
+    {
+        if (source is null)
+            return false;
+        foreach (object? candidate in source)
+        {
+            if (Equals(candidate, item))
+                return true;
+        }
+        return false;
     }
 
     private static PropertyInfo? ResolveProperty(Type type, string path)
