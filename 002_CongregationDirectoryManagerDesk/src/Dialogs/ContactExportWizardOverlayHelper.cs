@@ -31,8 +31,9 @@ public static class ContactExportWizardOverlayHelper
         var layer = RenderingLayerHelper.AttachModalOverlay(anchor, out var editedAncestor, out var previousRenderer, out var originalRoot);
         if (layer is null)
         {
-            // Without an overlay layer the wizard is shown as an owned window; in that case
-            // Initialize(mode) is not called here.
+            // Without an overlay layer the wizard is shown as an owned window; the mode is
+            // still prepared here before it opens.
+            vm.Initialize(mode);
             await WizardDialogHost.LaunchOwnedAsync(vm, view, _ => { });
             return;
         }
