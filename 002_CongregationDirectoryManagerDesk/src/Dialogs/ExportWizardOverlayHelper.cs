@@ -31,6 +31,7 @@ public static class ExportWizardOverlayHelper
         var layer = RenderingLayerHelper.AttachModalOverlay(anchor, out var editedAncestor, out var previousRenderer, out var originalRoot);
         if (layer is null)
         {
+            vm.Initialize(mode);
             await WizardDialogHost.LaunchOwnedAsync(vm, view, _ => { });
             return;
         }
