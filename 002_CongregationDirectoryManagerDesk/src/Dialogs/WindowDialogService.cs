@@ -1182,6 +1182,7 @@ public sealed class WindowDialogService : IDialogService
         }
 
         inputHost.AddHandler(InputElement.KeyDownEvent, OnKeyDown, RoutingStrategies.Bubble);
+        Dispatcher.UIThread.Post(() => inputHost.Focus(), DispatcherPriority.Loaded);
 
         await Task.Yield();
 
