@@ -85,7 +85,8 @@ public partial class OutsidersView : UserControl
             CellEditingTemplate = new FuncDataTemplate<OutsiderPeriodViewModel>((_, _) => new TextBox { Classes = { "cd-input", "out-grid-notes" }, Watermark = Strings.OutsidersContactNotes, [!TextBox.TextProperty] = XamlHelpers.CreateStringBinding("ResultNote", BindingMode.TwoWay, UpdateSourceTrigger.LostFocus) })
         });
 
-        (grid.ItemsSource as INotifyCollectionChanged)!.CollectionChanged += (_, _) => UpdateLayout();
+        if (grid.ItemsSource is INotifyCollectionChanged items)
+            items.CollectionChanged += (_, _) => UpdateLayout();
         // Runs once more after the control is loaded, so the bar is sized even if the collection
         // never raises a change.
         Dispatcher.UIThread.Post(() => UpdateLayout());
@@ -98,7 +99,7 @@ public partial class OutsidersView : UserControl
         {
             // Sizes each column for the stats bar. Absolute columns give their real width. Auto
             // columns give MaxWidth if it is set, otherwise 200. Star columns give 0 here.
-            double w = col.Width.IsAbsolute ? col.ActualWidth : (col.Width.IsAuto ? (col.MaxWidth > 0 ? col.MaxWidth : 200) : 0);
+            double w = col.Width.IsAbsolute ? col.ActualWidth : (col.Width.IsAuto ? (col.MaxWidth > 0 && double.IsFinite(col.MaxWidth) ? col.MaxWidth : 200) : 0);
             // A column that reports no width still counts as 150. For the five columns as built
             // (Auto, Star, Star, Auto, Star) with no MaxWidth, the total is 200 + 150 + 150 + 200
             // + 150 = 850.
