@@ -22,6 +22,8 @@ public partial class PrisonFacilitiesView : UserControl
 {
     public PrisonFacilitiesView() => InitializeComponent();
 
+    private PrisonFacilitiesViewModel? _subscribedViewModel;
+
     // ── Inmate ministry (second table) ────────────────────────────────
     protected override void OnAttachedToVisualTree(VisualTreeEventArgs e)
     {
@@ -29,8 +31,9 @@ public partial class PrisonFacilitiesView : UserControl
         // Handlers are attached only when the view model is already the DataContext at attach
         // time. A DataContext set later gets no navigation handlers.
         if (DataContext is not PrisonFacilitiesViewModel vm) return;
-        // Each attach adds another subscription and nothing here removes it. Re-attaching the same
-        // view would navigate once per subscription.
+        // A view model is subscribed only once, so re-attaching the same view navigates once.
+        if (ReferenceEquals(vm, _subscribedViewModel)) return;
+        _subscribedViewModel = vm;
         vm.InmateMinistryRequested += r => ShellMessages.RequestNavigation(new PrisonMinistryPage(r));
         vm.InmateEditRequested += InmateRecord => ShellMessages.RequestNavigation(new PrisonFacilityInmateMinistryPage(InmateRecord.Id));
     }
