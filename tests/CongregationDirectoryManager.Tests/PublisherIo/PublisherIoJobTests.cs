@@ -142,11 +142,16 @@ public sealed class PublisherIoJobTests : IDisposable
         Assert.Empty(page.Sections);
         await page.AddPathsAsync([file]);
 
-        var rows = page.Sections.Single().AllRows;
+        var section = page.Sections.Single();
+        var rows = section.AllRows;
         Assert.Equal(["Adam Nowak", "Jan Kowalski"], rows.Select(r => r.Row.Raw.DisplayName));
         Assert.Equal((true, true, true), (rows[0].HasWarnings, rows[0].StudiesWarn, rows[0].HoursWarn));
         Assert.Equal($"Studia biblijne: „abc” nie jest liczbą.{Environment.NewLine}Godziny: „-5” nie jest liczbą.", rows[0].IssueSummary);
         Assert.False(rows[1].HasWarnings);
+        var year = section.YearText;
+        section.YearText = "202";
+        section.YearText = year;
+        Assert.True(section.IsReady);
         await page.ImportCommand.ExecuteAsync(null);
         Assert.Equal((2, 3), (page.Result!.SavedReports, page.Result.SavedFields));
         using var db = _f.Factory.CreateDbContext();

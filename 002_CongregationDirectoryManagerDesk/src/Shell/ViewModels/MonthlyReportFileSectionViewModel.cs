@@ -30,6 +30,7 @@ public sealed partial class MonthlyReportFileSectionViewModel : ObservableObject
     /// This holds the last valid year, while YearText may hold invalid input.
     /// </summary>
     private int _year;
+    private bool _yearWasInvalid;
     [ObservableProperty]
     [NotifyPropertyChangedFor(nameof(YearValid))]
     [NotifyPropertyChangedFor(nameof(IsYearMonthResolved))]
@@ -132,11 +133,12 @@ public sealed partial class MonthlyReportFileSectionViewModel : ObservableObject
     {
         if (TryParseYear(value, out var parsed))
         {
-            // Raise only on a real change: editing " 2024" to "2024" trims to the same year and
-            // raises nothing.
-            if (parsed != _year)
+            // Raise only on a real change (a new year, or a return to a valid year): editing
+            // " 2024" to "2024" trims to the same year and raises nothing.
+            if (parsed != _year || _yearWasInvalid)
             {
                 _year = parsed;
+                _yearWasInvalid = false;
                 FileDecisionChanged?.Invoke(this, EventArgs.Empty);
             }
         }
@@ -144,6 +146,7 @@ public sealed partial class MonthlyReportFileSectionViewModel : ObservableObject
         {
             // Even though _year keeps its last valid value, an unparseable or out-of-range year
             // makes ToFileDecision return null, so listeners are still told to re-query.
+            _yearWasInvalid = true;
             FileDecisionChanged?.Invoke(this, EventArgs.Empty);
         }
     }
