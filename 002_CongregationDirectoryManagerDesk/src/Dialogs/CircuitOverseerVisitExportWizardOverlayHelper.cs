@@ -30,6 +30,7 @@ public static class CircuitOverseerVisitExportWizardOverlayHelper
         {
             // Null layer means no host could be resolved from the anchor, so the same view model
             // is shown in a separate owned window instead.
+            vm.Reset();
             await WizardDialogHost.LaunchOwnedAsync(vm, view, _ => { });
             return;
         }

@@ -25,10 +25,11 @@ public static class ContactImportWizardOverlayHelper
         var view = new ContactImportWizardView();
 
         // A null layer means no overlay host exists for the anchor; the wizard then opens as an
-        // owned window with no initialization step here.
+        // owned window, prepared the same way.
         var layer = RenderingLayerHelper.AttachModalOverlay(anchor, out var editedAncestor, out var previousRenderer, out var originalRoot);
         if (layer is null)
         {
+            vm.Initialize();
             await WizardDialogHost.LaunchOwnedAsync(vm, view, _ => { });
             return;
         }

@@ -25,10 +25,11 @@ public static class ImportWizardOverlayHelper
         var view = new ImportWizardView();
 
         var layer = RenderingLayerHelper.AttachModalOverlay(anchor, out var editedAncestor, out var previousRenderer, out var originalRoot);
-        // When no overlay layer can be attached, the wizard opens as an owned window and
-        // Initialize is not called here.
+        // When no overlay layer can be attached, the wizard opens as an owned window, prepared
+        // the same way.
         if (layer is null)
         {
+            vm.Initialize();
             await WizardDialogHost.LaunchOwnedAsync(vm, view, _ => { });
             return;
         }
