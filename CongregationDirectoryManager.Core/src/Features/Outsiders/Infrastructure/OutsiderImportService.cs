@@ -7,7 +7,7 @@ using CongregationDirectoryManager.Core.Localization;
 namespace CongregationDirectoryManager.Core.Features.Outsiders.Infrastructure;
 
 /// <summary>
-/// Domyślna implementacja <see cref="IOutsiderImportService"/> (issue #242).
+/// Domyślna implementacja <see cref="IOutsiderImportService"/>.
 /// Skan: odczyt PDF + match po Key w pamięci. Abort = po prostu porzucony
 /// session (brak zmian w DB).
 /// </summary>

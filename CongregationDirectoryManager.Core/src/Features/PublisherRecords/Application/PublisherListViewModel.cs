@@ -83,7 +83,7 @@ public sealed partial class PublisherListViewModel : ObservableObject
         _analysisNavigator = analysisNavigator;
         _activeYearProvider.ActiveYearChanged += OnActiveYearChanged;
 
-        // Restore the last-used options (issue #83) without echoing them back.
+        // Restore the last-used options without echoing them back.
         _loadingFilters = true;
         try
         {
@@ -102,7 +102,7 @@ public sealed partial class PublisherListViewModel : ObservableObject
         }
     }
 
-    /// <summary>Opens this page's 👤 Pioneers analysis tab (issue #226 hand-off).</summary>
+    /// <summary>Opens this page's 👤 Pioneers analysis tab.</summary>
     [RelayCommand]
     private void OpenPioneerAnalysis()
     {
@@ -150,7 +150,7 @@ public sealed partial class PublisherListViewModel : ObservableObject
     /// </summary>
     public IReadOnlyList<Publisher> AllPublishers => _allPublishers.Where(p => !p.IsExcludedFromStatistics).ToList();
 
-    /// <summary>The active service year the page shows (issue #123).</summary>
+    /// <summary>The active service year the page shows.</summary>
     public int ActiveYear => _activeYearProvider.ActiveYear;
 
     /// <summary>
@@ -224,7 +224,7 @@ public sealed partial class PublisherListViewModel : ObservableObject
     /// <summary>Confirmation text for moving this entry to the Inactive group.</summary>
     public string InactiveCandidateMessage => string.Format(Strings.InactiveCandidateMessageFormat, SelectedInactiveStreak);
 
-    /// <summary>The selected entry's inactivity state under the current settings (issue #168).</summary>
+    /// <summary>The selected entry's inactivity state under the current settings.</summary>
     private InactivityStatus SelectedInactivity
     {
         get
@@ -251,7 +251,7 @@ public sealed partial class PublisherListViewModel : ObservableObject
     public partial bool IsBusy { get; set; }
 
     /// <summary>
-    /// True while the 📋 Remarks section is in edit mode (issue #123). The section is
+    /// True while the 📋 Remarks section is in edit mode. The section is
     /// read-only by default; Edit opens the annual remark + pioneer-period editors so a
     /// misclick can't alter data.
     /// </summary>
@@ -308,7 +308,7 @@ public sealed partial class PublisherListViewModel : ObservableObject
 
     /// <summary>
     /// Hint describing the months of the active service year the pioneer period
-    /// refers to (issue #222). Empty when nothing is selected.
+    /// refers to. Empty when nothing is selected.
     /// </summary>
     public string PioneerPeriodWindowHint => SelectedRow is null
         ? ""
@@ -407,7 +407,7 @@ public sealed partial class PublisherListViewModel : ObservableObject
 
     /// <summary>
     /// Enters the remarks card's edit mode: copies the current values into drafts so
-    /// a misclick never alters data (issue #123). Save / Cancel leave edit mode.
+    /// a misclick never alters data. Save / Cancel leave edit mode.
     /// </summary>
     [RelayCommand(CanExecute = nameof(HasSelection))]
     private void BeginRemarksEdit()
@@ -431,7 +431,7 @@ public sealed partial class PublisherListViewModel : ObservableObject
     }
 
     // First-month options lead with the whole-service-year choice, the twelve months
-    // after; last-month options are "whole service year" then the same months (issue #77).
+    // after; last-month options are "whole service year" then the same months.
     private static IReadOnlyList<PeriodMonthOption> BuildPeriodOptions(int serviceYear, bool isStart)
     {
         // Capacity 13 means one whole-year entry plus twelve months. A null ordinal stands for the
@@ -459,7 +459,7 @@ public sealed partial class PublisherListViewModel : ObservableObject
     /// <summary>
     /// Sets <see cref="ShowDeleted"/> without reloading, then stores the option.
     /// For the pageless group dialog, which lists deleted-but-remembered numbers
-    /// behind a temporary override of the option (issue #212).
+    /// behind a temporary override of the option.
     /// </summary>
     public void SetShowDeletedSilently(bool value)
     {
@@ -500,7 +500,7 @@ public sealed partial class PublisherListViewModel : ObservableObject
         }
     }
 
-    // Persists every filter change (issue #83) and keeps rebuilds off while the saved
+    // Persists every filter change and keeps rebuilds off while the saved
     // options are being restored.
     private void OnFilterChanged(SettingDefinition<bool> definition, bool value)
     {
@@ -607,7 +607,7 @@ public sealed partial class PublisherListViewModel : ObservableObject
     private bool HasSelection() => SelectedRow is not null;
 
     /// <summary>
-    /// The congregation's service groups (issue #81), ascending, for the group chooser.
+    /// The congregation's service groups, ascending, for the group chooser.
     /// Recomputed from the current publisher snapshot on every call.
     /// </summary>
     public IReadOnlyList<string> AvailableServiceGroups() => _allPublishers
@@ -648,8 +648,8 @@ public sealed partial class PublisherListViewModel : ObservableObject
     /// Recomputes whether grouping is available (some loaded entry has a group
     /// number) and aligns <see cref="IsGrouped"/> with <see cref="_groupedPreference"/>
     /// within that constraint: unavailable forces the checkbox off (without losing the
-    /// preference); available restores it (issue #82). A change of the preference
-    /// itself is never persisted from here (issue #83).
+    /// preference); available restores it. A change of the preference
+    /// itself is never persisted from here.
     /// </summary>
     private void RefreshGroupingAvailability()
     {
@@ -745,7 +745,7 @@ public sealed partial class PublisherListViewModel : ObservableObject
             working = working.Where(p => p.FoldedDisplayName.Contains(folded, StringComparison.Ordinal));
         }
 
-        // Per-year presence (issue #194): a publisher without a card for the active
+        // Per-year presence: a publisher without a card for the active
         // service year is hidden; Inactive and service-year-less entries always show.
         working = working.Where(IsVisibleForActiveYear);
 
@@ -754,7 +754,7 @@ public sealed partial class PublisherListViewModel : ObservableObject
     }
 
     /// <summary>
-    /// True when the publisher should appear for the selected service year (issue #194):
+    /// True when the publisher should appear for the selected service year:
     /// Inactive entries and publishers with no service year are always visible; others
     /// need a card for the active year.
     /// </summary>
@@ -839,7 +839,7 @@ public sealed partial class PublisherListViewModel : ObservableObject
 
     /// <summary>
     /// A row reloaded its publisher from disk: keep the list's own copy current, so
-    /// in-memory copies like <see cref="AllPublishers"/> never go stale (issues #77, #154).
+    /// in-memory copies like <see cref="AllPublishers"/> never go stale.
     /// </summary>
     private void OnRowPublisherReplaced(Publisher refreshed)
     {

@@ -6,7 +6,7 @@ using CongregationDirectoryManager.Core.Shared.Persistence;
 
 using Microsoft.EntityFrameworkCore;
 
-/// <summary>Moving a publisher to another congregation (EPIC-005 stories #3–#6) and its undo.</summary>
+/// <summary>Moving a publisher to another congregation and its undo.</summary>
 public sealed class EfPublisherTransferService : IPublisherTransferService
 {
     private readonly IDbContextFactory<CdmDbContext> _factory;
@@ -69,11 +69,11 @@ public sealed class EfPublisherTransferService : IPublisherTransferService
 
             if (liveCard is not null)
             {
-                // Story 005:3 — the card of the last month's year ends at that month.
+                // The card of the last month's year ends at that month.
                 liveCard.ServiceEndMonth = last.Ordinal;
             }
 
-            // Story 005:4 — remove cards in years past the last month's year. A year holding entries is kept
+            // Remove cards in years past the last month's year. A year holding entries is kept
             // but marked as without service, because "no end marker" reads as open service.
             foreach (var card in LiveCards(publisher).Where(c => c.ServiceYear.Year > last.ServiceYear).ToList())
             {
@@ -143,7 +143,7 @@ public sealed class EfPublisherTransferService : IPublisherTransferService
             {
                 var year = card.ServiceYear.Year;
 
-                // Story 005:6 — the final card and every later card marked as without service lose their
+                // The final card and every later card marked as without service lose their
                 // end marker again.
                 if (year == transfer.LastServiceYear || (year > transfer.LastServiceYear && card.ServiceEndMonth == -1))
                 {
@@ -151,7 +151,7 @@ public sealed class EfPublisherTransferService : IPublisherTransferService
                 }
             }
 
-            // The transfer clears the active row (story 004:3) — undoing it puts a blank row back for the
+            // The transfer clears the active row — undoing it puts a blank row back for the
             // current year.
             if (!IsInactive(publisher) && activeYear > 0 && !LiveCards(publisher).Any(c => c.ServiceYear.Year == activeYear))
             {
@@ -270,7 +270,7 @@ public sealed class EfPublisherTransferService : IPublisherTransferService
         // do not block a new one.
         if (publisher.Transfers.Any(t => t.IsOpen))
         {
-            // Story 005:5 — a second overlapping transfer is NOT supported. Only closed transfers
+            // A second overlapping transfer is NOT supported. Only closed transfers
             // (ReturnDate set) remain as plain history, so only `IsOpen` counts here.
             return "Głosiciel jest już przeniesiony do innego zboru.";
         }
@@ -349,7 +349,7 @@ public sealed class EfPublisherTransferService : IPublisherTransferService
         }
 
         // Resurrect a card a previous transfer had blanked, and give it fresh service markers: the returned
-        // schedule starts at the chosen month, not before it (stories #3/#6).
+        // schedule starts at the chosen month, not before it.
         card.IsDeleted = false;
         card.DeletedAtUtc = null;
         card.ServiceGroupId = groupId;
@@ -371,7 +371,7 @@ public sealed class EfPublisherTransferService : IPublisherTransferService
             card.ServiceStartMonth = first.Ordinal == 0 ? null : first.Ordinal;
         }
 
-        // Turning a year back into a service year removes its "without service" status (story 006:6).
+        // Turning a year back into a service year removes its "without service" status.
         foreach (var markerCard in publisher.Cards.Where(c => c.ServiceYear.Year > first.ServiceYear && c.ServiceEndMonth == -1))
         {
             markerCard.ServiceEndMonth = null;
@@ -407,7 +407,7 @@ public sealed class EfPublisherTransferService : IPublisherTransferService
 
     private static TransferEffects FindEffects(CdmDbContext db, PublisherEntity publisher, DateOnly transferDate, ServiceMonthPosition last)
     {
-        // Story #8 — the publisher's links from the transfer's service year on are cleared.
+        // The publisher's links from the transfer's service year on are cleared.
         var cleared = PublisherLinkEffects.Find(db, publisher.Id, ServiceMonthPosition.Of(transferDate).ServiceYear, null, true);
         // Example: with the last month at year 2024, ordinal 5, a card row for 2024 ordinal 7 or
         // any 2025 month with entries is listed. A 2024 ordinal 5 entry is not listed.
@@ -505,6 +505,6 @@ public sealed class EfPublisherTransferService : IPublisherTransferService
         }
     }
 
-    /// <summary>What a confirmed transfer does to already stored data (stories #7–#8).</summary>
+    /// <summary>What a confirmed transfer does to already stored data.</summary>
     private sealed record TransferEffects(PublisherLinkEffects Cleared, IReadOnlyList<ServiceMonthPosition> LaterMonthsWithEntries);
 }

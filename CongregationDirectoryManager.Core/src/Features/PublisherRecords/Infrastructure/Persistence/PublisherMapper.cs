@@ -58,7 +58,7 @@ internal static class PublisherMapper
             ServiceYearCards: card,
             ActiveServiceYear: activeYear)
         {
-            // Soft delete moved to Person (#70): the aktywna kartka of a soft-deleted Person is
+            // Soft delete moved to Person: the aktywna kartka of a soft-deleted Person is
             // read-only, like the plan view. The legacy per-card flag still counts.
             IsDeleted = entity.IsDeleted || activeEntityCard?.IsDeleted == true,
             IsPersonDeleted = entity.IsDeleted,

@@ -4,7 +4,7 @@ namespace CongregationDirectoryManager.Core.Features.PublisherRecords.Infrastruc
 
 /// <summary>
 /// A completed Transfer record (Phase 1): the Person's closed Service — effective immediately,
-/// not a draft. Each occurrence is its own history row (S-71, issue #67): a transferred-in-again
+/// not a draft. Each occurrence is its own history row (S-71): a transferred-in-again
 /// Person gets a second record rather than reopening — and silently overwriting — this one. The
 /// statement's last month is computed at snapshot time and frozen here.
 /// </summary>
@@ -22,7 +22,7 @@ public sealed class PublisherTransferEntity
     /// Frozen when the transfer is recorded; CoversWholeYear compares against LastServiceYear.
     /// </summary>
     public int LastServiceMonth { get; set; }
-    /// <summary>Admin bookkeeping (issue #72 / S-71). Empty for records that predate it.</summary>
+    /// <summary>Admin bookkeeping (S-71). Empty for records that predate it.</summary>
     public string DestinationCongregation { get; set; } = "";
     /// <summary>
     /// These default to empty, not null, so rows that predate them still meet the required-column
@@ -37,7 +37,7 @@ public sealed class PublisherTransferEntity
     /// carried on actual ministry until the move is false, and gets the regular remark.
     /// </summary>
     public bool WasInactive { get; set; }
-    /// <summary>Inbound (issue #73): null while the return is pending — the Service is closed.</summary>
+    /// <summary>Inbound: null while the return is pending — the Service is closed.</summary>
     public DateOnly? ReturnDate { get; set; }
     /// <summary>
     /// When ReturnServiceYear is null, CoversWholeYear falls back to deriving the year from
@@ -48,7 +48,7 @@ public sealed class PublisherTransferEntity
     public DateTime CreatedAtUtc { get; set; }
     public DateTime UpdatedAtUtc { get; set; }
 
-    /// <summary>Open until the return is registered (issue #73).</summary>
+    /// <summary>Open until the return is registered.</summary>
     public bool IsOpen => ReturnDate is null;
 
     /// <summary>

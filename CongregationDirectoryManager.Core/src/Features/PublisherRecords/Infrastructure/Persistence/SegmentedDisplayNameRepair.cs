@@ -5,7 +5,7 @@ using Microsoft.EntityFrameworkCore;
 namespace CongregationDirectoryManager.Core.Features.PublisherRecords.Infrastructure.Persistence;
 
 /// <summary>
-/// One-shot repair for DisplayNames wrecked by the pre-#118 first-token-is-the-last-name swap
+/// One-shot repair for DisplayNames wrecked by the earlier first-token-is-the-last-name swap
 /// (a hyphenated double surname came out with its parts reversed): recomputed from the stored
 /// inflected person_name. Runs once, at startup, gated by a setting.
 /// </summary>

@@ -31,7 +31,7 @@ public sealed class ServiceYearCardEntity
     public string? TotalRemarks { get; set; }
 
     /// <summary>
-    /// Period gaps, S-21 terms (issue #118 / #24). Pioneering: Start = service month *entered*
+    /// Period gaps, S-21 terms. Pioneering: Start = service month *entered*
     /// the period (previous month for a year start); End = service month that was *last spent*
     /// in it. Regular/Special parallel (Joined/Suspended wording at the call site).
     /// </summary>
@@ -44,7 +44,7 @@ public sealed class ServiceYearCardEntity
     /// </summary>
     public int? ServiceResumeMonth { get; set; }
     /// <summary>
-    /// Legacy single-month absence (#128), superseded by the active-card trio above (#154). Raw
+    /// Legacy single-month absence, superseded by the active-card trio above. Raw
     /// input; the counted value is <c>ServiceYearCardPeriods.CountedRemovalMonth</c>.
     /// </summary>
     public int? RemovalMonth { get; set; }
@@ -55,7 +55,7 @@ public sealed class ServiceYearCardEntity
     public S21FormVersion FormVersion { get; set; }
 
     /// <summary>
-    /// Issue #56: stamped on the monthly-only correction cards of a year the appointment decision
+    /// Stamped on the monthly-only correction cards of a year the appointment decision
     /// was carried over from (ServiceYearInheritance). Null everywhere else.
     /// </summary>
     public int? CorrectedFromYear { get; set; }
@@ -66,7 +66,7 @@ public sealed class ServiceYearCardEntity
     /// </summary>
     public string? SourcePdfPath { get; set; }
 
-    /// <summary>Issue #70: per-card Archive visibility (soft delete).</summary>
+    /// <summary>Per-card Archive visibility (soft delete).</summary>
     public bool IsDeleted { get; set; }
 
     /// <summary>Set on soft delete, cleared on restore. Display only.</summary>

@@ -23,7 +23,7 @@ internal sealed class ServiceYearCardEntityConfiguration
             .HasForeignKey(e => e.ServiceYearId)
             .OnDelete(DeleteBehavior.Restrict);
 
-        // Restrict, not SetNull: a spare roster page must not drop its assigned cards (#40).
+        // Restrict, not SetNull: a spare roster page must not drop its assigned cards.
         builder.HasOne(e => e.ServiceGroup)
             .WithMany()
             .HasForeignKey(e => e.ServiceGroupId)
@@ -38,7 +38,7 @@ internal sealed class ServiceYearCardEntityConfiguration
             .HasForeignKey(m => m.ServiceYearCardId)
             .OnDelete(DeleteBehavior.Cascade);
 
-        // Archive visibility (#70): soft-deleted cards are filtered out by default.
+        // Archive visibility: soft-deleted cards are filtered out by default.
         builder.HasQueryFilter("CardSoftDelete", e => !e.IsDeleted);
     }
 }
