@@ -20,7 +20,7 @@ public static partial class BackupReader
     /// password is supplied.
     /// </summary>
     public static Task<BackupArchive> ReadAsync(string backupPath, CancellationToken cancellationToken = default) =>
-        ReadAsync(backupPath, BackupUpgrades.Production, (string?)null, cancellationToken);
+        ReadAsync(backupPath, BackupUpgrades.Production, null, cancellationToken);
 
     /// <summary>
     /// Reads a backup, decrypting it first when it has been password-protected.

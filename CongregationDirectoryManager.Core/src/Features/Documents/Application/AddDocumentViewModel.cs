@@ -37,7 +37,7 @@ public sealed partial class AddDocumentViewModel : ObservableObject
         // make ToDictionary throw. The first tag's colour wins, and lookups ignore case.
         _tagColors =
             allTags.GroupBy(t => t.Name, StringComparer.OrdinalIgnoreCase)
-                   .ToDictionary(g => g.Key, g => (string?)g.First().Color, StringComparer.OrdinalIgnoreCase);
+                   .ToDictionary(g => g.Key, g => g.First().Color, StringComparer.OrdinalIgnoreCase);
         KeepOriginal = keepOriginalDefault;
         OcrAvailable = ocrAvailable;
     }

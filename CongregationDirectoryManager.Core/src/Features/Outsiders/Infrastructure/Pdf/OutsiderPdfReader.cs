@@ -26,7 +26,7 @@ public sealed class OutsiderPdfReader
         var pdfFields = new Dictionary<string, string>(StringComparer.Ordinal);
         foreach (PdfPage page in doc.Pages)
         {
-            PdfArray? annots = ((PdfDictionary)page).Elements.GetArray("/Annots");
+            PdfArray? annots = page.Elements.GetArray("/Annots");
             if (annots == null)
                 continue;
 
