@@ -4,7 +4,7 @@ using CongregationDirectoryManager.Core.Features.PublisherRecords.Infrastructure
 namespace CongregationDirectoryManager.Desktop.Shell.ViewModels;
 
 /// <summary>
-/// A D.1 (Duplicate selection) candidate presented as a radio-button alternative.
+/// A duplicate-selection candidate presented as a radio-button alternative.
 /// </summary>
 public sealed partial class MatchOptionViewModel : ObservableObject
 {

@@ -3,7 +3,7 @@ using CongregationDirectoryManager.Core.Shared;
 namespace CongregationDirectoryManager.Core.Features.Outsiders.Application;
 
 /// <summary>
-/// Noticing that an Outsider is about to be typed a second time — the §19 duplicate
+/// Noticing that an Outsider is about to be typed a second time — the duplicate
 /// question. Pure on purpose: the screen owns the actual prompt, a web page would render
 /// its own, and none of them get to reimplement what counts as the same name. The list of
 /// existing names is handed in by the caller.

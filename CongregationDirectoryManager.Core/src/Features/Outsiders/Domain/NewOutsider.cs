@@ -1,6 +1,6 @@
 namespace CongregationDirectoryManager.Core.Features.Outsiders.Domain;
 
-/// <summary>What is needed to add a person from this congregation to the Outsiders (§19).</summary>
+/// <summary>What is needed to add a person from this congregation to the Outsiders.</summary>
 public sealed record NewOutsider(
     string FullName,
     DateOnly? RemovalDate,

@@ -1,11 +1,11 @@
 namespace CongregationDirectoryManager.Core.Features.Reports.PioneerAnalysis.Application;
 
-/// <summary>The live per-year analysis (reactivity plan §1 `PioneerAnalysisSnapshot`) — the rolled-up
+/// <summary>The live per-year analysis — the rolled-up
 /// <see cref="PioneerAnalysisRow"/>s for every group (Pioneer *and* Publisher). Group (Pioneer /
-/// Publisher) and within-group ordering are *view* presentation (§9), so the rows carry no group or
+/// Publisher) and within-group ordering are *view* presentation, so the rows carry no group or
 /// submission text. Produced by <see cref="IPioneerAnalysisService.GetSnapshot"/>; the view maps the
-/// rows to heavy view models. The reference-row and goal-leeway flag rules are tunable numbers (plan
-/// §13.1), not frozen diagnostics.</summary>
+/// rows to heavy view models. The reference-row and goal-leeway flag rules are tunable numbers,
+/// not frozen diagnostics.</summary>
 public sealed record PioneerAnalysisSnapshot(
     int Year, int WindowLastOrdinal, IReadOnlyList<PioneerAnalysisRow> Rows)
 {

@@ -8,7 +8,7 @@ namespace CongregationDirectoryManager.Core.Features.Reports.Pioneers.Applicatio
 
 /// <summary>
 /// Builds the pioneer list off the publisher records the
-/// <c>PublisherStore</c> already holds — no workbook rescan (FR-010).
+/// <c>PublisherStore</c> already holds — no workbook rescan.
 /// </summary>
 public sealed class PioneerListService : IPioneerListService
 {
