@@ -54,7 +54,7 @@ public sealed partial class OutsiderPeriodViewModel : ObservableObject
     /// <summary>1 for the first period of a service year, 2 for the second.</summary>
     public int Period { get; }
 
-    public bool IsSecond => Period == 2;
+    public bool IsSecond => Period == ContactWindow.Period2;
 
     /// <summary>The localized period title.</summary>
     public string Title => IsSecond ? Strings.OutsidersPeriod2 : Strings.OutsidersPeriod1;
@@ -226,7 +226,7 @@ public sealed partial class OutsiderPeriodViewModel : ObservableObject
     {
         // Falls back to the default elder from ResolveElder(null) when the other period has none.
         // A null assignment would skip the commit in OnResponsibleChanged.
-        var other = _owner.PeriodOf(IsSecond ? 1 : 2);
+        var other = _owner.PeriodOf(IsSecond ? ContactWindow.Period1 : ContactWindow.Period2);
         Responsible = other.Responsible ?? _owner.ResolveElder(null);
     }
 

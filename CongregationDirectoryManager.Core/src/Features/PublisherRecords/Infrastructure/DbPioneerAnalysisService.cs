@@ -34,7 +34,7 @@ public sealed class DbPioneerAnalysisService : IPioneerAnalysisService
         using var db = _factory.CreateDbContext();
         // Out-of-range window ordinals are clamped to the twelve months 0-11 rather than rejected;
         // for example 14 becomes 11 and -3 becomes 0.
-        var windowLast = Math.Clamp(windowLastOrdinal, 0, 11);
+        var windowLast = Math.Clamp(windowLastOrdinal, 0, PioneerAnalysisCalculator.LastWindowOrdinal);
         var settings = new PioneerGoalSettings(
             _settingsStore.Get<int>(AppSettingKeys.PioneerAnnualGoal),
             _settingsStore.Get<int>(AppSettingKeys.PioneerContinuationThreshold),
@@ -129,18 +129,18 @@ public sealed class DbPioneerAnalysisService : IPioneerAnalysisService
             PioneerAnalysisEntity? annotation;
             annotations.TryGetValue(card.PublisherId, out annotation);
             var special = annotation?.SpecialConsideration ?? false;
-            var person = annotation?.LimitedCircumstances ?? false;
+            var limited = annotation?.LimitedCircumstances ?? false;
             var annotationStatus = annotation?.StatusOverride;
 
             // A status override wins; otherwise limited circumstances,
             // then special consideration, then the computed status.
             // Either exception suppresses the below-reference and
             // below-threshold warnings.
-            var exceptionKind = person || special;
+            var exceptionKind = limited || special;
             PioneerAnalysisStatus effective;
             if (annotationStatus is { } standing)
                 effective = standing;
-            else if (person)
+            else if (limited)
                 effective = PioneerAnalysisStatus.OgraniczoneMozliwosci;
             else if (special)
                 effective = PioneerAnalysisStatus.OkazanoSzczegolneWzgledy;
@@ -168,10 +168,10 @@ public sealed class DbPioneerAnalysisService : IPioneerAnalysisService
                 comp.ComputedStatus,
                 effective,
                 special,
-                person,
+                limited,
                 annotationStatus is not null,
                 comp.IsBelowReference && !exceptionKind,
-                comp.IsBelowYearEndThreshold && !exceptionKind && windowLast == 11,
+                comp.IsBelowYearEndThreshold && !exceptionKind && windowLast == PioneerAnalysisCalculator.LastWindowOrdinal,
                 annotation?.HelpConversationDate,
                 annotation?.HelpConversationNotes,
                 period.SpanLabel(),

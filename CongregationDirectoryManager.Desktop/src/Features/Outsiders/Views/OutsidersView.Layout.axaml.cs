@@ -12,6 +12,7 @@ using Avalonia.Media;
 using Avalonia.Media.Immutable;
 using Avalonia.Threading;
 using CongregationDirectoryManager.Core.Features.Outsiders.Application;
+using CongregationDirectoryManager.Core.Features.Outsiders.Domain;
 using CongregationDirectoryManager.Core.Shared;
 using CongregationDirectoryManager.Desktop.Controls;
 using Microsoft.Extensions.DependencyInjection;
@@ -498,8 +499,8 @@ public partial class OutsidersView : UserControl
         });
         // Each call appends five columns, giving 1 + 5 + 5 = 11 columns in total. Period 1's
         // columns must be added first so they sit to the left of period 2's.
-        AddPeriodColumns(grid, 1, AppStrings.OutsidersPeriod1);
-        AddPeriodColumns(grid, 2, AppStrings.OutsidersPeriod2);
+        AddPeriodColumns(grid, ContactWindow.Period1, AppStrings.OutsidersPeriod1);
+        AddPeriodColumns(grid, ContactWindow.Period2, AppStrings.OutsidersPeriod2);
 
         var dock = new DockPanel();
         dock.Bind(Visual.IsVisibleProperty, new Binding("IsTableView"));

@@ -96,7 +96,7 @@ public sealed partial class PioneerMiniAnalysisViewModel : ObservableObject
 			.ToList();
 
 		var period = publisher.Details.EffectivePioneerPeriod;
-		var result = PioneerAnalysisCalculator.Compute(monthInputs, 11, period, goals);
+		var result = PioneerAnalysisCalculator.Compute(monthInputs, PioneerAnalysisCalculator.LastWindowOrdinal, period, goals);
 
 		bool hasReports = result.ReportedMonths > 0;
 		// A prorated goal of zero falls back to the full annual goal, so progress and status never
