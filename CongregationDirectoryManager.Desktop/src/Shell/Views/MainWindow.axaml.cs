@@ -17,8 +17,7 @@ public partial class MainWindow : Window
 
     private static StackPanel BuildRowPanel()
     {
-        var panel = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 16 };
-        return panel;
+        return new StackPanel { Orientation = Orientation.Horizontal, Spacing = 16 };
     }
 
     private static TextBlock BuildChip()

@@ -62,7 +62,7 @@ public partial class ServiceReportPanel : UserControl
             // each button's own parameter, so at most one segment carries the "active" class for a
             // given value.
             var noDataActiveBinding = new CompiledBindingExtension(new CompiledBindingPathBuilder().Property(CompiledAvaloniaXaml.XamlIlHelpers.fwe(), PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build());
-            noDataActiveBinding.Converter = (IValueConverter)EnumToBoolConverter.Instance;
+            noDataActiveBinding.Converter = EnumToBoolConverter.Instance;
             // The converter parameter and the command parameter below must stay the same enum
             // value, otherwise the highlighted segment would not match the state the click sets.
             noDataActiveBinding.ConverterParameter = ServiceParticipation.Absent;
@@ -93,7 +93,7 @@ public partial class ServiceReportPanel : UserControl
             context.PushParent(participatedButton);
             participatedButton.Classes.Add("service-segment");
             var participatedActiveBinding = new CompiledBindingExtension(new CompiledBindingPathBuilder().Property(CompiledAvaloniaXaml.XamlIlHelpers.fwe(), PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build());
-            participatedActiveBinding.Converter = (IValueConverter)EnumToBoolConverter.Instance;
+            participatedActiveBinding.Converter = EnumToBoolConverter.Instance;
             participatedActiveBinding.ConverterParameter = ServiceParticipation.Participated;
             context.ProvideTargetProperty = "class:active";
             var providedParticipatedActive = participatedActiveBinding.ProvideValue(context);
@@ -126,7 +126,7 @@ public partial class ServiceReportPanel : UserControl
             // other two while still sharing the "service-segment" look.
             notSubmittedButton.Classes.Add("notSubmitted");
             var notSubmittedActiveBinding = new CompiledBindingExtension(new CompiledBindingPathBuilder().Property(CompiledAvaloniaXaml.XamlIlHelpers.fwe(), PropertyInfoAccessorFactory.CreateInpcPropertyAccessor).Build());
-            notSubmittedActiveBinding.Converter = (IValueConverter)EnumToBoolConverter.Instance;
+            notSubmittedActiveBinding.Converter = EnumToBoolConverter.Instance;
             notSubmittedActiveBinding.ConverterParameter = ServiceParticipation.NotSubmitted;
             context.ProvideTargetProperty = "class:active";
             var providedNotSubmittedActive = notSubmittedActiveBinding.ProvideValue(context);

@@ -38,13 +38,13 @@ internal static class PublisherMapper
 
         // The empty shell goes last, after the ordered stored cards, so it is not kept in year
         // order with them.
-        var card = activeYear > 0 && !cards.Any(c => c.ServiceYear == activeYear)
+        var serviceYearCards = activeYear > 0 && !cards.Any(c => c.ServiceYear == activeYear)
             ? cards.Add(EmptyCardFor(activeYear))
             : cards;
 
         // The group number comes from the active card only; with no stored card for the year it
         // stays null.
-        var publisher = new Publisher(
+        return new Publisher(
             entity.IdentityHash,
             BuildDisplayName(entity),
             activeEntityCard?.ServiceGroup?.Number,
@@ -55,7 +55,7 @@ internal static class PublisherMapper
             DateOfBaptism: entity.DateOfBaptism,
             Gender: entity.Gender,
             ServiceYears: years,
-            ServiceYearCards: card,
+            ServiceYearCards: serviceYearCards,
             ActiveServiceYear: activeYear)
         {
             // Soft delete moved to Person: the aktywna kartka of a soft-deleted Person is
@@ -65,7 +65,6 @@ internal static class PublisherMapper
             // A not-returned Transfer marks the wavet; a returned one doesn't (its history stays).
             IsTransferred = entity.Transfers.Any(t => t.IsOpen)
         };
-        return publisher;
     }
 
     /// <summary>
