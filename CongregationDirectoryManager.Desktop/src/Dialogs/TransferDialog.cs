@@ -78,8 +78,8 @@ internal static class TransferDialog
 
                 // If the wanted position is not among the options, this is null and the selection
                 // is cleared. Selected then reads null, and the confirm gate stays off.
-                var position = _options.FirstOrDefault(o => o.Position == selected);
-                if (!Equals(_combo.SelectedItem, position)) _combo.SelectedItem = position;
+                var option = _options.FirstOrDefault(o => o.Position == selected);
+                if (!Equals(_combo.SelectedItem, option)) _combo.SelectedItem = option;
             }
             finally
             {

@@ -34,8 +34,8 @@ public static class TextFieldAppearance
         ArgumentNullException.ThrowIfNull(doc);
         ArgumentNullException.ThrowIfNull(widget);
         var rect = widget.Elements.GetArray("/Rect")!;
-        double X(int i) => rect.Elements.GetReal(i);
-        double w = Math.Abs(X(2) - X(0)), h = Math.Abs(X(3) - X(1));
+        double RectAt(int i) => rect.Elements.GetReal(i);
+        double w = Math.Abs(RectAt(2) - RectAt(0)), h = Math.Abs(RectAt(3) - RectAt(1));
         var multiline = (widget.Elements.GetInteger("/Ff") & 4096) != 0;
         var center = widget.Elements.GetInteger("/Q") == 1;
 

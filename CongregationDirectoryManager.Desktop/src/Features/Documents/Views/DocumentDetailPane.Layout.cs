@@ -196,7 +196,7 @@ public partial class DocumentDetailPane
                         {
                             [!ItemsControl.ItemsSourceProperty] = new Binding("Tags"),
                             ItemsPanel = LabelsPanelTemplate,
-                            ItemTemplate = new FuncDataTemplate<object>((_, sp) => (Control)XamlClosure_2.Build_7(null!)),
+                            ItemTemplate = new FuncDataTemplate<object>((_, sp) => (Control)DetailItemBuilders.BuildTagChip(null!)),
                         },
                         new TextBox { MinWidth = 140, Watermark = Strings.DocumentTagAddPlaceholder, [!TextBox.TextProperty] = new Binding("NewTagText") { Mode = BindingMode.TwoWay } },
                         new Button { Content = "+", [ToolTip.TipProperty] = Strings.DocumentTagAddTooltip, [!Button.CommandProperty] = new Binding("AddTagCommand") },

@@ -13,14 +13,14 @@ namespace CongregationDirectoryManager.Desktop.Features.Documents.Views;
 
 public partial class DocumentDetailPane : UserControl
 {
-    private partial class XamlClosure_2
+    private partial class DetailItemBuilders
     {
         /// <summary>
         /// Builds one tag chip for a document: colour dot, tag name and a remove button, bound to
         /// the tag item that becomes its data context. Returns the root border so the host can
         /// place it as an item.
         /// </summary>
-        public static object Build_7(IServiceProvider serviceProvider)
+        public static object BuildTagChip(IServiceProvider serviceProvider)
         {
             var tag = new Border();
             tag.Classes.Add("doc-tag");
@@ -65,7 +65,7 @@ public partial class DocumentDetailPane : UserControl
         /// Builds one matched text unit for a search result: header with label, confidence and hit
         /// count, then the snippet text.
         /// </summary>
-        public static object Build_8(IServiceProvider serviceProvider)
+        public static object BuildMatchedUnit(IServiceProvider serviceProvider)
         {
             var unit = new Border();
             unit.Classes.Add("doc-unit");

@@ -12,16 +12,16 @@ namespace CongregationDirectoryManager.Desktop.Features.Outsiders.Views;
 
 public partial class OutsidersView : UserControl
 {
-    private partial class XamlClosure_8
+    private partial class GridAndListBuilders
     {
-        public static object Build_15(IServiceProvider p)
+        public static object CreateDeadlineCellTemplate(IServiceProvider p)
         {
-            // Each realised item gets a fresh control tree from Build_16; the template takes
+            // Each realised item gets a fresh control tree from BuildDeadlineCell; the template takes
             // OutsiderPeriodViewModel items.
-            return new FuncDataTemplate<OutsiderPeriodViewModel>((_, _) => (Control)Build_16(p));
+            return new FuncDataTemplate<OutsiderPeriodViewModel>((_, _) => (Control)BuildDeadlineCell(p));
         }
 
-        public static object Build_16(IServiceProvider p)
+        public static object BuildDeadlineCell(IServiceProvider p)
         {
             var deadline = new StackPanel();
             deadline.Classes.Add("out-grid-deadline");
@@ -54,7 +54,7 @@ public partial class OutsidersView : UserControl
             return deadline;
         }
 
-        public static object Build_17(IServiceProvider p)
+        public static object BuildListItem(IServiceProvider p)
         {
             var item = new StackPanel
             {
@@ -86,7 +86,7 @@ public partial class OutsidersView : UserControl
             return item;
         }
 
-        public static object Build_18(IServiceProvider p)
+        public static object BuildNameCell(IServiceProvider p)
         {
             var person = new Grid();
             person.Classes.Add("out-grid-person");

@@ -27,17 +27,17 @@ public partial class OutsidersView : UserControl
         new FuncDataTemplate<OutsiderPeriodViewModel>((_, _) => BuildPeriodCard());
 
     private static IDataTemplate CreateOutsiderListItemTemplate() =>
-        new FuncDataTemplate<OutsiderRowViewModel>((_, _) => (Control)XamlClosure_8.Build_17(null!));
+        new FuncDataTemplate<OutsiderRowViewModel>((_, _) => (Control)GridAndListBuilders.BuildListItem(null!));
 
     private static IDataTemplate CreateNameCellTemplate() =>
-        new FuncDataTemplate<OutsiderRowViewModel>((_, _) => (Control)XamlClosure_8.Build_18(null!));
+        new FuncDataTemplate<OutsiderRowViewModel>((_, _) => (Control)GridAndListBuilders.BuildNameCell(null!));
 
     /// <summary>A table cell showing one period of the row through the shared cell template.</summary>
     private IDataTemplate CreatePeriodCellTemplate(int period, string templateKey) =>
         new FuncDataTemplate<OutsiderRowViewModel>((_, _) =>
             BuildCell(period == ContactWindow.Period2 ? SecondaryRowPath : PrimaryRowPath, templateKey));
 
-    private static IDataTemplate CreateOutGridDeadlineCell() => (IDataTemplate)XamlClosure_8.Build_15(null!);
+    private static IDataTemplate CreateOutGridDeadlineCell() => (IDataTemplate)GridAndListBuilders.CreateDeadlineCellTemplate(null!);
 
     private static IDataTemplate CreateOutGridResponsibleCell() =>
         new FuncDataTemplate<OutsiderPeriodViewModel>((_, _) =>

@@ -73,10 +73,10 @@ public partial class PrisonFacilitiesView : UserControl
         nameCell.Children.Add(detailText);
 
         // Phone cell.
-        var facilityText = new TextBlock { VerticalAlignment = VerticalAlignment.Center };
-        Grid.SetColumn(facilityText, 1);
-        facilityText.Bind(TextBlock.TextProperty, new Binding("PhoneText"));
-        grid.Children.Add(facilityText);
+        var phoneText = new TextBlock { VerticalAlignment = VerticalAlignment.Center };
+        Grid.SetColumn(phoneText, 1);
+        phoneText.Bind(TextBlock.TextProperty, new Binding("PhoneText"));
+        grid.Children.Add(phoneText);
 
         // Status pill.
         var statusPill = new Border();

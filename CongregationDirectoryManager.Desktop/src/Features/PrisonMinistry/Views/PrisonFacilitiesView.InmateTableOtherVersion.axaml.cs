@@ -35,7 +35,7 @@ public partial class PrisonFacilitiesView : UserControl
         if (ReferenceEquals(vm, _subscribedViewModel)) return;
         _subscribedViewModel = vm;
         vm.InmateMinistryRequested += r => ShellMessages.RequestNavigation(new PrisonMinistryPage(r));
-        vm.InmateEditRequested += InmateRecord => ShellMessages.RequestNavigation(new PrisonFacilityInmateMinistryPage(InmateRecord.Id));
+        vm.InmateEditRequested += inmate => ShellMessages.RequestNavigation(new PrisonFacilityInmateMinistryPage(inmate.Id));
     }
 
     /// <summary>Builds one row of the inmate ministry table.</summary>

@@ -135,7 +135,7 @@ public static class OutsiderPdfWriter
             StartPage();
             // The first page is kept so the year and period fields always land on page one,
             // however many pages follow.
-            var page0 = page;
+            var firstPage = page;
 
             for (var i = 0; i < document.Rows.Count; i++)
             {
@@ -160,10 +160,10 @@ public static class OutsiderPdfWriter
             }
 
             // Hidden fields carrying the service year and period.
-            specs.Add(FieldSpec.HiddenText(page0, "rok",
+            specs.Add(FieldSpec.HiddenText(firstPage, "rok",
                 ToPdf(gfx, new XRect(Left, TopMargin, 1, 1)),
                 document.ServiceYear.ToString(CultureInfo.InvariantCulture)));
-            specs.Add(FieldSpec.HiddenText(page0, "okres",
+            specs.Add(FieldSpec.HiddenText(firstPage, "okres",
                 ToPdf(gfx, new XRect(Left + 1, TopMargin, 1, 1)),
                 document.Period.ToString(CultureInfo.InvariantCulture)));
 
@@ -446,9 +446,9 @@ public static class OutsiderPdfWriter
                 widget.Elements["/FT"] = new PdfName("/Btn");
                 // /V and /AS must name the same appearance state as a key in /AP /N, here /Yes or
                 // /Off.
-                var off = spec.Checked ? "/Yes" : "/Off";
-                widget.Elements["/V"] = new PdfName(off);
-                widget.Elements["/AS"] = new PdfName(off);
+                var state = spec.Checked ? "/Yes" : "/Off";
+                widget.Elements["/V"] = new PdfName(state);
+                widget.Elements["/AS"] = new PdfName(state);
                 // Font size 0 in the default appearance means auto-size to the box.
                 widget.Elements.SetString("/DA", "/ZaDb 0 Tf 0 g");
 

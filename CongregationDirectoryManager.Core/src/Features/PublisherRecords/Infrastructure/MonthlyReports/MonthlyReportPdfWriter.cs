@@ -62,7 +62,7 @@ public static class MonthlyReportPdfWriter
         var months = MonthlyReportColumns.MonthNames;
         // DefaultMonthOrdinal is used directly as an index into MonthNames, so it must fall within
         // that list's range or an exception is thrown.
-        var month1 = months[file.DefaultMonthOrdinal];
+        var defaultMonth = months[file.DefaultMonthOrdinal];
         var specs = new List<FieldSpec>();
 
         using (var gfx = XGraphics.FromPdfPage(page))
@@ -80,9 +80,9 @@ public static class MonthlyReportPdfWriter
             gfx.DrawRectangle(new XPen(XColor.FromArgb(187, 187, 187), 0.8), monthRect);
             gfx.DrawString("▼", cellFont, new XSolidBrush(XColor.FromArgb(187, 187, 187)),
                 new XPoint(monthRect.Right - 11, labelY + 11));
-            // The dropdown gets the full month list, and its /V and /DV both start at month1. A
+            // The dropdown gets the full month list, and its /V and /DV both start at defaultMonth. A
             // month outside the options would still be shown as the value.
-            specs.Add(FieldSpec.Combo("miesiac", ToPdf(gfx, monthRect), months.ToArray(), month1));
+            specs.Add(FieldSpec.Combo("miesiac", ToPdf(gfx, monthRect), months.ToArray(), defaultMonth));
 
             const double tableTop = labelY + 24;
             double x = 28.0;

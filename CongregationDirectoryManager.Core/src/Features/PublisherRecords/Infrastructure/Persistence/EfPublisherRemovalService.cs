@@ -97,8 +97,8 @@ public sealed class EfPublisherRemovalService : IPublisherRemovalService
         // A later live card means this is not the last card, so the inactive record stays out of
         // the link effects. Example: removing 2023 while a 2024 card exists leaves inactive links
         // untouched.
-        bool lastCard = publisher.Cards.Any(c => !c.IsDeleted && c.ServiceYear is { } y && y.Year > serviceYear);
-        return PublisherLinkEffects.Find(db, publisher.Id, fromYear: serviceYear, toYear: serviceYear, includeYearless: !lastCard);
+        bool hasLaterCard = publisher.Cards.Any(c => !c.IsDeleted && c.ServiceYear is { } y && y.Year > serviceYear);
+        return PublisherLinkEffects.Find(db, publisher.Id, fromYear: serviceYear, toYear: serviceYear, includeYearless: !hasLaterCard);
     }
 
     /// <summary>

@@ -48,7 +48,7 @@ public sealed class EfServiceYearService : IServiceYearService
             return new CreateServiceYearResult(CreateServiceYearOutcome.AlreadyExists, year, 0);
         }
 
-        var year_row = existing ?? new ServiceYearEntity
+        var yearEntity = existing ?? new ServiceYearEntity
         {
             Year = year,
             Origin = ServiceYearOrigin.Manual,
@@ -57,7 +57,7 @@ public sealed class EfServiceYearService : IServiceYearService
 
         if (existing is null)
         {
-            db.ServiceYears.Add(year_row);
+            db.ServiceYears.Add(yearEntity);
         }
         else if (existing.IsDeleted)
         {
@@ -67,7 +67,7 @@ public sealed class EfServiceYearService : IServiceYearService
 
         // Carry-forward gets the full list, deleted years included, so it can look at every
         // earlier year.
-        MeetingScheduleSeeder.CarryForward(year_row, allYears);
+        MeetingScheduleSeeder.CarryForward(yearEntity, allYears);
 
         // --- seed a ServiceYearCard for each publisher missing one ---
         var publishers = db.Publishers
@@ -89,8 +89,8 @@ public sealed class EfServiceYearService : IServiceYearService
 
             // A publisher with an open transfer gets no card for years after its last service
             // year.
-            var transferredIn = pub.Transfers.Any(t => t.IsOpen && year > t.LastServiceYear);
-            if (transferredIn)
+            var transferredOut = pub.Transfers.Any(t => t.IsOpen && year > t.LastServiceYear);
+            if (transferredOut)
             {
                 continue;
             }
@@ -98,7 +98,7 @@ public sealed class EfServiceYearService : IServiceYearService
             // The new card may copy details from an existing card picked by the seeder for this
             // year.
             var seedCard = ServiceYearCardSeeder.SelectSeedCard(pub.Cards, year);
-            pub.Cards.Add(ServiceYearCardSeeder.BuildEmptyCard(year_row, seedCard));
+            pub.Cards.Add(ServiceYearCardSeeder.BuildEmptyCard(yearEntity, seedCard));
             pub.UpdatedAtUtc = now;
             seeded++;
         }
