@@ -97,8 +97,8 @@ public sealed class GridSelectionPersistence
         object? lastSelected = state.LastSelectedItem;
         if (lastSelected is null)
         {
-            // Clearing the record here and at 290 means a selection is restored at most once per
-            // swap.
+            // Clearing the record here and after the key is read below means a selection is
+            // restored at most once per swap.
             state.LastSelectedItem = null;
             return;
         }

@@ -54,7 +54,7 @@ public partial class PrisonFacilitiesView : UserControl
         permitAlert.Classes.Add("status-badge");
         permitAlert.Classes.Add("out-pill");
         permitAlert.Classes.Add("s-avg");
-        // Hidden unless the row's HasPermitAlert is true; the pill still sits in the panel, so no
+        // Hidden unless the row's HasPermitAlerts is true; the pill still sits in the panel, so no
         // layout slot is reserved for it when hidden.
         permitAlert.Bind(Avalonia.Visual.IsVisibleProperty, new Binding("HasPermitAlerts"));
         ToolTip.SetTip(permitAlert, Strings.PrisonPermitAlertTooltip);
