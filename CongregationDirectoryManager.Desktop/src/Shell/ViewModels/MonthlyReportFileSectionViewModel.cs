@@ -30,7 +30,6 @@ public sealed partial class MonthlyReportFileSectionViewModel : ObservableObject
     /// This holds the last valid year, while YearText may hold invalid input.
     /// </summary>
     private int _year;
-    private bool _yearWasInvalid;
     [ObservableProperty]
     [NotifyPropertyChangedFor(nameof(YearValid))]
     [NotifyPropertyChangedFor(nameof(IsYearMonthResolved))]
@@ -129,16 +128,15 @@ public sealed partial class MonthlyReportFileSectionViewModel : ObservableObject
         return true;
     }
 
-    partial void OnYearTextChanged(string value)
+    partial void OnYearTextChanged(string oldValue, string newValue)
     {
-        if (TryParseYear(value, out var parsed))
+        if (TryParseYear(newValue, out var parsed))
         {
-            // Raise only on a real change (a new year, or a return to a valid year): editing
+            // Raise only on a real change (a new year, or a return from an invalid one): editing
             // " 2024" to "2024" trims to the same year and raises nothing.
-            if (parsed != _year || _yearWasInvalid)
+            if (parsed != _year || !TryParseYear(oldValue, out _))
             {
                 _year = parsed;
-                _yearWasInvalid = false;
                 FileDecisionChanged?.Invoke(this, EventArgs.Empty);
             }
         }
@@ -146,7 +144,6 @@ public sealed partial class MonthlyReportFileSectionViewModel : ObservableObject
         {
             // Even though _year keeps its last valid value, an unparseable or out-of-range year
             // makes ToFileDecision return null, so listeners are still told to re-query.
-            _yearWasInvalid = true;
             FileDecisionChanged?.Invoke(this, EventArgs.Empty);
         }
     }
