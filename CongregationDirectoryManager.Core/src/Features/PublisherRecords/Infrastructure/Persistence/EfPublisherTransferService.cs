@@ -155,20 +155,7 @@ public sealed class EfPublisherTransferService : IPublisherTransferService
             // current year.
             if (!IsInactive(publisher) && activeYear > 0 && !LiveCards(publisher).Any(c => c.ServiceYear.Year == activeYear))
             {
-                var removedCard = publisher.Cards.FirstOrDefault(c => c.ServiceYear.Year == activeYear);
-
-                if (removedCard is not null)
-                {
-                    removedCard.IsDeleted = false;
-                    removedCard.DeletedAtUtc = null;
-                }
-                else
-                {
-                    var registryYear = EfPublisherEditService.RequireRegistryYear(db, activeYear);
-                    var seed = ServiceYearCardSeeder.SelectSeedCard(publisher.Cards, activeYear);
-
-                    publisher.Cards.Add(ServiceYearCardSeeder.BuildEmptyCard(registryYear, seed));
-                }
+                ReviveOrAddCard(db, publisher, activeYear);
             }
 
             // Removing the transfer row makes the publisher no longer counted as moved. It is
@@ -334,24 +321,9 @@ public sealed class EfPublisherTransferService : IPublisherTransferService
         }
 
         var groupId = EfPublisherEditService.ResolveGroupId(db, first.ServiceYear, request.GroupNumber);
-        // This looks at all cards, deleted ones included, so a card blanked earlier is reused and
-        // revived rather than duplicated.
-        var card = publisher.Cards.FirstOrDefault(c => c.ServiceYear.Year == first.ServiceYear);
-
-        if (card is null)
-        {
-            var seed = ServiceYearCardSeeder.SelectSeedCard(publisher.Cards, first.ServiceYear);
-            var registryYear = EfPublisherEditService.RequireRegistryYear(db, first.ServiceYear);
-
-            card = ServiceYearCardSeeder.BuildEmptyCard(registryYear, seed);
-
-            publisher.Cards.Add(card);
-        }
-
-        // Resurrect a card a previous transfer had blanked, and give it fresh service markers: the returned
-        // schedule starts at the chosen month, not before it.
-        card.IsDeleted = false;
-        card.DeletedAtUtc = null;
+        // The card gets fresh service markers: the returned schedule starts at the chosen month, not
+        // before it.
+        var card = ReviveOrAddCard(db, publisher, first.ServiceYear);
         card.ServiceGroupId = groupId;
 
         // The resume marker is used only when the card still carries a real end month (0 or more).
@@ -449,6 +421,30 @@ public sealed class EfPublisherTransferService : IPublisherTransferService
     /// <summary>
     /// Cards without a loaded service year are skipped, so their year is never read as null.
     /// </summary>
+    /// <summary>
+    /// The publisher's card for the year, revived if a transfer or removal had deleted it, or a
+    /// new blank one. All cards are looked at, deleted ones included, so a card blanked earlier is
+    /// reused rather than duplicated.
+    /// </summary>
+    private static ServiceYearCardEntity ReviveOrAddCard(CdmDbContext db, PublisherEntity publisher, int year)
+    {
+        var card = publisher.Cards.FirstOrDefault(c => c.ServiceYear.Year == year);
+
+        if (card is null)
+        {
+            var seed = ServiceYearCardSeeder.SelectSeedCard(publisher.Cards, year);
+            var registryYear = EfPublisherEditService.RequireRegistryYear(db, year);
+
+            card = ServiceYearCardSeeder.BuildEmptyCard(registryYear, seed);
+
+            publisher.Cards.Add(card);
+        }
+
+        card.IsDeleted = false;
+        card.DeletedAtUtc = null;
+        return card;
+    }
+
     private static IEnumerable<ServiceYearCardEntity> LiveCards(PublisherEntity publisher)
         => publisher.Cards.Where(c => !c.IsDeleted && c.ServiceYear is not null);
 
