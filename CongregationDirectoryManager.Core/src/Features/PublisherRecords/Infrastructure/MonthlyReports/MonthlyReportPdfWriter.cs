@@ -33,9 +33,19 @@ public static class MonthlyReportPdfWriter
         var page = document.AddPage();
         page.Size = PageSize.A4;
         page.Orientation = PageOrientation.Portrait;
-        // A long row list makes the page taller than A4, so every row, its fields and the legend
-        // stay on the page. The sum follows the layout below, plus the 28pt side margin.
-        var contentBottom = 38 + 24 + 20 + file.Rows.Count * 18 + 16 + 11 + 3 * 10;
+        const double labelY = 38;
+        const double tableTop = labelY + 24;
+        // Everything sits on one page with no page break; a long Rows list makes that page
+        // taller than A4 so the table and legend still fit, with the 28pt side margin below.
+        var footerY = tableTop + 20 + file.Rows.Count * 18 + 16;
+        var legend = new[]
+        {
+            "Uczestniczył — zaznacz, jeśli uczestniczył w służbie (brak zaznaczenia i brak godzin = brak sprawozdania).",
+            "P.P. — pionier pomocniczy.",
+            "Godziny — tylko pionierzy i pionierzy pomocniczy.",
+            "[PS] przy pogrubionym nazwisku — pionier stały.",
+        };
+        var contentBottom = footerY + 11 + (legend.Length - 1) * 10;
         if (contentBottom + 28 > page.Height.Point)
         {
             page.Height = XUnit.FromPoint(contentBottom + 28);
@@ -69,7 +79,6 @@ public static class MonthlyReportPdfWriter
         {
             gfx.DrawString(file.HeaderTitle, titleFont, XBrushes.Black, new XPoint(28, 26));
 
-            const double labelY = 38;
             gfx.DrawString("Rok służbowy:", labelFont, XBrushes.Black, new XPoint(28, labelY + 11));
             var yearRect = new XRect(100, labelY, 50, 16);
             gfx.DrawRectangle(new XPen(XColor.FromArgb(187, 187, 187), 0.8), yearRect);
@@ -84,7 +93,6 @@ public static class MonthlyReportPdfWriter
             // month outside the options would still be shown as the value.
             specs.Add(FieldSpec.Combo("miesiac", ToPdf(gfx, monthRect), months.ToArray(), defaultMonth));
 
-            const double tableTop = labelY + 24;
             double x = 28.0;
             // Each header tuple gives the label, column width, cell kind and field suffix. The
             // widths add up to 530pt, which starts at x = 28 and ends at 558 on the 595pt-wide A4
@@ -140,17 +148,7 @@ public static class MonthlyReportPdfWriter
                     ToPdf(gfx, new XRect(30, rowY, 2, 2)), row.DisplayName));
             }
 
-            // Everything sits on one page with no page break; a long Rows list makes that page
-            // taller than A4 so the table and legend still fit.
-            var footerY = tableTop + 20 + file.Rows.Count * 18 + 16;
             gfx.DrawString("Legenda:", headerFont, XBrushes.Black, new XPoint(28, footerY));
-            var legend = new[]
-            {
-                "Uczestniczył — zaznacz, jeśli uczestniczył w służbie (brak zaznaczenia i brak godzin = brak sprawozdania).",
-                "P.P. — pionier pomocniczy.",
-                "Godziny — tylko pionierzy i pionierzy pomocniczy.",
-                "[PS] przy pogrubionym nazwisku — pionier stały.",
-            };
             for (var j = 0; j < legend.Length; j++)
             {
                 gfx.DrawString(legend[j], footerFont, XBrushes.Black, new XPoint(28, footerY + 11 + j * 10));
