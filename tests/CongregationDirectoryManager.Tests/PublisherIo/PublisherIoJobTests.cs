@@ -72,6 +72,17 @@ public sealed class PublisherIoJobTests : IDisposable
         Assert.Equal(PublisherS21CardAction.Fill, Assert.Single(outcome.Years).Action);
         using var db = _f.Factory.CreateDbContext();
         Assert.Equal(7, db.MonthlyRecords.Single(m => m.ServiceMonth == 1).Hours);
+
+        db.ServiceYearCards.Single().IsDeleted = true;
+        db.SaveChanges();
+        using var host = new Publishers.PublisherHost();
+        host.Answer<IReadOnlyList<string>>(nameof(IDialogService.OpenS21PdfFilesAsync), [sheet]);
+        var wizard = new PublisherS21ImportWizardViewModel(service, host.Fake<IDialogService>(),
+            new EfActiveServiceYearProvider(_f.Factory, new EfSettingsStore(_f.Factory)), _ => Task.CompletedTask);
+        await wizard.PickFilesCommand.ExecuteAsync(null);
+        wizard.NextCommand.Execute(null);
+        await wizard.CommitCommand.ExecuteAsync(null);
+        Assert.Equal($"1 ({PublisherIoFixture.Year})", wizard.ResultFilledCardsText);
     }
 
     [Fact]
@@ -189,6 +200,14 @@ public sealed class PublisherIoJobTests : IDisposable
         using var db = _f.Factory.CreateDbContext();
         var publisher = db.Publishers.Include(p => p.Phones).Single();
         Assert.Equal(("ul. Długa 1", "600 100 200"), (publisher.Address, publisher.Phones.Single().Value));
+
+        using var host = new Publishers.PublisherHost();
+        host.Answer<IReadOnlyList<string>>(nameof(IDialogService.OpenContactFilesAsync), [xlsx]);
+        var wizard = new ContactImportWizardViewModel(service, host.Fake<IDialogService>(), _ => Task.CompletedTask);
+        await wizard.AddFilesCommand.ExecuteAsync(null);
+        await wizard.NextCommand.ExecuteAsync(null);
+        wizard.FilterAllRowsMatchedStorageState = true;
+        Assert.True(Assert.Single(wizard.ReviewSections).IsHidden);
     }
 
     [Fact]

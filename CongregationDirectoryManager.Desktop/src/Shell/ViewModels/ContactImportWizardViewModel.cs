@@ -52,6 +52,9 @@ public sealed partial class ContactReviewSectionViewModel : ObservableObject
 
     [ObservableProperty] private bool _isExpanded;
 
+    /// <summary>Set by the wizard while matched rows are hidden.</summary>
+    [ObservableProperty] private bool _isHidden;
+
     public string Title => $"{Row.SuggestedLastName} {Row.SuggestedFirstName}".Trim();
     public bool IsMatched => Row.Status == ContactMatchStatus.Matched;
     public string TagLabel => SelectedAction.Label;
@@ -136,6 +139,12 @@ public sealed partial class ContactImportWizardViewModel : ObservableObject
 
     /// <summary>Label of the "hide matched rows" switch.</summary>
     public string DisplayLabel => "Ukryj dopasowane wiersze";
+
+    partial void OnFilterAllRowsMatchedStorageStateChanged(bool value)
+    {
+        foreach (var section in ReviewSections)
+            section.IsHidden = value && section.IsMatched;
+    }
 
     public bool ShowReviewAllMatchedHint => FilterAllRowsMatchedStorageState && ReviewSections.All(s => s.IsMatched);
     public string ReviewRowCountHint => string.Format(Strings.MatchedCountFormat, ReviewSections.Count(s => s.IsMatched), ReviewSections.Count);
@@ -233,7 +242,7 @@ public sealed partial class ContactImportWizardViewModel : ObservableObject
 
         ReviewSections.Clear();
         foreach (var row in _scan.Preview.Rows)
-            ReviewSections.Add(new ContactReviewSectionViewModel(row));
+            ReviewSections.Add(new ContactReviewSectionViewModel(row) { IsHidden = FilterAllRowsMatchedStorageState && row.Status == ContactMatchStatus.Matched });
         OnPropertyChanged(nameof(ReviewRowCountHint));
         OnPropertyChanged(nameof(ShowReviewAllMatchedHint));
         Page = ReviewPage;

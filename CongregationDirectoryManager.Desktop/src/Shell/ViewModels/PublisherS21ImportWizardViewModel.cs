@@ -442,7 +442,7 @@ public sealed partial class PublisherS21ImportWizardViewModel : ObservableObject
         ResultFilledCardsText = outcome.FilledCards == 0
             ? Strings.PublisherS21ResultNoFilledCards
             : string.Format(CultureInfo.CurrentCulture, Strings.PublisherS21ResultFilledCardsFormat, outcome.FilledCards,
-                YearsWith(outcome, PublisherS21CardAction.Filled));
+                YearsWith(outcome, PublisherS21CardAction.Filled, PublisherS21CardAction.ReviveCard));
         ResultUnchangedCardsText = string.Format(CultureInfo.CurrentCulture,
             Strings.PublisherS21ResultUnchangedCardsFormat, outcome.UnchangedCards,
             YearsWith(outcome, PublisherS21CardAction.Unchanged));

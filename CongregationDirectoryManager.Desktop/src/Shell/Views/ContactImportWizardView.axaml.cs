@@ -321,10 +321,8 @@ namespace CongregationDirectoryManager.Desktop.Shell.Views
 
             var allMatchedFilter = new CheckBox();
             Grid.SetColumn(allMatchedFilter, 0);
-            // This binding is two-way, so ticking the box writes back to the view model. The
-            // content is bound to DisplayLabel on the bound filter-state object, and the check
-            // state is bound to that same object. IsChecked only takes a bool or null, so the
-            // filter-state value has to convert to one for the two-way binding to work.
+            // This binding is two-way, so ticking the box writes back to the view model, which
+            // then hides the matched sections. The content is the wizard's DisplayLabel.
             allMatchedFilter.Bind(ToggleButton.IsCheckedProperty, new Binding(nameof(ContactImportWizardViewModel.FilterAllRowsMatchedStorageState)) { Mode = BindingMode.TwoWay });
             allMatchedFilter.Bind(ContentControl.ContentProperty, new Binding("DisplayLabel"));
             toolbar.Children.Add(allMatchedFilter);
@@ -370,6 +368,7 @@ namespace CongregationDirectoryManager.Desktop.Shell.Views
         private static Control CreateReviewSection(INameScope scope)
         {
             var section = new StackPanel { Spacing = 0 };
+            section.Bind(Visual.IsVisibleProperty, new Binding("!" + nameof(ContactReviewSectionViewModel.IsHidden)));
 
             var row = new Grid { ColumnDefinitions = new ColumnDefinitions("Auto,*,Auto") };
             row.Classes.Add("contact-row");

@@ -304,8 +304,8 @@ jdd;
             global::Avalonia.StyledProperty<global::System.Windows.Input.ICommand> 
 jdf = global::Avalonia.Controls.Button.CommandProperty;
             
-// Uses the same command accessor as the overwrite button.
-global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindingExtension jdg = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindingExtension(new global::Avalonia.Data.CompiledBindingPathBuilder().Property(CompiledAvaloniaXaml.XamlIlHelpers.iec(), new global::System.Func<global::System.WeakReference<global::System.Object>, global::Avalonia.Data.Core.IPropertyInfo, global::Avalonia.Data.Core.Plugins.IPropertyAccessor>(global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor)).Build());
+// The ignore command's own accessor, next after the clear button's ones.
+global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindingExtension jdg = new global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindingExtension(new global::Avalonia.Data.CompiledBindingPathBuilder().Property(CompiledAvaloniaXaml.XamlIlHelpers.iek(), new global::System.Func<global::System.WeakReference<global::System.Object>, global::Avalonia.Data.Core.IPropertyInfo, global::Avalonia.Data.Core.Plugins.IPropertyAccessor>(global::Avalonia.Markup.Xaml.MarkupExtensions.CompiledBindings.PropertyInfoAccessorFactory.CreateInpcPropertyAccessor)).Build());
             global::CompiledAvaloniaXaml.XamlIlContext.Context<global::CongregationDirectoryManager.Desktop.Shell.Views.MonthlyReportImportView> jdh = b;
             
 b.ProvideTargetProperty = global::Avalonia.Controls.Button.CommandProperty;

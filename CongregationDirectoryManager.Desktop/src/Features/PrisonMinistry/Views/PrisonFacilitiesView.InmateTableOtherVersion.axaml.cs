@@ -152,7 +152,7 @@ public partial class PrisonFacilitiesView : UserControl
             }
             var choices = new[]
             {
-                ModalChoice.Ok,
+                ModalChoice.Cancel,
                 new ModalChoice(
                     Strings.PrisonUseLatestEditionButton,
                     ModalChoice.OkId,
