@@ -242,7 +242,8 @@ public sealed partial class ContactImportWizardViewModel : ObservableObject
 
         ReviewSections.Clear();
         foreach (var row in _scan.Preview.Rows)
-            ReviewSections.Add(new ContactReviewSectionViewModel(row) { IsHidden = FilterAllRowsMatchedStorageState && row.Status == ContactMatchStatus.Matched });
+            ReviewSections.Add(new ContactReviewSectionViewModel(row));
+        OnFilterAllRowsMatchedStorageStateChanged(FilterAllRowsMatchedStorageState);
         OnPropertyChanged(nameof(ReviewRowCountHint));
         OnPropertyChanged(nameof(ShowReviewAllMatchedHint));
         Page = ReviewPage;
